@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+/// <summary>
+/// Plays the model pronunciation streamed from the domain plus the relative URL, as MPEG.
+/// </summary>
+public class ButtonPhatAmChuan : MonoBehaviour
+{
+    public AudioSource audioSource;
+    public string urlAudio;
+
+    System.Collections.IEnumerator LoadAudioClip(string urlClip)
+    {
+        UnityWebRequest www1 = UnityWebRequestMultimedia.GetAudioClip(urlClip, AudioType.MPEG);
+
+        yield return www1.SendWebRequest();
+        // The clip is read without checking the request result.
+        AudioClip ac = DownloadHandlerAudioClip.GetContent(www1);
+        audioSource.clip = ac;
+        audioSource.Play();
+        www1.Dispose();
+    }
+
+    public void OnClickOpenAudio()
+    {
+        // Only null is rejected; an empty string still requests the bare domain.
+        if (urlAudio != null)
+            StartCoroutine(LoadAudioClip(LocalPathUtils.domain + urlAudio));
+    }
+}

@@ -1,0 +1,70 @@
+using UnityEngine;
+
+namespace IxtaNix
+{
+
+    /// <summary>
+    /// Root of the onboarding UI; child panels locate it with GetComponentInParent.
+    /// </summary>
+    public class OnboardingController : MonoBehaviour
+    {
+        void Start()
+        {
+            // New-onboarding mode creates a user immediately, without waiting for a tap.
+            if (DataManager.Instance.quanoLioConfig._isNewOnboarding == true)
+            {
+                ShowRegister();
+            }
+        }
+        
+        public void ShowRegister()
+        {
+            if (CheckInternetConnection.CheckConnectionNow())
+            {
+                CreateNewUser();
+            }
+            else
+            {
+                this.PostEvent(EventID.ONBOARDING_NETWORK_ERROR);
+            }
+        }
+
+        private void CreateNewUser()
+        {
+            // HideCycle runs right after the coroutine starts, so the spinner only covers the
+            // synchronous part of the request.
+            WaitingCycle.WaitingForResponse();
+            StartCoroutine(APIRequest.instance.ApiCreateNewUser(CallbackCreateNewUser));
+            WaitingCycle.HideCycle();
+        }
+
+        /// <summary>
+        /// A false result produces no UI change.
+        /// </summary>
+        private void CallbackCreateNewUser(bool result)
+        {
+            if (result == true)
+            {
+                // In the old flow, the register panel opens and the free-trial click is tracked;
+                // in new onboarding, the login panel is shown instead.
+                if (DataManager.Instance.quanoLioConfig._isNewOnboarding == false)
+                {
+                    this.PostEvent(EventID.ONBOARDING_SHOW_REGISTER, true);
+                    this.PostEvent(EventID.ONBOARDING_SHOW_LOGIN, false);
+                    UsingFirebaseAnalytic.instance.TrackingIxtaNix_Freetrial_click();
+                }
+                else
+                {
+                    this.PostEvent(EventID.ONBOARDING_SHOW_REGISTER, false);
+                    this.PostEvent(EventID.ONBOARDING_SHOW_LOGIN, true);
+                }
+                
+            }
+        }
+
+        public void ShowLogin()
+        {
+            this.PostEvent(EventID.ONBOARDING_SHOW_LOGIN, true);
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System;
+using UnityEngine;
+
+namespace QuanoLio
+{
+
+    /// <summary>
+    /// Global event bus keyed by EventID; each id holds one multicast Action&lt;object&gt;.
+    /// </summary>
+    public class EventDispatcher : MonoBehaviour
+    {
+        // Event delegate method
+        private Dictionary<EventID, Action<object>> _listeners = new Dictionary<EventID, Action<object>>();
+
+        // Singleton instance
+        private static EventDispatcher s_instance = null;
+        /// <summary>
+        /// Only the first instance sets Instance; later ones stay in the scene but are not
+        /// reachable through it.
+        /// </summary>
+        public static EventDispatcher Instance = null;
+
+        /// <summary>
+        /// Reads s_instance, which nothing here assigns, so this does not reflect Instance.
+        /// </summary>
+        public static bool HasInstance()
+        {
+            return (s_instance != null);
+        }
+
+        void Awake()
+        {
+            if (Instance == null)
+            {
+                Instance = this;
+            }
+        }
+
+        public void DestroySingleton()
+        {
+            Destroy(this.gameObject);
+        }
+
+        void OnDestroy()
+        {
+            Instance = null;
+        }
+
+        // Register new listener
+        public void RegisterListener(EventID eventID, Action<object> callback)
+        {
+            if (_listeners.ContainsKey(eventID))
+            {
+                _listeners[eventID] += callback;
+            }
+            else
+            {
+                // The null entry is needed because += requires an existing key in the dictionary.
+                _listeners.Add(eventID, null);
+                _listeners[eventID] += callback;
+            }
+        }
+
+        // Post a request
+        public void PostEvent(EventID eventID, System.Object param = null)
+        {
+            // Posting an id with no listeners does nothing.
+            if (!_listeners.ContainsKey(eventID))
+            {
+                return;
+            }
+
+            var callbackLst = _listeners[eventID];
+            if (callbackLst != null)
+            {
+                callbackLst(param);
+            }
+            else
+            {
+                // An entry left null after every listener was removed is dropped lazily here.
+                _listeners.Remove(eventID);
+            }
+        }
+
+        // Remove a listener
+        public void RemoveListener(EventID eventID, Action<object> callback)
+        {
+            if (_listeners.ContainsKey(eventID))
+            {
+                // Removing a callback that was never added leaves the delegate unchanged.
+                _listeners[eventID] -= callback;
+                Debug.Log("Remove listenr: " + eventID);
+            }
+        }
+
+        // Clear all listener
+        public void ClearAllListener()
+        {
+            _listeners.Clear();
+        }
+    }
+}

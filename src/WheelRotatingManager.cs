@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using Unity.Collections;
+using Unity.Jobs;
+using UnityEngine;
+using UnityEngine.Jobs;
+using UnityEngine.UI;
+using Unity.Burst;
+
+/// <summary>
+/// Sets an absolute z angle on every wheel, not an increment, so all wheels share one angle.
+/// </summary>
+[BurstCompile]
+public struct WheelRotateJob : IJobParallelForTransform
+{
+    public float delta;
+
+    public void Execute(int index, TransformAccess transform)
+    {
+        transform.localRotation = Quaternion.Euler(0f, 0f, delta);
+    }
+}
+
+public class WheelRotatingManager : MonoBehaviour
+{
+    MyScrollRect scroll;
+
+    [SerializeField]
+    List<Transform> wheels;
+
+    TransformAccessArray wheelsArray;
+    WheelRotateJob rotateJob;
+
+    private void Awake()
+    {
+        scroll = GetComponent<MyScrollRect>();
+        scroll.onValueChanged.AddListener(OnScroll);
+        wheels = new List<Transform>();
+        rotateJob = new WheelRotateJob();
+    }
+
+    public void AddWheel(Transform wheel)
+    {
+        wheels.Add(wheel);
+    }
+
+    public void OnScroll(Vector2 valueChange)
+    {
+        if (valueChange.sqrMagnitude > Mathf.Epsilon)
+        {
+            // Built once on the first real scroll, so wheels added later are not rotated until
+            // OnDisable disposes the array.
+            if (!wheelsArray.isCreated)
+            {
+                wheelsArray = new TransformAccessArray(wheels.ToArray());
+            }
+            // Angle in degrees tracks scroll position: 0.5 gives 7500, about 20.8 turns.
+            rotateJob.delta = scroll.horizontalNormalizedPosition * 15000; 
+            rotateJob.Schedule(wheelsArray);
+        }
+    }
+
+    void OnDisable()
+    {
+        if (wheelsArray.isCreated)
+        {
+            wheelsArray.Dispose();
+        }
+    }
+}
