@@ -1,0 +1,133 @@
+// The start: plays the Unity player's part for the app, headless, driven by commands on standard input.
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityHost;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        SceneTable.Register();
+        SceneManager.LoadScene(args.Length > 0 ? args[0] : "School_FirstScene");
+        Player.Run(1f);
+        string line;
+        while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line == "" || line.StartsWith("#")) continue;
+            try { if (!Command(line)) break; }
+            catch (Exception e) { Console.WriteLine("? " + (e is TargetInvocationException t ? t.InnerException : e).Message); }
+        }
+        Player.Broadcast("OnApplicationQuit");
+        return 0;
+    }
+
+    /// <summary>Runs one command line; false ends the program.</summary>
+    public static bool Command(string line)
+    {
+        var parts = line.Split(' ', 2);
+        string verb = parts[0], rest = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (verb)
+        {
+            case "quit": return false;
+            case "wait": Player.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return true;
+            case "key": Player.PressKey(Enum.Parse<KeyCode>(rest, true)); Player.Step(); return true;
+            case "scene": SceneManager.LoadScene(rest); Player.Step(); return true;
+            case "show": Show(rest); return true;
+            case "call": Call(rest); break;
+            case "set": Set(rest); break;
+            case "post": Post(rest); break;
+            default: Console.WriteLine("? commands: call, set, post, wait, key, show, scene, quit"); return true;
+        }
+        Player.Step();
+        return true;
+    }
+
+    static Type FindType(string name) =>
+        AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name is "Assembly-CSharp" or "UnityEngine")
+            .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.FullName == name || t.Name == name)
+        ?? throw new ArgumentException("no type " + name);
+
+    static Component Active(Type type) =>
+        Object.FindObjectsOfType<Component>().FirstOrDefault(type.IsInstanceOfType) ?? throw new ArgumentException("no active " + type.Name);
+
+    static (Component target, string member) Target(string typeDotMember)
+    {
+        int dot = typeDotMember.LastIndexOf('.');
+        return (Active(FindType(typeDotMember.Substring(0, dot))), typeDotMember.Substring(dot + 1));
+    }
+
+    static object Convert(string text, Type type) =>
+        type == typeof(string) ? text : type.IsEnum ? Enum.Parse(type, text, true) : System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+
+    static void Call(string rest)
+    {
+        var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var (target, name) = Target(words[0]);
+        var method = target.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == words.Length - 1);
+        var args = method.GetParameters().Select((p, i) => Convert(words[i + 1], p.ParameterType)).ToArray();
+        var result = method.Invoke(target, args);
+        if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+        else if (method.ReturnType != typeof(void)) Console.WriteLine(result);
+    }
+
+    /// <summary>Types into the input field held in that field: its text setter raises the change events.</summary>
+    static void Set(string rest)
+    {
+        var parts = rest.Split(' ', 2);
+        var (target, name) = Target(parts[0]);
+        var field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        var input = field.GetValue(target);
+        input.GetType().GetProperty("text").SetValue(input, parts.Length > 1 ? parts[1] : "");
+    }
+
+    /// <summary>Posts on every namespace's dispatcher present; only that namespace's listeners hear it.</summary>
+    static void Post(string rest)
+    {
+        var parts = rest.Split(' ', 2);
+        var id = Enum.Parse<EventID>(parts[0]);
+        object value = parts.Length < 2 ? null : bool.TryParse(parts[1], out var b) ? b : int.TryParse(parts[1], out var i) ? i : parts[1];
+        foreach (var type in new[] { typeof(QuanoLio.EventDispatcher), typeof(IxtaNix.EventDispatcher), typeof(MATH_JALNENIX.EventDispatcher) })
+        {
+            var dispatcher = type.GetField("Instance").GetValue(null);
+            if (dispatcher != null) type.GetMethod("PostEvent").Invoke(dispatcher, new[] { id, value });
+        }
+    }
+
+    static void Show(string typeName)
+    {
+        if (typeName != "")
+        {
+            var target = Active(FindType(typeName));
+            for (var t = target.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    Console.WriteLine($"{f.Name} = {Describe(f.GetValue(target))}");
+            return;
+        }
+        Console.WriteLine($"scene {SceneManager.GetActiveScene().name}");
+        foreach (var root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) Print(root, 1);
+    }
+
+    static void Print(Transform t, int depth)
+    {
+        if (!t.gameObject.activeSelf) return;
+        var texts = t.gameObject.GetComponents<Component>().Where(c => !(c is Transform)).Select(c =>
+            c.GetType().GetProperty("text")?.GetValue(c) is string s ? $"{c.GetType().Name} \"{s}\"" : c.GetType().Name);
+        Console.WriteLine($"{new string(' ', depth * 2)}{t.name} [{string.Join(", ", texts)}]");
+        foreach (Transform child in t) Print(child, depth + 1);
+    }
+
+    static string Describe(object v) => v switch
+    {
+        null => "null",
+        Object o => o ? o.name : "null",
+        string s => "\"" + s + "\"",
+        ICollection c => $"{v.GetType().Name} ({c.Count})",
+        _ => v.ToString(),
+    };
+}
