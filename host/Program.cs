@@ -10,8 +10,12 @@ using Object = UnityEngine.Object;
 
 public static class Program
 {
+    /// <summary>The API's host name, as LocalPathUtils names it.</summary>
+    public const string ApiHost = "api.lessons-app.example";
+
     public static int Main(string[] args)
     {
+        using var server = StartBackend();
         SceneTable.Register();
         SceneManager.LoadScene(args.Length > 0 ? args[0] : "School_FirstScene");
         Player.Run(1f);
@@ -25,6 +29,16 @@ public static class Program
         }
         Player.Broadcast("OnApplicationQuit");
         return 0;
+    }
+
+    /// <summary>Starts the backend stand-in on a free loopback port and points the API host at it, unless UNITY_HOSTS is set.</summary>
+    public static Server.BackendServer StartBackend()
+    {
+        if (Player.Hosts != "") return null;
+        var server = new Server.BackendServer(Server.BackendServer.DefaultDataFolder);
+        server.Start();
+        Player.Hosts = $"{ApiHost}=127.0.0.1:{server.Port}";
+        return server;
     }
 
     /// <summary>Runs one command line; false ends the program.</summary>

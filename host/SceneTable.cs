@@ -16,6 +16,8 @@ public static class SceneTable
         Player.RegisterScene("School_FirstScene", () =>
         {
             Dispatchers();
+            Player.Spawn<DataManager>();
+            Player.Spawn<APIRequest>();
             Player.Spawn<ReloadSceneOnKeyDown>();
         });
     }

@@ -433,6 +433,7 @@ public partial class APIRequest : MonoBehaviour
                     string s = www.downloadHandler.text;
                     LessonData data = JsonConvert.DeserializeObject<LessonData>(s);
                     DataManager.Instance.lessonData.Update(data.data);
+                    dataListGame = data.data;
                     isSuccess = true;
                 }
             }

@@ -437,6 +437,7 @@ public partial class APIRequest : MonoBehaviour
             DataCMS dataCMS = new DataCMS();
             string resultText = www.downloadHandler.text;
             dataCMS = JsonConvert.DeserializeObject<DataCMS>(resultText);
+            dataConfig = JsonConvert.DeserializeObject<DataConfig>(resultText);
             if (dataCMS != null)
             {
                 if (dataCMS.code == 1)
@@ -520,7 +521,7 @@ public partial class APIRequest : MonoBehaviour
         UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_GET_NOTIFY, form);
         www.SetRequestHeader("product", "babischool");
         www.SetRequestHeader("lang", GetLanguageString());
-        www.SetRequestHeader("userid", DataManager.Instance.jalnenixKeyProfile.userid.ToString());
+        www.SetRequestHeader("userid", DataManager.Instance.jalnenixKeyProfile.userId.ToString());
         www.downloadHandler = new DownloadHandlerBuffer();
         www.timeout = 5;
         await www.SendWebRequest();

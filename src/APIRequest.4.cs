@@ -12,25 +12,7 @@ using UnityEngine.Analytics;
 
 public partial class APIRequest : MonoBehaviour
 {
-    public DataHome dataHome = null;
-    public DataUnit dataUnit = null;
-    public DataPart dataPart = null;
-	public ProfileUser profileUser = null;
-
-    public DataCategories dataCategories = null;
-
-    public DataUnitMath dataUnitMath = null;
-    public DataLevelMath dataLevelMath = null;
-
-	public UserCurrentWeek currentLevelAndWeek = null;
-    public WeekIndexByLevel weekIndexByLevel = null;
-    public DataUnit allUnit = null;
-
-    public School_PartInfo school_PartInfo = null;
-
-    public DataTutorialSchool dataTutorialSchool = null;
     public Dictionary<string, Data> dicData = new Dictionary<string, Data>();
-    private bool isIpadAndTablet = false;
 
     /// <summary>
     /// Returns the next English level for the learner as a level number, its level id and whether

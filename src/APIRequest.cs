@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using Newtonsoft.Json;
 using AssetBundles;
-using Jalnenix;
 using System.Text.RegularExpressions;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -15,7 +14,7 @@ using Lean.Localization;
 using Cysharp.Threading.Tasks.Triggers;
 using QuanoLio;
 using System.Collections.Generic;
-using static IxtaNix;
+using IxtaNix;
 using static QuanoLio.DEFINESchool;
 
 public partial class APIRequest : MonoBehaviour

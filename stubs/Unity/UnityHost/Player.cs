@@ -133,6 +133,7 @@ namespace UnityHost
             foreach (var c in live) if (c.live && c.started) Call(c, "LateUpdate", null);
             TickCoroutines();
             TickInvokes();
+            TickWaits();
             foreach (var (obj, _) in destroyQueue.Where(d => d.at <= time).ToList())
             {
                 destroyQueue.RemoveAll(d => ReferenceEquals(d.obj, obj));
@@ -226,6 +227,25 @@ namespace UnityHost
             coroutines.Where(c => c.owner == owner && c.routine.GetType().Name.Contains("<" + method + ">")).ToList().ForEach(Stop);
         internal static void StopCoroutines(MonoBehaviour owner) =>
             coroutines.Where(c => ReferenceEquals(c.owner, owner)).ToList().ForEach(Stop);
+
+        // ---- continuations (UniTask, awaiting) ----
+
+        static readonly List<(Func<bool> ready, Action then)> waits = new List<(Func<bool>, Action)>();
+
+        /// <summary>Runs the action on the player loop, in the first frame in which ready() holds.</summary>
+        public static void WaitFor(Func<bool> ready, Action then) => waits.Add((ready, then));
+
+        static void TickWaits()
+        {
+            foreach (var w in waits.ToList())
+            {
+                bool ready;
+                try { ready = w.ready(); } catch (Exception e) { waits.Remove(w); Report(e); continue; }
+                if (!ready) continue;
+                waits.Remove(w);
+                try { w.then(); } catch (Exception e) { Report(e); }
+            }
+        }
 
         // ---- Invoke ----
 

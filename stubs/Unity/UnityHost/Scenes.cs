@@ -96,7 +96,7 @@ namespace UnityHost
         {
             foreach (var g in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
             objects.Clear(); persistent.Clear(); sceneOf.Clear(); coroutines.Clear(); invokes.Clear();
-            destroyQueue.Clear(); pendingLoads.Clear(); Exceptions.Clear(); KeysDown.Clear();
+            destroyQueue.Clear(); pendingLoads.Clear(); waits.Clear(); Exceptions.Clear(); RequestsInFlight = 0; KeysDown.Clear();
             ActiveScene = new Scene { name = "", buildIndex = -1 };
             QuitRequested = false;
             PlayerPrefs.Reload();

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+
+// Remote config, notifications and marketing responses (Newtonsoft.Json).
+
+/// <summary>Remote config as APIRequest.dataConfig holds it.</summary>
+[Serializable]
+public class DataConfig
+{
+    public DataConfigInfo data;
+}
+
+/// <summary>Remote config as API_GET_CONFIG returns it (same data as DataConfig).</summary>
+[Serializable]
+public class DataCMS
+{
+    public int code;
+    public DataConfigInfo data;
+}
+
+[Serializable]
+public class DataConfigInfo
+{
+    public List<NodeConfig> configs;
+    // Server time, parsed with Convert.ToDateTime / Define.ConvertStringtoDateTime.
+    public string current_time;
+}
+
+/// <summary>One remote-config entry.</summary>
+[Serializable]
+public class NodeConfig
+{
+    public string key;
+    public string value;
+}
+
+/// <summary>Notification list (API_GET_NOTIFY).</summary>
+[Serializable]
+public class MainNotification
+{
+    public int code;
+    public MainNotificationData data;
+}
+
+[Serializable]
+public class MainNotificationData
+{
+    public List<Notification> notify;
+}
+
+/// <summary>One server notification (no field read).</summary>
+[Serializable]
+public class Notification
+{
+}
+
+/// <summary>Marketing pop-ups (API_GET_POPUP_MKT); the raw JSON is kept in PlayerPrefs.</summary>
+[Serializable]
+public class DataMKT
+{
+    public const string KEY_MKT_POPUP = "KEY_MKT_POPUP";
+
+    public int resultCode;
+    public List<DataMKTItem> data;
+}
+
+/// <summary>One marketing pop-up (no field read).</summary>
+[Serializable]
+public class DataMKTItem
+{
+}
+
+/// <summary>Marketing local-push texts. NotificationDetails is the push screen's own data class.</summary>
+[Serializable]
+public class NotifyMKT
+{
+    public NotifyListMKT notifyListMKT;
+}
+
+[Serializable]
+public class NotifyListMKT
+{
+    public List<NotificationDetails> US_1;
+}
+
+// Declared by APIRequest; never filled or read.
+[Serializable] public class TimeCurrentInfo { }
+[Serializable] public class DataPackage { }
+[Serializable] public class BuyPackage { }
+[Serializable] public class DataShareImage { }
+[Serializable] public class PopupList { }
+[Serializable] public class MHBLData { }
+[Serializable] public class ThemeResponse { }
+[Serializable] public class BannerIxtaNix { }
+[Serializable] public class ShopIxtaNix { }
+
+/// <summary>The texts of one local push notification.</summary>
+[Serializable]
+public class NotificationDetails
+{
+    public string title;
+    public string subTitle;
+    public string content;
+    public string timePush;
+}
