@@ -1,21 +1,67 @@
 using System;
+using System.Collections;
 using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityHost;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test starts a fresh player with its own persistent data folder and the host's scene table.</summary>
+/// <summary>
+/// Each test starts a fresh player with its own persistent data folder and the host's scene table,
+/// against one backend stand-in started in-process, as the host does.
+/// </summary>
 public abstract class AppTest : IDisposable
 {
+    static Server.BackendServer server;
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+
+    /// <summary>The backend stand-in, restarted when a test has stopped it.</summary>
+    protected static Server.BackendServer Backend
+    {
+        get
+        {
+            if (server == null)
+            {
+                Player.Hosts = "";
+                server = Program.StartBackend();
+            }
+            return server;
+        }
+    }
 
     protected AppTest()
     {
         Player.Reset();
         Player.PersistentDataPath = DataPath;
-        UnityEngine.PlayerPrefs.Reload();
+        PlayerPrefs.Reload();
         SceneTable.Register();
+        _ = Backend;
+    }
+
+    /// <summary>Stops the backend; the next test gets a new one.</summary>
+    protected static void StopBackend()
+    {
+        server.Stop();
+        server = null;
+    }
+
+    /// <summary>Loads the first scene, which holds APIRequest, DataManager and the dispatchers.</summary>
+    protected static void LoadFirstScene()
+    {
+        SceneManager.LoadScene("School_FirstScene");
+        Player.Run(0.1f);
+    }
+
+    /// <summary>Runs a coroutine of the app on the player loop until its callback has answered.</summary>
+    protected static T Await<T>(Func<Action<T>, IEnumerator> call)
+    {
+        bool done = false;
+        T result = default;
+        APIRequest.instance.StartCoroutine(call(r => { result = r; done = true; }));
+        Assert.True(Player.RunUntil(() => done), "no answer");
+        return result;
     }
 
     public virtual void Dispose()
