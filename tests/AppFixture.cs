@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityHost;
@@ -54,14 +55,45 @@ public abstract class AppTest : IDisposable
         Player.Run(0.1f);
     }
 
-    /// <summary>Runs a coroutine of the app on the player loop until its callback has answered.</summary>
-    protected static T Await<T>(Func<Action<T>, IEnumerator> call)
+    /// <summary>Runs the player loop until the callback handed to start has answered; fails on an exception of the app.</summary>
+    protected static T Answer<T>(Action<Action<T>> start)
     {
         bool done = false;
         T result = default;
-        APIRequest.instance.StartCoroutine(call(r => { result = r; done = true; }));
-        Assert.True(Player.RunUntil(() => done), "no answer");
+        start(r => { result = r; done = true; });
+        Player.RunUntil(() => done || Player.Exceptions.Count > 0);
+        Assert.Empty(Player.Exceptions);
+        Assert.True(done, "no answer");
         return result;
+    }
+
+    /// <summary>Runs a coroutine of the app on the player loop until its callback has answered.</summary>
+    protected static T Await<T>(Func<Action<T>, IEnumerator> call)
+    {
+        return Answer<T>(cb => APIRequest.instance.StartCoroutine(call(cb)));
+    }
+
+    /// <summary>Runs a coroutine of the app that has no callback to its end.</summary>
+    protected static void Await(IEnumerator call)
+    {
+        Answer<bool>(cb => APIRequest.instance.StartCoroutine(Then(call, cb)));
+    }
+
+    /// <summary>Runs a UniTask call of the app on the player loop until it returns.</summary>
+    protected static T Await<T>(UniTask<T> task)
+    {
+        return Answer<T>(cb => Then(task, cb).Forget());
+    }
+
+    static IEnumerator Then(IEnumerator call, Action<bool> callback)
+    {
+        yield return call;
+        callback(true);
+    }
+
+    static async UniTaskVoid Then<T>(UniTask<T> task, Action<T> callback)
+    {
+        callback(await task);
     }
 
     public virtual void Dispose()
