@@ -450,9 +450,8 @@ public partial class APIRequest : MonoBehaviour
     }
     /// <summary>
     /// Despite the log text and the return value, this reports through the callback. The callback
-    /// gets true on a request error and false on success. The returned bool is never set to true.
-    /// On success the callback runs before reportMath.Init, so the report is not yet loaded when
-    /// the callback runs.
+    /// gets false on a request error and true on success, once reportMath holds the report. The
+    /// returned bool is never set to true.
     /// </summary>
     public async UniTask<bool> TaskGetMathReport(string lessonId, string profileId, System.Action<bool> callback)
     {
@@ -480,13 +479,13 @@ public partial class APIRequest : MonoBehaviour
                 if (www.isNetworkError || www.isHttpError)
                 {
                     Debug.Log(www.error);
-                    callback(true);
+                    callback(false);
                 }
                 else
                 {
                     string s = www.downloadHandler.text;
-                    callback(false);
                     DataManager.Instance.reportMath.Init(s);
+                    callback(true);
                 }
             }
         }
