@@ -646,9 +646,7 @@ public partial class APIRequest : MonoBehaviour
             }
             else
             {
-                // The response body is never read here: currentLevelAndWeek is reset to an empty
-                // object before the weekly helpers run.
-                currentLevelAndWeek = new UserCurrentWeek();
+                weekIndexByLevel = JsonConvert.DeserializeObject<WeekIndexByLevel>(www.downloadHandler.text);
                 GetListLessonWeekly();
                 GetMaxLessonIndexWeekly();
                 GetEndLessonIndexWeekly();
