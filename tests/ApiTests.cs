@@ -62,6 +62,9 @@ public class ApiTests : AppTest
         AssertSignedInAs(demo);
         Assert.Equal(teacher, SignInByPhone(teacher.Phone));
         AssertSignedInAs(teacher);
+        string google = "kid" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@mail.example";
+        Await<int>(cb => Api.SollabexTH_LoginService(google, "", "google-token", (int)UserType.MEMBER_TYPE_USER_NAME, "Kid", "1", (code, m) => cb(code)));
+        AssertSignedInAs(Backend.FindAccount(google));
         Assert.True(Await(Api.TaskValidateToken(UserId, Token)));
     }
 
@@ -121,6 +124,9 @@ public class ApiTests : AppTest
         Assert.True(Await<bool>(cb => Api.ApiGetListPartSchool(1001, cb)));
         Assert.Equal(new[] { 2011, 2012, 2013 }, Api.dataPart.parts.Select(p => p.id));
         Assert.Contains(LessonAndPartIdentity.partIdentity, p => p.partIdentity == 2013 && p.isPartFinal);
+        DataManager.Instance.quanoLioConfig.sourceDataFrom = IxtaNix.SOURCE_DATA_FROM.CHOOSE_LESSON_FROM_ALL_LESSON;
+        Assert.True(Await<bool>(cb => Api.ApiGetListPartSchoolFromAllLesson(1003, cb)));
+        Assert.Contains(LessonAndPartIdentity.partIdentity, p => p.partIdentity == 2033 && p.isPartFinal);
 
         Assert.True(Await(Api.TaskGetListGame(2012)));
         Assert.Equal(new[] { 3002, 3003 }, DataManager.Instance.lessonData.data.games.Select(g => g.id));
@@ -225,8 +231,9 @@ public class ApiTests : AppTest
             float score = part.Value.Average(s => s.point);
             Api.TaskUpPointWhenSkip(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1).ToString(), Token, ints.idLevel.ToString(), ints.idUnit.ToString(),
                 ints.idLesson.ToString(), ints.idPart.ToString(), score.ToString(), Newtonsoft.Json.JsonConvert.SerializeObject(Api.upPoint.steps), UserId.ToString()).Forget();
-            Assert.True(Player.RunUntil(() => guest.PartScores.ContainsKey(part.Key)));
+            Assert.True(Player.RunUntil(() => Player.RequestsInFlight == 0));
         }
+        Assert.Equal(new[] { 2011, 2012, 2013 }, guest.PartScores.Keys.OrderBy(k => k));
         Assert.True(Answer<bool>(cb => Api.TaskUpdateEnergyVote("1001", "4", cb).Forget()));
 
         Assert.True(Await<bool>(cb => Api.ApiProfileUser(cb)));
@@ -347,7 +354,7 @@ public class ApiTests : AppTest
         Assert.Equal(new[] { 224, 225, 230 }, Api.dataHome.data.Select(l => l.id));
         Assert.True(Await<bool>(cb => Api.ApiGetListUnitSchool(224, (ok, id) => cb(ok))));
         Assert.Equal(2, Api.dataUnit.data.Count);
-        Assert.True(Await<bool>(cb => Api.ApiGetListPartSchool(1001, cb)));
-        Assert.Equal(1002, Api.dataPart.info.id);
+        Assert.True(Await<bool>(cb => Api.ApiGetListPartSchool(1002, cb)));
+        Assert.Equal(new[] { 2021, 2022, 2023 }, Api.dataPart.parts.Select(p => p.id));
     }
 }
