@@ -118,6 +118,11 @@ namespace DG.Tweening
             float from = getter();
             return new Tweener(setter.Target, duration, t => setter(from + (endValue - from) * t));
         }
+        internal static Tweener To(object target, Func<float> getter, Action<float> setter, float endValue, float duration)
+        {
+            float from = getter();
+            return new Tweener(target, duration, t => setter(from + (endValue - from) * t));
+        }
         internal static Tweener To(object target, Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration)
         {
             Vector3 from = getter();
@@ -133,6 +138,12 @@ namespace DG.Tweening
         public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>For a coroutine: waits until the tween completes or is killed.</summary>
+        public static CustomYieldInstruction WaitForCompletion(this Tween t) => new WaitUntil(() => !t.IsActive());
     }
 
     public static class ShortcutExtensions

@@ -1,5 +1,4 @@
 // Stand-in for TextMeshPro's text components: the text is kept as a plain string.
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro

@@ -1,9 +1,9 @@
-// Stand-in for Unity UI's graphics: Graphic, MaskableGraphic, Image (sprite, color and fill kept as plain values).
-using UnityEngine;
+// Stand-in for Unity UI's graphics: Graphic, MaskableGraphic, Image, RawImage, Text (sprite, color, fill and text kept as plain values).
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : MonoBehaviour
+    public abstract class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
@@ -14,26 +14,25 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Type type { get; set; } = Type.Simple;
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
-    }
-}
 
-namespace UnityEngine.UI
-{
+        /// <summary>Sizes the rect to the sprite's pixel size; a blank sprite (no size) leaves it as it is.</summary>
+        public void SetNativeSize()
+        {
+            if (sprite != null && sprite.rect.width > 0 && sprite.rect.height > 0) rectTransform.sizeDelta = sprite.rect.size;
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
-    }
-
-    public class Selectable : MonoBehaviour
-    {
-        public bool interactable { get; set; } = true;
-    }
-
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEngine.Events.UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 }

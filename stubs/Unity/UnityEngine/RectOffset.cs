@@ -1,0 +1,11 @@
+// Stand-in for Unity's RectOffset (layout padding): four plain values.
+namespace UnityEngine
+{
+    public class RectOffset
+    {
+        public int left { get; set; }
+        public int right { get; set; }
+        public int top { get; set; }
+        public int bottom { get; set; }
+    }
+}
