@@ -141,7 +141,7 @@ namespace UnityEngine
         public static bool ClearCache() => true;
     }
 
-    public static class Resources
+    public static partial class Resources
     {
         public static AsyncOperation UnloadUnusedAssets() => AsyncOperation.Done();
     }
