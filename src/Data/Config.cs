@@ -90,9 +90,22 @@ public class NotifyListMKT
 [Serializable] public class DataShareImage { }
 [Serializable] public class PopupList { }
 [Serializable] public class MHBLData { }
-[Serializable] public class ThemeResponse { }
 [Serializable] public class BannerIxtaNix { }
 [Serializable] public class ShopIxtaNix { }
+
+/// <summary>APIRequest.themeInApp: the in-app theme, whose art files sit under the persistent data folder.</summary>
+[Serializable]
+public class ThemeResponse
+{
+    public ThemeBgFolder bgFolder = new ThemeBgFolder();
+}
+
+[Serializable]
+public class ThemeBgFolder
+{
+    // Path of the long home background, e.g. "/theme/bg_home_long.png".
+    public string bg_Home_long;
+}
 
 /// <summary>The texts of one local push notification.</summary>
 [Serializable]

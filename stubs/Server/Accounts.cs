@@ -62,6 +62,8 @@ namespace Server
         /// <summary>Energy stars voted per lesson id.</summary>
         public Dictionary<int, int> EnergyVotes { get; } = new Dictionary<int, int>();
         public HashSet<string> ReadNotifications { get; } = new HashSet<string>();
+        /// <summary>Ids of the stickers this profile has collected (none unless a test adds them).</summary>
+        public List<string> UnlockedStickers { get; } = new List<string>();
         public int LastLevelId { get; set; }
         public int LastUnitId { get; set; }
         public int LastLessonId { get; set; }

@@ -44,7 +44,7 @@ namespace Server
                     fullname = account.FullName,
                     birthday = account.Birthday,
                     gender = account.Gender,
-                    unlockedStickers = new List<string>(),
+                    unlockedStickers = account.UnlockedStickers,
                     schoolInfo = new { school_start_level = account.SchoolStartLevel, school_current_class = account.SchoolClass },
                     levelInfos = new Dictionary<string, object>(),
                     levelInfosClass = new Dictionary<string, object>(),
