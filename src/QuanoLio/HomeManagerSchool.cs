@@ -803,7 +803,7 @@ public class HomeManagerSchool : MonoBehaviour
         // Shared lesson and part state is reset so the next lesson starts clean and
         // CheckOpenPartAuto does not reopen this one.
         DataManager.Instance._homePartData = null;
-        DataManager.Instance._homeLessonCurrentSchool = null;
+        DataManager.Instance._homeLessonCurrentSchool = new LessonInfoSchool();
         DataManager.Instance.jalnenixKeyBool.isIgnoreDisable = false;
         DataManager.Instance.ResetDataPart();
         DataManager.Instance.jalnenixKeyInt.idLesson = 0;

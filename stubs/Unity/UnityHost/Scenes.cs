@@ -214,13 +214,18 @@ namespace UnityHost
             return g;
         }
 
-        /// <summary>References into the copied hierarchy point at the copies; serialized lists are copied.</summary>
+        /// <summary>
+        /// References into the copied hierarchy point at the copies; serialized lists are copied, and so is each
+        /// [Serializable] object of the app's, which Unity's serializer holds by value.
+        /// </summary>
         static void Remap(Component c, Dictionary<Object, Object> map)
         {
             foreach (var f in SerializedFields(c.GetType()))
             {
                 var v = f.GetValue(c);
                 if (v is Object o && o != null && map.TryGetValue(o, out var m)) f.SetValue(c, m);
+                else if (v != null && !(v is Object) && v.GetType().Assembly != typeof(object).Assembly && v.GetType().IsDefined(typeof(SerializableAttribute), false))
+                    f.SetValue(c, typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null));
                 else if (v is IList list && f.FieldType.IsGenericType && !f.FieldType.IsArray)
                 {
                     var copy = (IList)Activator.CreateInstance(f.FieldType);

@@ -1,0 +1,142 @@
+// The School screens' scenes (level choice, school home, all lessons, account), as their scene files hold them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using QuanoLio;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityHost;
+
+public static partial class SceneTable
+{
+    static partial void RegisterSchool()
+    {
+        Player.RegisterScene("School_Level", () =>
+        {
+            Dispatchers();
+            var level = Player.Spawn<LevelControllerSchool>();
+            level._level = new[] { 1, 2, 3 }.Select(i => Player.Spawn<LevelItemSchool>("Level " + i, level.transform)).ToList();
+        });
+
+        Player.RegisterScene("School_Home", () =>
+        {
+            Dispatchers();
+            var prefabs = Prefabs();
+            var ui = Player.Spawn<HomeUIManagerSchool>();
+            foreach (var panel in new[] { "_panelHome", "_panelPart", "_panelDownload", "_blockInput" }) ui.Hold(panel, false);
+            ui.Set("_bottomMenu", BottomMenu().gameObject);
+            ui.Set("_panelToday", Template<HomeTodaySchool>(prefabs));
+            ui.Set("_panelEndLevelTotal", Template<HomeEndLevelSchool>(prefabs));
+            var vote = Template<PanelVoteEnergy>(prefabs);
+            ui.Set("_panelVoteEnergy", vote.Set("_stars", Children<Image>(vote, "_stars", 5)));
+            var guide = Template<LearnTutorialPartSchool>(prefabs);
+            guide.Set("_OKRPrefab", Template<TextMeshProUGUI>(prefabs));
+            ui.Set("_popupLearnGuide", guide);
+            var report = Template<LessonReportSchool>(prefabs);
+            foreach (var list in new[] { "_txtSkill1", "_txtSkill2", "_txtSkill3" }) report.Set(list, Children<TextMeshProUGUI>(report, list, 1));
+            report.Set("_imgLesson", Children<Image>(report, "_imgLesson", 1)).Set("_starDetails", Children<Image>(report, "_starDetails", 3))
+                .Set("_starEnergy", Children<Image>(report, "_starEnergy", 5))
+                .Set("_speakPrefabs", Template<LineSpeakingSchool>(prefabs)).Set("_listeningPrefabs", Template<LineListeningSchool>(prefabs))
+                .Set("_writinggPrefabs", Template<LineWritingSchool>(prefabs)).Set("_readingPrefabs", Template<LineReadingSchool>(prefabs));
+            ui.Set("_panelReport", report);
+
+            var home = Player.Spawn<HomeManagerSchool>();
+            home.Set("_lessonPrefab", Template<LessonSchool>(prefabs)).Set("_partPrefabs", Template<HomePartSchool>(prefabs));
+            home.Hold("_guiding", false);
+            home.Set("homePartConfigs", new List<HomePartConfig>
+            {
+                PartConfig(PART_TYPE.WarmUp, new Color(1f, 0.6f, 0.2f)), PartConfig(PART_TYPE.Practice, new Color(0.2f, 0.6f, 1f)),
+                PartConfig(PART_TYPE.WrapUp, new Color(0.4f, 0.8f, 0.3f)), PartConfig(PART_TYPE.Report, new Color(0.9f, 0.3f, 0.5f)),
+            });
+            Player.Spawn<ProfileRequestController>();
+        });
+
+        Player.RegisterScene("School_AllLesson", () =>
+        {
+            Dispatchers();
+            var prefabs = Prefabs();
+            var all = Player.Spawn<AllLessonControllerSchool>();
+            all.Hold("_panelDownload", false);
+            all.Hold("_objBottom", false);
+            all.Set("_unitPrefab", Template<AllLessonUnit>(prefabs).Set("_items", new List<AllLessonItem>()));
+            all.Set("_lessonPrefab", Template<AllLessonItem>(prefabs));
+            all.Set("_colorFocus", new Color32(255, 200, 0, 255));
+        });
+
+        Player.RegisterScene("School_Account", () =>
+        {
+            Dispatchers();
+            Player.Spawn<HomeAccountSchool>().Hold("_panelLogout", false);
+            BottomMenu();
+            var chooser = Player.Spawn<HomeChooseTypeSchool>();
+            chooser._gradeData = new GradeTotal
+            {
+                gradeTotal = new[] { "1", "2", "3" }.Select(g => new GradeClass
+                {
+                    nameGrade = "Grade " + g, listClass = new[] { "A", "B" }.Select(c => new DataClass { nameClass = g + c }).ToList()
+                }).ToList()
+            };
+            foreach (var list in new[] { "_dropdownGrade", "_dropdownClass" })
+                Player.Spawn("Template", chooser.Hold(list, true).transform, typeof(Toggle), typeof(ItemGradeClassSchool)).SetActive(false);
+        });
+    }
+
+    /// <summary>The bottom bar: the lesson and setting tabs, each an icon and a label.</summary>
+    static MenuBottomControllerSchool BottomMenu()
+    {
+        var menu = Player.Spawn<MenuBottomControllerSchool>("BottomMenu");
+        menu.menuBottoms = new[] { BottomMenuSchool.LESSON, BottomMenuSchool.SETTING }.Select(tab => new MenuBottom
+        {
+            _typeMenu = tab, _img = Player.Spawn<Image>(tab.ToString(), menu.transform),
+            _txtName = Player.Spawn<TextMeshProUGUI>(tab + " label", menu.transform),
+            _spON = new Sprite { name = tab + "_on" }, _spOFF = new Sprite { name = tab + "_off" }, _colorON = Color.white, _colorOFF = Grey,
+        }).ToList();
+        return menu;
+    }
+
+    static readonly Color Grey = new Color(0.6f, 0.6f, 0.6f);
+
+    static HomePartConfig PartConfig(PART_TYPE type, Color color) => new HomePartConfig
+    {
+        _partType = type, _iconON = new Sprite { name = type + "_on" }, _iconOFF = new Sprite { name = type + "_off" },
+        _colorNormal = color, _colorSelected = new Color((color.r + 1) / 2, (color.g + 1) / 2, (color.b + 1) / 2), _colorDisable = Grey,
+    };
+
+    /// <summary>An inactive holder of the scene's prefabs: each template is active itself, so its copies wake.</summary>
+    static Transform Prefabs()
+    {
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        return holder.transform;
+    }
+
+    static GameObject Template<T>(Transform prefabs) where T : Component => Player.Spawn(typeof(T).Name, prefabs, typeof(T));
+
+    static List<T> Children<T>(Component owner, string name, int count) where T : Component =>
+        Enumerable.Range(0, count).Select(i => Player.Spawn<T>($"{name} {i}", owner.transform)).ToList();
+
+    static List<T> Children<T>(GameObject owner, string name, int count) where T : Component => Children<T>(owner.transform, name, count);
+
+    /// <summary>Sets a serialized field, as the scene file does.</summary>
+    static T Set<T>(this T owner, string field, object value) where T : class
+    {
+        object target = owner is GameObject g ? g.GetComponents<MonoBehaviour>().First(c => c.GetType().GetField(field, Fields) != null) : owner;
+        target.GetType().GetField(field, Fields).SetValue(target, value);
+        return owner;
+    }
+
+    /// <summary>A child object named after the field that the field holds, shown or hidden.</summary>
+    static GameObject Hold(this Component owner, string field, bool active)
+    {
+        var child = Player.Spawn(field, owner.transform);
+        var type = owner.GetType().GetField(field, Fields).FieldType;
+        if (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform)) child.AddComponent(type);
+        owner.Set(field, type == typeof(GameObject) ? child : (object)child.GetComponent(type));
+        child.SetActive(active);
+        return child;
+    }
+
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+}
