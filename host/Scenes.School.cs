@@ -25,7 +25,9 @@ public static partial class SceneTable
             Dispatchers();
             var prefabs = Prefabs();
             var ui = Player.Spawn<HomeUIManagerSchool>();
-            foreach (var panel in new[] { "_panelHome", "_panelPart", "_panelDownload", "_blockInput" }) ui.Hold(panel, false);
+            foreach (var panel in new[] { "_panelDownload", "_blockInput" }) ui.Hold(panel, false);
+            Transform homePanel = ui.Hold("_panelHome", false).transform, partPanel = ui.Hold("_panelPart", false).transform;
+            ui.Set("_transHome", Player.Spawn("_transHome", homePanel).transform);
             ui.Set("_bottomMenu", BottomMenu().gameObject);
             ui.Set("_panelToday", Template<HomeTodaySchool>(prefabs));
             ui.Set("_panelEndLevelTotal", Template<HomeEndLevelSchool>(prefabs));
@@ -43,7 +45,8 @@ public static partial class SceneTable
             ui.Set("_panelReport", report);
 
             var home = Player.Spawn<HomeManagerSchool>();
-            home.Set("_lessonPrefab", Template<LessonSchool>(prefabs)).Set("_partPrefabs", Template<HomePartSchool>(prefabs));
+            home.Set("_lessonPrefab", Template<LessonSchool>(prefabs)).Set("_partPrefabs", Template<HomePartSchool>(prefabs))
+                .Set("_parentHome", Player.Spawn("_parentHome", homePanel).transform).Set("_transPanelPart", Player.Spawn("_transPanelPart", partPanel).transform);
             home.Hold("_guiding", false);
             home.Set("homePartConfigs", new List<HomePartConfig>
             {
@@ -79,7 +82,10 @@ public static partial class SceneTable
                 }).ToList()
             };
             foreach (var list in new[] { "_dropdownGrade", "_dropdownClass" })
-                Player.Spawn("Template", chooser.Hold(list, true).transform, typeof(Toggle), typeof(ItemGradeClassSchool)).SetActive(false);
+            {
+                var item = Player.Spawn("Template", chooser.Hold(list, true).transform, typeof(Toggle), typeof(ItemGradeClassSchool));
+                item.Set("_colorSelected", new Color32(255, 200, 0, 255)).Set("_colorTextFade", new Color32(77, 76, 76, 150)).SetActive(false);
+            }
         });
     }
 

@@ -281,6 +281,8 @@ namespace UnityHost
             if (!obj) return;
             if (obj is GameObject g)
             {
+                // As Unity: the whole hierarchy is disabled before any of it is destroyed.
+                foreach (var c in g.transform.Walk(true).SelectMany(t => t.gameObject.Components).Where(c => c.live).ToList()) { c.live = false; Call(c, "OnDisable", null); }
                 foreach (var t in g.transform.Walk(true).Reverse().ToList())
                 {
                     foreach (var c in t.gameObject.Components.ToList()) DestroyComponent(c);
