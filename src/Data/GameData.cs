@@ -35,6 +35,9 @@ public class Question
     public int id;
     public string text;
     public Vector3 localPos;
+    // URLs of the question's picture and audio (DataGameMapper).
+    public string image;
+    public string audio;
 }
 
 /// <summary>One round: its options.</summary>
@@ -57,6 +60,9 @@ public class Node
     // Seconds; may be null.
     public int? timeout;
     public List<Vector3> localPos;
+    // URLs of the option's picture and feedback audio (DataGameMapper).
+    public string image;
+    public string audio;
 }
 
 /// <summary>A character shown in a round (matched by id to the round number).</summary>
@@ -96,6 +102,8 @@ public class AdditionalItems
 public class AdditionalItemResource
 {
     public Vector3 localPos;
+    // URL of the item's picture (DataGameMapper).
+    public string image;
 }
 
 /// <summary>Scores of the current part (APIRequest.upPoint), keyed by step id.</summary>
