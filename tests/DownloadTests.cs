@@ -86,10 +86,13 @@ public class DownloadTests : AppTest
         OpenLesson();
         LessonAndPartIdentity.partIdentity.Add(new PartResourcesStatus { partIdentity = 9999 });
         GameObject panel = SceneTable.DownloadPanel(null);
+        var controller = panel.GetComponent<PanelDownloadController>();
         panel.SetActive(true);
-        panel.GetComponent<PanelDownloadController>().OnStartDownload();
+        Player.Step();
+        controller.OnStartDownload();
+        Assert.True(Shows(panel, "_objNormal_1"));
         Assert.True(Player.RunUntil(() => Shows(panel, "_objFailed")));
-        panel.GetComponent<PanelDownloadController>().OnStartDownload();
+        controller.OnStartDownload();
         Assert.False(Shows(panel, "_objNormal_2"));
     }
 
