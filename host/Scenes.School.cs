@@ -25,7 +25,8 @@ public static partial class SceneTable
             Dispatchers();
             var prefabs = Prefabs();
             var ui = Player.Spawn<HomeUIManagerSchool>();
-            foreach (var panel in new[] { "_panelDownload", "_blockInput" }) ui.Hold(panel, false);
+            ui.Hold("_blockInput", false);
+            ui.Set("_panelDownload", DownloadPanel(ui.transform));
             Transform homePanel = ui.Hold("_panelHome", false).transform, partPanel = ui.Hold("_panelPart", false).transform;
             ui.Set("_transHome", Player.Spawn("_transHome", homePanel).transform);
             ui.Set("_bottomMenu", BottomMenu().gameObject);
@@ -61,7 +62,7 @@ public static partial class SceneTable
             Dispatchers();
             var prefabs = Prefabs();
             var all = Player.Spawn<AllLessonControllerSchool>();
-            all.Hold("_panelDownload", false);
+            all.Set("_panelDownload", DownloadPanel(all.transform));
             all.Hold("_objBottom", false);
             all.Set("_unitPrefab", Template<AllLessonUnit>(prefabs).Set("_items", new List<AllLessonItem>()));
             all.Set("_lessonPrefab", Template<AllLessonItem>(prefabs));
