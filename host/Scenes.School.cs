@@ -129,18 +129,26 @@ public static partial class SceneTable
     /// <summary>Sets a serialized field, as the scene file does.</summary>
     static T Set<T>(this T owner, string field, object value) where T : class
     {
-        object target = owner is GameObject g ? g.GetComponents<MonoBehaviour>().First(c => c.GetType().GetField(field, Fields) != null) : owner;
-        target.GetType().GetField(field, Fields).SetValue(target, value);
+        object target = owner is GameObject g ? g.GetComponents<MonoBehaviour>().First(c => Field(c.GetType(), field) != null) : owner;
+        Field(target.GetType(), field).SetValue(target, value);
         return owner;
     }
 
-    /// <summary>A child object named after the field that the field holds, shown or hidden.</summary>
-    static GameObject Hold(this Component owner, string field, bool active)
+    static FieldInfo Field(Type type, string name)
     {
-        var child = Player.Spawn(field, owner.transform);
-        var type = owner.GetType().GetField(field, Fields).FieldType;
-        if (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform)) child.AddComponent(type);
-        owner.Set(field, type == typeof(GameObject) ? child : (object)child.GetComponent(type));
+        FieldInfo f = null;
+        for (var t = type; f == null && t != null; t = t.BaseType) f = t.GetField(name, Fields | BindingFlags.DeclaredOnly);
+        return f;
+    }
+
+    /// <summary>A child object named after the field, holding the components given, that the field holds, shown or hidden.</summary>
+    static GameObject Hold(this Component owner, string field, bool active, params Type[] components)
+    {
+        var child = new GameObject(field, components);
+        child.transform.SetParent(owner.transform, false);
+        var type = Field(owner.GetType(), field).FieldType;
+        if (typeof(Component).IsAssignableFrom(type) && !typeof(Transform).IsAssignableFrom(type) && child.GetComponent(type) == null) child.AddComponent(type);
+        owner.Set(field, type == typeof(GameObject) ? child : typeof(Transform).IsAssignableFrom(type) ? child.transform : (object)child.GetComponent(type));
         child.SetActive(active);
         return child;
     }
