@@ -165,6 +165,7 @@ public class GameKeoThaController : MonoBehaviour
         LopPhu.SetActive(true);
         Progress.SetActive(false);
         CheckKeoItem = false;
+        checkNuaDiem = false;
         List<Node> nodeAns;
 
         // Destroy is deferred to the end of the frame, so the old cards are still children until

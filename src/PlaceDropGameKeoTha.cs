@@ -48,7 +48,7 @@ public class PlaceDropGameKeoTha : MonoBehaviour, IDropHandler
 				StopCoroutine (GameKeoThaController.instance.cortinFalseSound);
 			}
 			GameKeoThaController.instance.cortinFalseSound = StartCoroutine (GameKeoThaController.instance.SoundFalse (GameKeoThaController.instance.cauHoiHienTai, id));
-			// A wrong drop sets the half-score flag; nothing here clears it.
+			// A wrong drop sets the half-score flag; the next question clears it.
 			GameKeoThaController.instance.checkNuaDiem = true;
 		}
 	}

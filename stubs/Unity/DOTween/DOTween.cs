@@ -18,7 +18,7 @@ namespace DG.Tweening
         internal float duration, elapsed;
         internal int loops = 1, loopsDone;
         internal LoopType loopType;
-        internal bool playing = true, killed, ticking, inSequence;
+        internal bool playing = true, killed, ticking, inSequence, independent;
         internal TweenCallback onComplete, onUpdate;
 
         /// <summary>Applies progress t (0..1) of the current loop.</summary>
@@ -28,7 +28,7 @@ namespace DG.Tweening
         {
             if (ticking || inSequence) return;
             ticking = true;
-            Player.WaitFor(() => killed || inSequence || Advance(Time.deltaTime), () => ticking = false);
+            Player.WaitFor(() => killed || inSequence || Advance(independent ? Time.unscaledDeltaTime : Time.deltaTime), () => ticking = false);
             All.Add(this);
         }
 
@@ -134,7 +134,7 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
         public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.independent = isIndependentUpdate; return t; }
         public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }

@@ -16,6 +16,8 @@ namespace UnityHost
     {
         public const float FrameTime = 1f / 30f;
         public static float time { get; private set; }
+        /// <summary>Player time scaled by Time.timeScale, which WaitForSeconds counts.</summary>
+        static float scaledTime;
         public static int frameCount { get; private set; }
 
         // Settings, read once at start; tests may set them.
@@ -118,6 +120,7 @@ namespace UnityHost
             inFrame = true;
             frameCount++;
             time += FrameTime;
+            scaledTime += FrameTime * Time.timeScale;
             KeysDown.Clear();
             KeysDown.UnionWith(keysPending);
             keysPending.Clear();
@@ -191,7 +194,7 @@ namespace UnityHost
                 }
                 switch (top.Current)
                 {
-                    case WaitForSeconds w: c.resumeAt = time + w.seconds; return;
+                    case WaitForSeconds w: c.resumeAt = scaledTime + w.seconds; return;
                     case CustomYieldInstruction y: c.waitingFor = y; return;
                     case IEnumerator nested: c.stack.Push(nested); continue;
                     case null: return;
@@ -201,7 +204,7 @@ namespace UnityHost
             coroutines.Remove(c);
         }
 
-        static bool Waiting(Coroutine c) => c.resumeAt > time + 1e-4f || c.waitingFor switch
+        static bool Waiting(Coroutine c) => c.resumeAt > scaledTime + 1e-4f || c.waitingFor switch
         {
             Coroutine other => !other.done,
             AsyncOperation op => !op.isDone,

@@ -99,6 +99,7 @@ namespace UnityHost
             destroyQueue.Clear(); pendingLoads.Clear(); waits.Clear(); Exceptions.Clear(); RequestsInFlight = 0; KeysDown.Clear();
             ActiveScene = new Scene { name = "", buildIndex = -1 };
             QuitRequested = false;
+            Time.timeScale = 1f;
             PlayerPrefs.Reload();
         }
 
