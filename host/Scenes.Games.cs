@@ -70,6 +70,7 @@ public static partial class SceneTable
                 Obj("tick", option.transform);
                 form.image.Add(option.GetComponent<Image>());
                 form.btn.Add(option.GetComponent<Button>());
+                option.GetComponent<Button>().enabled = false;
             }
             form.bg = Obj("bg", form.transform, typeof(Image));
             form.prefabSelection = Obj("selection", Prefabs(form), typeof(Image));

@@ -138,12 +138,14 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             DataGameMapper dataGameMapper = new DataGameMapper();
             dataGameMapper.AddInstance(dataGameMapper);
+            dataGameMapper.RegisterDownloadSuccess((partCode, partId, message) => _StartInstantiateGames = true);
             dataGameMapper.StartNewData(mCurrentPartId).Forget();
         }
         else
         {
             DataGameMapper dataGameMapper = new DataGameMapper();
             dataGameMapper.AddInstance(dataGameMapper);
+            dataGameMapper.RegisterDownloadSuccess((partCode, partId, message) => _StartInstantiateGames = true);
             dataGameMapper.StartNewData(mCurrentPartId).Forget();
             //show progress Games
 

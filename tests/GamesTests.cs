@@ -1,0 +1,215 @@
+using System.Linq;
+using Game_1_Demo;
+using QuanoLio;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityHost;
+using Xunit;
+
+/// <summary>The game scene plays a lesson part: its steps built from their platforms, each game's rounds, pause and the score upload.</summary>
+public class GamesTests : AppTest
+{
+    static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+    static StepInfo Step(int id) => APIRequest.instance.upPoint.steps[id.ToString()];
+    static Server.Account Account => Backend.GetAccount(PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1));
+
+    /// <summary>No test may leave an exception of the app behind.</summary>
+    public override void Dispose()
+    {
+        var exceptions = Player.Exceptions.ToList();
+        base.Dispose();
+        Assert.Empty(exceptions);
+    }
+
+    /// <summary>As the home screen opens a part: a guest, the lesson's parts and the part's intro media, then the game scene.</summary>
+    static StatusManagerWhilePlayingGame PlayPart(int partId, string partCode)
+    {
+        LoadFirstScene();
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiCreateNewUser(cb)));
+        var ints = DataManager.Instance.jalnenixKeyInt;
+        (ints.idLevel, ints.idUnit, ints.idLesson, ints.idPart) = (224, 101, 1001, partId);
+        DataManager.Instance.jalnenixKeyString.part_Code = partCode;
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiGetListPartSchool(1001, cb)));
+        IntroGamesController.GetGameDatasByPart(partId).Forget();
+        Assert.True(Player.RunUntil(() => APIRequest.instance.IsValidPartInfo(partId) && Player.RequestsInFlight == 0));
+        SceneManager.LoadScene(DEFINESchool.SCENE_GAME);
+        Assert.True(Player.RunUntil(() => Find<LoadingPanelController>() == null));
+        Assert.Empty(Player.Exceptions);
+        return Find<StatusManagerWhilePlayingGame>();
+    }
+
+    /// <summary>A round's sticker pauses the game until its Next button is pressed.</summary>
+    static void CloseSticker()
+    {
+        Assert.True(Player.RunUntil(() => GameObject.Find("mNextButton") != null));
+        Assert.Equal(0f, Time.timeScale);
+        GameObject.Find("mNextButton").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    /// <summary>Plays the picture choice: per round, the wrong option first where asked, then the right one.</summary>
+    static void ChoosePictures(params bool[] wrongFirst)
+    {
+        var form = Find<Game1Form>();
+        Data data = APIRequest.instance.dicData["3002"];
+        for (int round = 0; round < wrongFirst.Length; round++)
+        {
+            Assert.True(Player.RunUntil(() => form.btn[0].enabled && form.questsCount.text == $"{round + 1}/2"));
+            int right = data.answers[round].resource.FindIndex(o => o.value);
+            if (wrongFirst[round])
+            {
+                form.btn[1 - right].onClick.Invoke();
+                Assert.True(Player.RunUntil(() => form.btn[right].enabled));
+            }
+            form.btn[right].onClick.Invoke();
+            CloseSticker();
+        }
+    }
+
+    /// <summary>Drags a card of the current question onto the target, as the pointer events come.</summary>
+    static void Drop(bool correct)
+    {
+        var game = GameKeoThaController.instance;
+        var card = game.transformAns.Cast<Transform>().First(c => c.GetChild(0).GetComponent<Text>().text == correct.ToString()).gameObject;
+        var e = new PointerEventData { pointerDrag = card, delta = new Vector2(5, 5) };
+        var item = card.GetComponent<ItemDragDropGameKeoTha>();
+        item.OnPointerDown(e);
+        item.OnDrag(e);
+        PlaceDropGameKeoTha.instance.OnDrop(e);
+        item.OnEndDrag(e);
+        item.OnPointerUp(e);
+    }
+
+    [Fact]
+    public void APartsStepsAreBuiltFromTheirPlatformsAndEachOpensWithItsIntro()
+    {
+        var manager = PlayPart(2012, "PRACTICE");
+        // After the five platform prefabs: one step game each, the first one shown.
+        var steps = manager.gameRoot.Cast<Transform>().Skip(5).ToList();
+        Assert.Equal(3002, steps[0].GetComponent<BindingDatasGame1>().gameID);
+        Assert.Equal(3003, steps[1].GetComponent<GameKeoThaController>().gameId);
+        Assert.Equal((true, false), (steps[0].gameObject.activeSelf, steps[1].gameObject.activeSelf));
+        Assert.Equal(new[] { "3002", "3003" }, APIRequest.instance.upPoint.steps.Keys);
+        // The step's intro plays with the game paused, then hands back.
+        Assert.True(Player.RunUntil(() => Find<IntroPanelController>() != null));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(Player.RunUntil(() => Find<IntroPanelController>() == null));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Player.RunUntil(() => Find<Game1Form>().btn[0].enabled));
+        Assert.Equal("1/2", Find<Game1Form>().questsCount.text);
+    }
+
+    [Fact]
+    public void PictureChoiceScoresEachRoundByItsTriesAndGoesOnToTheNextStep()
+    {
+        PlayPart(2012, "PRACTICE");
+        ChoosePictures(false, true);
+        // First try 100; with two options the right one on the second try is the last try: 0.
+        Assert.Equal(new[] { ("cat", 100f), ("cat", 0f) }, Step(3002).result.Values.Select(r => (r.content, r.point)));
+        Assert.Equal(50f, Step(3002).point);
+        Assert.True(Player.RunUntil(() => Find<GameKeoThaController>() != null));
+        Assert.Null(Find<BindingDatasGame1>());
+    }
+
+    [Fact]
+    public void DragAndDropHalvesOnlyAQuestionWithAWrongDropAndTheScoresAreUploadedAtTheEnd()
+    {
+        PlayPart(2012, "PRACTICE");
+        ChoosePictures(false, false);
+        Assert.True(Player.RunUntil(() => Find<GameKeoThaController>()?.CheckKeoItem == true));
+        var game = GameKeoThaController.instance;
+        Drop(false);
+        Assert.True(game.checkNuaDiem);
+        Assert.True(Player.RunUntil(() => game.CheckKeoItem && !game.LopPhu.activeSelf));
+        Drop(true);
+        CloseSticker();
+        Assert.True(Player.RunUntil(() => game.CauHoiTrenTongCauHoi.text == "2/2" && game.CheckKeoItem));
+        Drop(true);
+        CloseSticker();
+        Assert.Equal(new[] { ("cat", 50f), ("dog", 100f) }, Step(3003).result.Values.Select(r => (r.content, r.point)));
+        Assert.Equal(75f, Step(3003).point);
+        // The part ends: its mean score goes to the server and the app goes home.
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME && Player.RequestsInFlight == 0));
+        Assert.Equal(87.5f, Account.PartScores[2012].Score);
+        Assert.Equal(75f, (float)Account.PartScores[2012].Steps["3003"]["point"]);
+        Assert.Equal(87.5f, DataManager.Instance.jalnenixDictionary.dicTotalPart["PRACTICE"]);
+        Assert.True(DataManager.Instance.jalnenixKeyBool.isFromSceneGame);
+    }
+
+    [Fact]
+    public void EachSpokenRoundScoresOnceTheChildHasSpokenAndTheLastPartGoesToItsRating()
+    {
+        PlayPart(2013, "WRAP_UP");
+        DataManager.Instance.jalnenixKeyBool.isPartFinal = true;
+        for (int round = 1; round <= 2; round++)
+        {
+            // The prompt plays, the mic shows, and after the child's turn the next button.
+            Assert.True(Player.RunUntil(() => GameObject.Find("mCalculationButton") != null));
+            Assert.Equal($"{round}/2", Find<GameSpeechController>().Round.text);
+            Assert.NotNull(GameObject.Find("recordButton"));
+            Find<GameSpeechController>().StopRecording();
+            CloseSticker();
+        }
+        Assert.Equal(new[] { ("hello", 100f), ("goodbye", 100f) }, Step(3004).result.Values.Select(r => (r.content, r.point)));
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == Define.SCENE_PART_RATING && Player.RequestsInFlight == 0));
+        Assert.Equal(100f, Account.PartScores[2013].Score);
+    }
+
+    [Fact]
+    public void TheVideoStepPlaysToItsEndForFullPoints()
+    {
+        PlayPart(2011, "WARM_UP");
+        Step(3001).point = 0;
+        Assert.True(Player.RunUntil(() => Find<VideoGame>()?.IsPlaying == true));
+        Assert.Equal("00:01", Find<VideoGame>().txtTime.text);
+        Assert.True(Player.RunUntil(() => Find<GameFlashCardStoryController>() != null, 3f));
+        Assert.Equal(100f, Step(3001).point);
+        Assert.Null(Find<VideoGame>());
+    }
+
+    [Fact]
+    public void TheStoryTurnsItsPagesAndItsLastRoundsStickerEndsThePart()
+    {
+        PlayPart(2011, "WARM_UP");
+        Assert.True(Player.RunUntil(() => Find<GameFlashCardStoryController>()?.mListPage.Count == 3 && Find<IntroPanelController>() == null));
+        var story = Find<GameFlashCardStoryController>();
+        Assert.Equal("Hello, I'm Nam.", story.mListPage[1].mFrontPage.GetComponentInChildren<TMPro.TMP_Text>().text);
+        Player.Run(1f);
+        story.NextPage();
+        Assert.True(Player.RunUntil(() => story.mListPage[1].mCurrentStage == ePageStage.ePage_back && !story.mListPage[0].gameObject.activeSelf));
+        Player.Run(1f);
+        story.NextPage();
+        CloseSticker();
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME && Player.RequestsInFlight == 0));
+        Assert.Equal(100f, Account.PartScores[2011].Score);
+    }
+
+    [Fact]
+    public void PauseFreezesTheStepUntilItIsPressedAgainAndQuitGoesHomeWithoutAScore()
+    {
+        var manager = PlayPart(2012, "PRACTICE");
+        var form = Find<Game1Form>();
+        Assert.True(Player.RunUntil(() => form.btn[0].enabled));
+        manager.buttonPause.GetComponent<Button>().onClick.Invoke();
+        Assert.NotNull(GameObject.FindGameObjectWithTag("PanelQuit"));
+        Assert.Equal(0f, Time.timeScale);
+        form.btn[0].onClick.Invoke();
+        Player.Run(5f);
+        Assert.Null(GameObject.Find("mNextButton"));
+        Assert.Empty(Step(3002).result);
+        manager.buttonPause.GetComponent<Button>().onClick.Invoke();
+        Player.Step();
+        Assert.Null(GameObject.FindGameObjectWithTag("PanelQuit"));
+        CloseSticker();
+        Assert.Single(Step(3002).result);
+
+        manager.buttonPause.GetComponent<Button>().onClick.Invoke();
+        manager.OnQuitAction();
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME));
+        Assert.Equal(STATE_GAME.QUIT, DataManager.Instance.jalnenixState.stateGame);
+        Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+        Assert.Empty(Account.PartScores);
+    }
+}
