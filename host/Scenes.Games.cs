@@ -1,7 +1,6 @@
 // The game scene: the part manager with its panels, and each platform's step prefab (inactive, under gameRoot).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Game_1_Demo;
 using QuanoLio;
 using TMPro;
@@ -20,13 +19,6 @@ public static partial class SceneTable
         var holder = Obj("prefabs", owner.transform);
         holder.SetActive(false);
         return holder.transform;
-    }
-
-    /// <summary>Sets a private serialized field, as the scene file holds it.</summary>
-    static T Set<T>(Component target, string field, T value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        return value;
     }
 
     static T Template<T>(Transform gameRoot, int platform, List<GameObject> gameType) where T : Component
@@ -54,11 +46,11 @@ public static partial class SceneTable
             manager.panelQuitPrefab = Obj("PanelQuit", prefabs, typeof(Canvas));
             manager.panelQuitPrefab.tag = "PanelQuit";
             var intro = Player.Spawn<IntroPanelController>("mIntroStep", manager.transform);
-            Set(intro, "owl", Obj("owl", intro.transform, typeof(Animator)));
+            intro.Hold("owl", true).AddComponent<Animator>();
             intro.gameObject.SetActive(false);
             var sticker = Player.Spawn<RoundStickerPanelController>("mRoundSticker", manager.transform);
-            Set(sticker, "mSticker", Obj("mSticker", sticker.transform, typeof(Image)).GetComponent<Image>()).gameObject.SetActive(false);
-            Set(sticker, "mNextButton", Obj("mNextButton", sticker.transform, typeof(Button)).GetComponent<Button>()).gameObject.SetActive(false);
+            sticker.Hold("mSticker", false);
+            sticker.Hold("mNextButton", false);
             sticker.gameObject.SetActive(false);
             var gameType = manager.GameType = new List<GameObject>(new GameObject[19]);
 
@@ -96,7 +88,8 @@ public static partial class SceneTable
             // 8 and 11: speaking, with its tutorial.
             var speaking = Template<GameISpeakManager>(root, 8, gameType);
             var speech = Player.Spawn<GameSpeechController>("gameplay", speaking.transform);
-            Set(speaking, "gameplay", speech.gameObject).SetActive(false);
+            speaking.Set("gameplay", speech.gameObject);
+            speech.gameObject.SetActive(false);
             speech.Panel100Diem = Obj("Panel100Diem", speech.transform);
             foreach (var child in new[] { "star", "owlSlot", "owl" }) Obj(child, speech.Panel100Diem.transform);
             speech.ConHayDocTo = Obj("ConHayDocTo", speech.transform, typeof(Text));

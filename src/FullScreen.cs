@@ -1,21 +1,13 @@
 using UnityEngine;
 
-/// <summary>The screen's orientation, kept across scenes: games play in landscape, the school screens are portrait.</summary>
+/// <summary>The screen's orientation, switched by the screens that need another one.</summary>
 public class FullScreen : MonoBehaviour
 {
     public static FullScreen instance;
 
     private void Awake()
     {
-        if (instance == null)
-        {
-            instance = this;
-            DontDestroyOnLoad(gameObject);
-        }
-        else
-        {
-            Destroy(gameObject);
-        }
+        instance = this;
     }
 
     public void ShowPortraid()

@@ -9,8 +9,3 @@ namespace L1
         public static Action<AudioClip> actionSpeakOnClick;
     }
 }
-
-namespace Compent
-{
-    static class Imported { }
-}
