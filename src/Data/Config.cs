@@ -64,10 +64,14 @@ public class DataMKT
     public List<DataMKTItem> data;
 }
 
-/// <summary>One marketing pop-up (no field read).</summary>
+/// <summary>One marketing pop-up: MarketingPopup finds it by name and shows its art and sound.</summary>
 [Serializable]
 public class DataMKTItem
 {
+    public string name;
+    public string image;
+    public string image_close;
+    public string audio;
 }
 
 /// <summary>Marketing local-push texts. NotificationDetails is the push screen's own data class.</summary>
@@ -81,6 +85,34 @@ public class NotifyMKT
 public class NotifyListMKT
 {
     public List<NotificationDetails> US_1;
+}
+
+/// <summary>The Tết event's local-push texts (CasePushNotificationCtrls.contentNotifyTet2025).</summary>
+[Serializable]
+public class NotifyTet2024
+{
+    public NotifyListTet2024 notifyTet2024;
+}
+
+[Serializable]
+public class NotifyListTet2024
+{
+    public List<NotificationDetails> N1TET;
+    public List<NotificationDetails> N2TET;
+    public List<NotificationDetails> N3TET;
+    public List<NotificationDetails> N4TET;
+    public List<NotificationDetails> N5TET;
+    public List<NotificationDetails> N6TET;
+}
+
+/// <summary>A local push notification of one kind, with the texts it may show.</summary>
+[Serializable]
+public class UserNotification
+{
+    public int id;
+    public TYPE_NOTIFICATION typeNotification;
+    public TYPE_REPEAT typeRepeat;
+    public List<NotificationDetails> notificationDetails = new List<NotificationDetails>();
 }
 
 // Declared by APIRequest; never filled or read.

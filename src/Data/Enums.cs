@@ -13,6 +13,12 @@ public enum CHANNEL_INFO_PARENT
     other
 }
 
+/// <summary>Where a registration whose result is tracked was started.</summary>
+public enum REGISTER_RESULT_SOURCE
+{
+    other
+}
+
 /// <summary>Which L1 report screen started a registration.</summary>
 public enum REGISTER_RESULT_SOURCE_REPORT
 {
@@ -35,6 +41,24 @@ public enum CHANNEL_TO_MHBL_FROM_SCENE
 public enum PARENT_GATE_MATH_SCENE_MOVE
 {
     BENEFIT
+}
+
+/// <summary>Kind of a local push notification; its lower-cased name is the notification's data.</summary>
+public enum TYPE_NOTIFICATION
+{
+    US_1,
+    US_TET_1,
+    US_TET_2,
+    US_TET_3,
+    US_TET_4,
+    US_TET_5,
+    US_TET_6
+}
+
+/// <summary>How often a local push notification repeats.</summary>
+public enum TYPE_REPEAT
+{
+    ONE_TIMES
 }
 
 /// <summary>How the last game scene ended.</summary>
