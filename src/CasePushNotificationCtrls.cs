@@ -351,12 +351,12 @@ public class CasePushNotificationCtrls : MonoBehaviour
         NodeConfig nodeConfig = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("BABICLASS_IS_ON_EVENT_TET2025"));
         if (nodeConfig != null && nodeConfig.value.Equals("OFF")) return;
 
-        manager.CancelNotification(2100);
-        manager.CancelNotification(2200);
-        manager.CancelNotification(2300);
-        manager.CancelNotification(2400);
-        manager.CancelNotification(2500);
-        manager.CancelNotification(2600);
+        manager.CancelNotification(2101);
+        manager.CancelNotification(2201);
+        manager.CancelNotification(2301);
+        manager.CancelNotification(2401);
+        manager.CancelNotification(2501);
+        manager.CancelNotification(2601);
         // The flag is reset before rescheduling, or else HandlerNotiTet2024 would schedule
         // nothing.
         isCanSendNotiTet2024 = true;
@@ -405,7 +405,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
 
         DateTime prevDayTime;
         // Without remote config data, the base time is now and no configured date is used.
-        if (APIRequest.instance.dataConfig.data == null)
+        if (APIRequest.instance.dataConfig?.data == null)
         {
             var now = DateTime.Now.ToLocalTime();
             prevDayTime = now;

@@ -486,7 +486,7 @@ public class Define
 	public static bool isSceneHomeEnglish(){
 		string sceneName = getNameScene();
 
-		if (sceneName.Equals ("Home")) {
+		if (sceneName.Equals (SCENE_HOME)) {
 			return true;
 		}
 		return false;
