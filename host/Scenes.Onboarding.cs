@@ -59,8 +59,10 @@ public static partial class SceneTable
             var prefabs = Player.Spawn("Prefabs", null);
             prefabs.SetActive(false);
             var home = Player.Spawn("Home", null, typeof(HomeUIManager), typeof(LoadingController)).GetComponent<HomeUIManager>();
-            foreach (var panel in new[] { "_panelHome", "_panelPart", "_panelShop", "_giftHome", "_giftPart", "_btnHoliday" })
+            foreach (var panel in new[] { "_panelHome", "_panelPart", "_panelShop", "_giftHome", "_giftPart" })
                 Hidden(home, panel);
+            Hidden(home, "_btnHoliday").AddComponent<TextMeshProUGUI>();
+            Set(home, "_holidayEventPopup", Player.Spawn<TetEventPopupMenu>("HolidayPopup", prefabs.transform).gameObject);
             Set(home, "_UIListsFree", new List<GameObject> { Hidden(home, "FreeList") });
             Set(home, "_UIListVip", new List<GameObject> { Hidden(home, "VipList") });
             Player.Spawn<HomeManager>().PanelParentLock = ParentGate(prefabs.transform);

@@ -252,6 +252,24 @@ public class OnboardingTests : AppTest
     }
 
     [Fact]
+    public void EnglishHomeShowsTheTetEventButtonAndItsNewDayPopupOnceADay()
+    {
+        LoadFirstScene();
+        APIRequest.instance.dataConfig = new DataConfig { data = new DataConfigInfo { configs = new List<NodeConfig> { new NodeConfig { key = "BABICLASS_IS_ON_EVENT_TET2025", value = "ON" } } } };
+        PlayerPrefs.SetInt(Tet2024EventManager.KEY_AVAILABLE_OPEN, 2);
+        for (int visit = 0; visit < 2; visit++)
+        {
+            Load(Define.SCENE_HOME);
+            var home = Find<HomeUIManager>();
+            RunUntil(() => Field<GameObject>(home, "_panelHome").activeSelf);
+            Assert.Equal("2", Field<GameObject>(home, "_btnHoliday").GetComponent<TMP_Text>().text);
+            var popups = Field<Transform>(home, "_canvasPopup").GetComponentsInChildren<TetEventPopupMenu>();
+            Assert.Equal(visit == 0 ? new[] { true } : new bool[0], popups.Select(p => p.IsNewDay));
+        }
+        Assert.Equal(DateTime.Today.ToString("ddMMyyyy"), PlayerPrefs.GetString(Tet2024EventManager.KEY_OPEN_NEW_DAY));
+    }
+
+    [Fact]
     public void HomePartTileShowsItsStateAndReportsItsClick()
     {
         LoadFirstScene();
