@@ -43,7 +43,7 @@ public class OnboardingTests : AppTest
 
     static void RunUntil(Func<bool> condition)
     {
-        Assert.True(Player.RunUntil(() => condition() || Player.Exceptions.Count > 0, 15f));
+        Assert.True(Player.RunUntil(() => condition() || Player.Exceptions.Count > 0));
         Assert.Empty(Player.Exceptions);
     }
 
