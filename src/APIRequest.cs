@@ -137,6 +137,7 @@ public partial class APIRequest : MonoBehaviour
         deviceOS = GetPlatform();
         platform = Application.platform.ToString();
         isIpadAndTablet = IsTablet();
+        TaskGetConfig(deviceID, GetGenderString(), GetSubTitleValue(), platform).Forget();
     }
 
     private string RegexInvalidCharacter(string value)

@@ -405,7 +405,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
 
         DateTime prevDayTime;
         // Without remote config data, the base time is now and no configured date is used.
-        if (APIRequest.instance.dataConfig?.data == null)
+        if (APIRequest.instance.dataConfig.data == null)
         {
             var now = DateTime.Now.ToLocalTime();
             prevDayTime = now;

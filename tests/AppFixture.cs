@@ -53,6 +53,7 @@ public abstract class AppTest : IDisposable
     {
         SceneManager.LoadScene("School_FirstScene");
         Player.Run(0.1f);
+        Player.RunUntil(() => Player.RequestsInFlight == 0, 5);
     }
 
     /// <summary>Runs the player loop until the callback handed to start has answered; fails on an exception of the app.</summary>

@@ -419,6 +419,7 @@ public class OnboardingTests : AppTest
         push.SendRemindToStudyVIPClass();
         Assert.Equal(30, pending.Count);
 
+        APIRequest.instance.dataConfig.data.configs.First(c => c.key == "BABICLASS_IS_ON_EVENT_TET2025").value = "ON";
         push.HandlerNotiTet2024();
         Player.Step();
         Assert.Equal(30, pending.Count);

@@ -25,8 +25,8 @@ namespace QuanoLio
         private void ShowData()
         {
             // Uses the time from the server config, not the device clock, so the day follows the
-            // server's value; the device clock only until the config is loaded.
-            _dt = DEFINESchool.GetTimeCurrent();
+            // server's value.
+            _dt = Define.ConvertStringtoDateTime(APIRequest.instance.dataConfig.data.current_time);
             if (_txtTime)
             {
                 _txtTime.text = getDaysOfWeek();

@@ -113,6 +113,7 @@ namespace UnityEngine.Networking
             };
             var handler = downloadHandler;
             Player.RequestsInFlight++;
+            Interlocked.Increment(ref Player.TransfersRunning);
             Task.Run(transfer.Run);
             Player.WaitFor(() => Volatile.Read(ref transfer.done), () => Finish(transfer, handler));
             return operation;
@@ -200,7 +201,7 @@ namespace UnityEngine.Networking
                     else await Send();
                 }
                 catch (Exception e) { networkError = Describe(e); }
-                finally { Volatile.Write(ref done, true); }
+                finally { Volatile.Write(ref done, true); Interlocked.Decrement(ref Player.TransfersRunning); }
             }
 
             void ReadFile()

@@ -32,6 +32,8 @@ namespace UnityHost
         public static readonly List<Exception> Exceptions = new List<Exception>();
         /// <summary>Web requests in flight; while any is, each frame also waits a little real time.</summary>
         public static int RequestsInFlight;
+        /// <summary>Transfers still running on background threads; a frame waits (a little) for them.</summary>
+        public static int TransfersRunning;
 
         internal static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysPending = new HashSet<KeyCode>();
@@ -144,7 +146,11 @@ namespace UnityHost
             }
             inFrame = false;
             LoadPending();
-            if (RequestsInFlight > 0) Thread.Sleep(5);
+            for (var clock = System.Diagnostics.Stopwatch.StartNew(); RequestsInFlight > 0 && clock.ElapsedMilliseconds < 200;)
+            {
+                if (Volatile.Read(ref TransfersRunning) == 0) break;
+                Thread.Sleep(1);
+            }
         }
 
         /// <summary>Runs frames for that much player time.</summary>
