@@ -111,15 +111,4 @@ public static partial class SceneTable
         panel.gameObject.SetActive(false);
         return panel;
     }
-
-    /// <summary>Sets a serialized field as the scene file holds it.</summary>
-    static void Set(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
 }
