@@ -25,6 +25,7 @@ public static partial class SceneTable
             Dispatchers();
             Player.Spawn<DataManager>();
             Player.Spawn<APIRequest>();
+            Player.Spawn<SoundManager>();
             Player.Spawn<FullScreen>();
             var push = Player.Spawn<CasePushNotificationCtrls>();
             push.dataBackup = PushTexts;
