@@ -20,7 +20,6 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static int sceneCountInBuildSettings => Player.SceneNames.Count;
         public static Scene GetActiveScene() => Player.ActiveScene;
         public static Scene GetSceneByName(string name) => new Scene { name = name, buildIndex = Player.SceneNames.IndexOf(name) };
 

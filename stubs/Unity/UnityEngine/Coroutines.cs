@@ -62,7 +62,6 @@ namespace UnityEngine
         Action<AsyncOperation> completedHandlers;
         public bool isDone => isDoneValue;
         public virtual float progress => isDoneValue ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
 
         /// <summary>Runs at once when the operation is already done, as in Unity.</summary>
         public event Action<AsyncOperation> completed

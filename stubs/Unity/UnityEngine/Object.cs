@@ -16,7 +16,6 @@ namespace UnityEngine
         internal Object Copy() { var o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
         public string name { get; set; }
 
-        public int GetInstanceID() => id;
         public override string ToString() => $"{name} ({GetType().Name})";
         public override bool Equals(object other) => other is Object o && o == this;
         public override int GetHashCode() => id;
@@ -133,7 +132,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public void SendMessage(string method, object value = null) => Player.Call(this, method, value);
     }
 
     public class Behaviour : Component
@@ -166,7 +164,5 @@ namespace UnityEngine
         public void CancelInvoke() => Player.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Player.CancelInvoke(this, methodName);
         public bool IsInvoking(string methodName) => Player.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time => Player.time;
-        public static float unscaledTime => Player.time;
         public static float deltaTime => Player.FrameTime * timeScale;
         public static float unscaledDeltaTime => Player.FrameTime;
         public static float realtimeSinceStartup => Player.time;
@@ -60,7 +59,7 @@ namespace UnityEngine
     }
 
     public enum ScreenOrientation { Portrait, LandscapeLeft, LandscapeRight, AutoRotation }
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
     public struct Resolution { public int width, height, refreshRate; }
 
     public static class Screen
@@ -84,9 +83,7 @@ namespace UnityEngine
     public static class Input
     {
         public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 mousePosition { get; set; }
         public static bool GetKeyDown(KeyCode key) => Player.KeysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => Player.KeysDown.Contains(key);
         public static bool GetMouseButtonDown(int button) => false;
     }
 
@@ -126,12 +123,9 @@ namespace UnityEngine
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && v is long or int or double ? Convert.ToInt32(v) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) =>
-            Values.TryGetValue(key, out var v) && v is long or int or double ? Convert.ToSingle(v) : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
     }
