@@ -437,7 +437,7 @@ public partial class APIRequest : MonoBehaviour
             DataCMS dataCMS = new DataCMS();
             string resultText = www.downloadHandler.text;
             dataCMS = JsonConvert.DeserializeObject<DataCMS>(resultText);
-            dataConfig = JsonConvert.DeserializeObject<DataConfig>(resultText);
+            dataConfig = dataCMS;
             if (dataCMS != null)
             {
                 if (dataCMS.code == 1)

@@ -34,7 +34,7 @@ public partial class APIRequest : MonoBehaviour
         }
     }
 
-    private string GetGenderString()
+    public string GetGenderString()
     {
         return PlayerPrefs.GetInt("Gender", 0).ToString();
     }
@@ -67,7 +67,7 @@ public partial class APIRequest : MonoBehaviour
     }
 
     /// <summary>The L1 flow the learner was placed in: easy or hard.</summary>
-    private string GetCurrentFlow()
+    public string GetCurrentFlow()
     {
         return PlayerPrefs.GetString(DataInfo.KEY_L1_TYPE, DataInfo.TYPE_L1_EASY);
     }

@@ -28,7 +28,7 @@ public partial class APIRequest : MonoBehaviour
     public DataUnit dataUnit;
     public DataPart dataPart;
     public DataPart dataPartBackgroundLessonNext;
-    public DataConfig dataConfig;
+    public DataCMS dataConfig;
     public DataPackage dataPackage;
     public BuyPackage buyPackage;
     public DataPartDetail dataListGame;

@@ -74,8 +74,8 @@ public class DataGameMapper
         this.partId = partId;
         partCode = status.currentPartCode;
         // The part is kept for the learner's gender and L1 flow, which the part list is asked for.
-        status.currentGender = gender = PlayerPrefs.GetInt("Gender", 0).ToString();
-        status.currentFlow = flow = PlayerPrefs.GetString(DataInfo.KEY_L1_TYPE, DataInfo.TYPE_L1_EASY);
+        status.currentGender = gender = APIRequest.instance.GetGenderString();
+        status.currentFlow = flow = APIRequest.instance.GetCurrentFlow();
 
         string failed = await Download(status, force, token);
         if (token.IsCancellationRequested) return;

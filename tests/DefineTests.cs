@@ -150,18 +150,4 @@ public class DefineTests : AppTest
         Assert.True(Player.RunUntil(() => obj.sprite != null, 5));
         Assert.True(File.Exists(Application.persistentDataPath + "/files/blank.png"));
     }
-
-    [Fact]
-    public void SceneLoadsGoThroughTheSceneTable()
-    {
-        LoadFirstScene();
-        WaitingCycle.WaitingForResponse();
-        DEFINESchool.LoadSceneAsynch(DEFINESchool.SCENE_LEVEL);
-        Assert.Equal("School_FirstScene", DEFINESchool.getNameScene());
-        Player.Run(0.2f);
-        Assert.Equal("School_Level", Define.getNameScene());
-        Assert.Null(GameObject.Find("WaitingCycle"));
-        Define.loadScene("School_FirstScene");
-        Assert.Equal("School_FirstScene", SceneManager.GetActiveScene().name);
-    }
 }

@@ -255,7 +255,7 @@ public class OnboardingTests : AppTest
     public void EnglishHomeShowsTheTetEventButtonAndItsNewDayPopupOnceADay()
     {
         LoadFirstScene();
-        APIRequest.instance.dataConfig = new DataConfig { data = new DataConfigInfo { configs = new List<NodeConfig> { new NodeConfig { key = "BABICLASS_IS_ON_EVENT_TET2025", value = "ON" } } } };
+        APIRequest.instance.dataConfig = new DataCMS { data = new DataConfigInfo { configs = new List<NodeConfig> { new NodeConfig { key = "BABICLASS_IS_ON_EVENT_TET2025", value = "ON" } } } };
         PlayerPrefs.SetInt(Tet2024EventManager.KEY_AVAILABLE_OPEN, 2);
         for (int visit = 0; visit < 2; visit++)
         {

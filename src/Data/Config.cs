@@ -3,14 +3,7 @@ using System.Collections.Generic;
 
 // Remote config, notifications and marketing responses (Newtonsoft.Json).
 
-/// <summary>Remote config as APIRequest.dataConfig holds it.</summary>
-[Serializable]
-public class DataConfig
-{
-    public DataConfigInfo data;
-}
-
-/// <summary>Remote config as API_GET_CONFIG returns it (same data as DataConfig).</summary>
+/// <summary>Remote config as API_GET_CONFIG returns it and APIRequest.dataConfig holds it.</summary>
 [Serializable]
 public class DataCMS
 {

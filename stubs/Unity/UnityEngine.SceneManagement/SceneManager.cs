@@ -18,8 +18,6 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
         public static Scene GetActiveScene() => Player.ActiveScene;
         public static Scene GetSceneByName(string name) => new Scene { name = name, buildIndex = Player.SceneNames.IndexOf(name) };
 
@@ -38,7 +36,5 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options = UnloadSceneOptions.None) =>
             Player.UnloadScene(sceneName);
-
-        internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine.Video
     /// The url names a local file (a path or a file:// URL) or an http(s) URL, fetched as UnityWebRequest does. Preparing
     /// checks that it exists: a local file in the next frame, a URL when its GET answers. A video that exists is 1 s long
     /// (30 frames at 30 fps); playing advances time with player time while the component is active and enabled, and at
-    /// the end raises loopPointReached (and starts over when isLooping). One that doesn't exist raises errorReceived.
+    /// the end raises loopPointReached (and starts over when isLooping). One that doesn't exist logs an error.
     /// Play on an unprepared player prepares it first, as Unity's does. The target texture is a blank RenderTexture, as
     /// the scene's player would have.
     /// </summary>
@@ -20,17 +20,14 @@ namespace UnityEngine.Video
         const ulong Frames = 30;
 
         public delegate void EventHandler(VideoPlayer source);
-        public delegate void ErrorEventHandler(VideoPlayer source, string message);
 
         public event EventHandler prepareCompleted { add { Own(); onPrepared += value; } remove { Own(); onPrepared -= value; } }
         public event EventHandler loopPointReached { add { Own(); onLoopPoint += value; } remove { Own(); onLoopPoint -= value; } }
-        public event ErrorEventHandler errorReceived { add { Own(); onError += value; } remove { Own(); onError -= value; } }
 
         // Playback state and handlers; owner tells whether they are this instance's (a copy made by Instantiate starts
         // unprepared, with no handlers).
         VideoPlayer owner;
         EventHandler onPrepared, onLoopPoint;
-        ErrorEventHandler onError;
         string urlValue;
         bool prepared, preparing, playing, playWhenPrepared, ticking;
         double position;
@@ -72,7 +69,6 @@ namespace UnityEngine.Video
             position = 0;
             generation = 0;
             onPrepared = onLoopPoint = null;
-            onError = null;
         }
 
         public void Prepare()
@@ -115,9 +111,7 @@ namespace UnityEngine.Video
             if (!exists)
             {
                 playWhenPrepared = false;
-                string message = $"VideoPlayer cannot play url {urlValue}: {error}";
-                Debug.LogError(message);
-                Raise(() => onError?.Invoke(this, message));
+                Debug.LogError($"VideoPlayer cannot play url {urlValue}: {error}");
                 return;
             }
             prepared = true;

@@ -163,6 +163,5 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Player.Invoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Player.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Player.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => Player.IsInvoking(this, methodName);
     }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
             set => localPosition = parentValue == null ? value : value - parentValue.position;
         }
         public Quaternion rotation { get => localRotation; set => localRotation = value; }
-        public Vector3 eulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -41,7 +40,6 @@ namespace UnityEngine
         }
 
         public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentValue == null) return;

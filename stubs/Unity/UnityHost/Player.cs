@@ -262,8 +262,6 @@ namespace UnityHost
             invokes.Add((owner, method, time + delay, repeat));
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(i => ReferenceEquals(i.owner, owner) && i.method == method);
 
         static void TickInvokes()
         {

@@ -81,7 +81,6 @@ namespace UnityHost
             else Console.WriteLine($"Scene '{name}' has no build step in the scene table: loaded empty");
             Console.WriteLine($"[scene {name} loaded]");
             loadingScene = null;
-            SceneManager.RaiseLoaded(new Scene { name = name, buildIndex = SceneNames.IndexOf(name) }, mode);
             op?.Complete();
         }
 
