@@ -6,6 +6,9 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Web;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 
 namespace Server
@@ -38,10 +41,7 @@ namespace Server
                 Path = http.Url.AbsolutePath,
                 Headers = http.Headers
             };
-            foreach (string key in http.QueryString.AllKeys)
-            {
-                if (key != null) request.Form[key] = http.QueryString[key];
-            }
+            request.ReadFields(http.QueryString);
 
             byte[] body;
             using (var buffer = new MemoryStream())
@@ -64,7 +64,7 @@ namespace Server
             }
             else
             {
-                request.ReadUrlEncoded(text);
+                request.ReadFields(HttpUtility.ParseQueryString(text));
             }
             return request;
         }
@@ -111,67 +111,31 @@ namespace Server
             return values;
         }
 
-        private void ReadUrlEncoded(string text)
+        /// <summary>The fields of a query string or url-encoded form.</summary>
+        private void ReadFields(NameValueCollection fields)
         {
-            foreach (string pair in text.Split('&'))
+            foreach (string key in fields.AllKeys)
             {
-                if (pair.Length == 0) continue;
-                int equals = pair.IndexOf('=');
-                string key = equals < 0 ? pair : pair.Substring(0, equals);
-                string value = equals < 0 ? "" : pair.Substring(equals + 1);
-                Form[WebUtility.UrlDecode(key)] = WebUtility.UrlDecode(value);
+                if (key != null) Form[key] = fields[key];
             }
         }
 
+        /// <summary>A multipart form: a part with a file name (WWWForm.AddBinaryData) is a file, the others are fields.</summary>
         private void ReadMultipart(byte[] body, string contentType)
         {
-            int at = contentType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-            if (at < 0) return;
-            string boundary = contentType.Substring(at + "boundary=".Length).Trim().Trim('"');
-            int semicolon = boundary.IndexOf(';');
-            if (semicolon >= 0) boundary = boundary.Substring(0, semicolon);
-
-            // Latin-1 maps every byte to one char, so binary parts survive the split unchanged.
-            string all = Encoding.Latin1.GetString(body);
-            foreach (string part in all.Split("--" + boundary))
+            string boundary = HeaderUtilities.RemoveQuotes(MediaTypeHeaderValue.Parse(contentType).Boundary).Value;
+            var reader = new MultipartReader(boundary, new MemoryStream(body));
+            MultipartSection section;
+            while ((section = reader.ReadNextSectionAsync().GetAwaiter().GetResult()) != null)
             {
-                int headerEnd = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                if (headerEnd < 0) continue;
-                string partHeaders = part.Substring(0, headerEnd);
-                string content = part.Substring(headerEnd + 4);
-                if (content.EndsWith("\r\n")) content = content.Substring(0, content.Length - 2);
-
-                string name = HeaderParameter(partHeaders, "name");
-                if (name == null) continue;
-                byte[] bytes = Encoding.Latin1.GetBytes(content);
-                if (HeaderParameter(partHeaders, "filename") != null ||
-                    partHeaders.IndexOf("application/octet-stream", StringComparison.OrdinalIgnoreCase) >= 0)
-                {
-                    Files[name] = bytes;
-                }
-                else
-                {
-                    Form[name] = Encoding.UTF8.GetString(bytes);
-                }
+                ContentDispositionHeaderValue disposition = section.GetContentDispositionHeader();
+                if (disposition == null) continue;
+                var content = new MemoryStream();
+                section.Body.CopyTo(content);
+                string name = HeaderUtilities.RemoveQuotes(disposition.Name).Value;
+                if (disposition.IsFileDisposition()) Files[name] = content.ToArray();
+                else Form[name] = Encoding.UTF8.GetString(content.ToArray());
             }
-        }
-
-        /// <summary>A parameter of a part's Content-Disposition, quoted (Unity) or bare: name="x" or name=x.</summary>
-        private static string HeaderParameter(string headers, string parameter)
-        {
-            foreach (string line in headers.Split("\r\n"))
-            {
-                if (!line.StartsWith("Content-Disposition:", StringComparison.OrdinalIgnoreCase)) continue;
-                foreach (string item in line.Split(';'))
-                {
-                    string[] pair = item.Trim().Split('=', 2);
-                    if (pair.Length == 2 && pair[0].Trim().Equals(parameter, StringComparison.OrdinalIgnoreCase))
-                    {
-                        return pair[1].Trim().Trim('"');
-                    }
-                }
-            }
-            return null;
         }
     }
 }

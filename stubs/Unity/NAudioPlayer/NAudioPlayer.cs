@@ -1,4 +1,4 @@
-// Stand-in for the NAudio-based NAudioPlayer helper script: MP3 bytes become a clip whose length is read from the frames.
+// Stand-in for the NAudio-based NAudioPlayer helper script: MP3 bytes become a clip whose length NAudio reads from the frames.
 using UnityEngine;
 
 public static class NAudioPlayer

@@ -1,6 +1,8 @@
 // Stand-in for Unity's media assets: Texture, Texture2D, Sprite, AudioClip, AudioType, Material, Shader (plain values, no pixels or samples).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using NAudio.Wave;
 
 namespace UnityEngine
 {
@@ -104,7 +106,7 @@ namespace UnityEngine
     {
         public float length { get; internal set; }
 
-        /// <summary>A clip from WAV or MP3 bytes (by their header), or null when they are neither.</summary>
+        /// <summary>A clip from WAV or MP3 bytes, its length read by NAudio, or null when they are neither.</summary>
         internal static AudioClip FromBytes(byte[] data, string name)
         {
             if (data == null || data.Length == 0) return null;
@@ -112,69 +114,29 @@ namespace UnityEngine
             return seconds == null ? null : new AudioClip { name = name ?? "", length = (float)seconds.Value };
         }
 
-        static uint U32(byte[] d, int i) => (uint)(d[i] | (d[i + 1] << 8) | (d[i + 2] << 16) | (d[i + 3] << 24));
-        static bool Tag(byte[] d, int i, string tag) =>
-            i + 4 <= d.Length && d[i] == tag[0] && d[i + 1] == tag[1] && d[i + 2] == tag[2] && d[i + 3] == tag[3];
-
-        /// <summary>Length from a RIFF/WAVE header: the data chunk's size over the format's byte rate.</summary>
-        static double? WavLength(byte[] d)
+        /// <summary>Length of a WAV: its data over its format's byte rate.</summary>
+        static double? WavLength(byte[] data)
         {
-            if (d.Length < 12 || !Tag(d, 0, "RIFF") || !Tag(d, 8, "WAVE")) return null;
-            uint byteRate = 0;
-            for (int i = 12; i + 8 <= d.Length;)
+            try
             {
-                uint size = U32(d, i + 4);
-                if (Tag(d, i, "fmt ") && i + 16 <= d.Length) byteRate = U32(d, i + 16);
-                else if (Tag(d, i, "data"))
-                {
-                    if (byteRate == 0) return null;
-                    long available = d.Length - (i + 8);
-                    return Math.Min(size, available) / (double)byteRate;
-                }
-                i += 8 + (int)Math.Min(size + (size & 1), int.MaxValue - 16);
+                using (var reader = new WaveFileReader(new MemoryStream(data))) return reader.TotalTime.TotalSeconds;
             }
-            return null;
+            catch (Exception e) when (e is FormatException || e is EndOfStreamException)
+            {
+                return null;
+            }
         }
 
-        static readonly int[,] bitrates =
+        /// <summary>Length of an MPEG audio stream: the sum of its frames' durations, read frame by frame.</summary>
+        static double? Mp3Length(byte[] data)
         {
-            { 0, 32, 64, 96, 128, 160, 192, 224, 256, 288, 320, 352, 384, 416, 448 }, // MPEG1 layer I
-            { 0, 32, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320, 384 },    // MPEG1 layer II
-            { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320 },     // MPEG1 layer III
-            { 0, 32, 48, 56, 64, 80, 96, 112, 128, 144, 160, 176, 192, 224, 256 },    // MPEG2/2.5 layer I
-            { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160 },         // MPEG2/2.5 layers II, III
-        };
-
-        /// <summary>Length of an MPEG audio stream: the sum of its frames' durations.</summary>
-        static double? Mp3Length(byte[] d)
-        {
-            int i = 0;
-            if (d.Length >= 10 && d[0] == 'I' && d[1] == 'D' && d[2] == '3')
-                i = 10 + ((d[6] & 0x7F) << 21 | (d[7] & 0x7F) << 14 | (d[8] & 0x7F) << 7 | (d[9] & 0x7F)) + ((d[5] & 0x10) != 0 ? 10 : 0);
+            var stream = new MemoryStream(data);
+            Id3v2Tag.ReadTag(stream);
             double seconds = 0;
             int frames = 0;
-            while (i + 4 <= d.Length)
+            for (Mp3Frame frame; (frame = Mp3Frame.LoadFromStream(stream, false)) != null; frames++)
             {
-                int version = (d[i + 1] >> 3) & 3, layer = (d[i + 1] >> 1) & 3;
-                int bitrateIndex = d[i + 2] >> 4, rateIndex = (d[i + 2] >> 2) & 3, padding = (d[i + 2] >> 1) & 1;
-                bool header = d[i] == 0xFF && (d[i + 1] & 0xE0) == 0xE0 && version != 1 && layer != 0
-                    && bitrateIndex != 0 && bitrateIndex != 15 && rateIndex != 3;
-                if (!header)
-                {
-                    if (frames > 0) break;
-                    i++;
-                    continue;
-                }
-                bool mpeg1 = version == 3;
-                int rate = new[] { 44100, 48000, 32000 }[rateIndex] >> (mpeg1 ? 0 : version == 2 ? 1 : 2);
-                int row = mpeg1 ? 3 - layer : (layer == 3 ? 3 : 4);
-                int bitrate = bitrates[row, bitrateIndex] * 1000;
-                int samples = layer == 3 ? 384 : (layer == 2 || mpeg1) ? 1152 : 576;
-                int frameLength = layer == 3 ? (12 * bitrate / rate + padding) * 4 : samples / 8 * bitrate / rate + padding;
-                if (frameLength <= 0) break;
-                seconds += samples / (double)rate;
-                frames++;
-                i += frameLength;
+                seconds += frame.SampleCount / (double)frame.SampleRate;
             }
             return frames > 0 ? seconds : (double?)null;
         }
