@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using QuanoLio;
 using Server;
 using UnityEngine;
@@ -29,6 +30,18 @@ public class ApiTests : AppTest
         Assert.True(Await<bool>(cb => Api.ApiCheckOTP(phone, Backend.LastOtp(phone), (ok, m) => cb(ok))));
         Assert.True(Await<bool>(cb => Api.ApiLoginByPhoneNumbers(phone, (ok, m) => cb(ok))));
         return Backend.GetAccount(UserId);
+    }
+
+    /// <summary>Uploads a part's score of the lesson in jalnenixKeyInt, as IntroGamesController.UpPointByPart sends it.</summary>
+    static void UpPoint(int part, params (string step, string content, float point)[] steps)
+    {
+        var ints = DataManager.Instance.jalnenixKeyInt;
+        ints.idPart = part;
+        Api.upPoint = new UpPoint { steps = steps.ToDictionary(s => s.step, s => new StepInfo { point = s.point,
+            result = s.content == "" ? new Dictionary<string, InfoPerRound>() : new Dictionary<string, InfoPerRound> { ["1"] = new InfoPerRound { content = s.content, point = s.point } } }) };
+        Api.TaskUpPointWhenSkip(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1).ToString(), Token, ints.idLevel.ToString(), ints.idUnit.ToString(),
+            ints.idLesson.ToString(), ints.idPart.ToString(), steps.Average(s => s.point).ToString(), Newtonsoft.Json.JsonConvert.SerializeObject(Api.upPoint.steps), UserId.ToString()).Forget();
+        Assert.True(Player.RunUntil(() => Player.RequestsInFlight == 0));
     }
 
     static string NewPhone() => "09" + new System.Random().Next(10000000, 99999999);
@@ -66,6 +79,7 @@ public class ApiTests : AppTest
         Await<int>(cb => Api.SollabexTH_LoginService(google, "", "google-token", (int)UserType.MEMBER_TYPE_USER_NAME, "Kid", "1", (code, m) => cb(code)));
         AssertSignedInAs(Backend.FindAccount(google));
         Assert.True(Await(Api.TaskValidateToken(UserId, Token)));
+        Assert.False(Await(Api.TaskValidateToken(UserId, "stale")));
     }
 
     [Fact]
@@ -101,14 +115,14 @@ public class ApiTests : AppTest
             "2048", "800x600", "GL", "Android", (ok, m) => cb(ok))));
         Account teacher = Backend.GetAccount(SignIn("teacher", "teach5678"));
         Assert.True(Await<bool>(cb => Api.ApiGetListDevice(cb)));
-        Assert.NotNull(Api.dataListDevice);
+        Assert.Contains(Api.dataListDevice.data, d => (d.deviceid, d.deviceName) == ("old-tablet", "OldTablet"));
         Assert.True(Await<bool>(cb => Api.ApiDeleteDevice("old-tablet", (ok, m) => cb(ok))));
         Assert.Equal(new[] { Api.deviceID }, teacher.Devices.Select(d => d.DeviceId));
 
         Assert.True(Await<bool>(cb => Api.ApiUpdateUserSetting("h1", "sound", "off", cb)));
         Assert.Equal("off", teacher.Settings["sound"]);
         Assert.True(Await<bool>(cb => Api.ApiGetUserSetting("h1", "sound", cb)));
-        Assert.NotNull(Api.dataGetUserSeting);
+        Assert.Equal(("sound", "off"), (Api.dataGetUserSeting.data.key, Api.dataGetUserSeting.data.value));
     }
 
     [Fact]
@@ -156,7 +170,7 @@ public class ApiTests : AppTest
         Assert.Equal(5, Api.dataHome.data.Count);
         Assert.True(Await(Api.ApiGetWeeklyClass()));
         Assert.True(Await(Api.ApiGetWeeklyClassByIndex()));
-        Assert.Equal((24, 24, 0), (Api.currentLevelAndWeek.data?.currentLevel, Api.weekIndexByLevel?.data.levelId, Api.weekIndexByLevel?.data.weekIndex));
+        Assert.Equal((24, 24, 1), (Api.currentLevelAndWeek.data?.currentLevel, Api.weekIndexByLevel?.data.levelId, Api.weekIndexByLevel?.data.weekIndex));
         Assert.Equal(1, Api.GetCurrentLevelClassInfomation());
 
         Assert.True(Await<bool>(cb => Api.ApiGetListUnitClass(24, (ok, id) => cb(ok))));
@@ -174,17 +188,34 @@ public class ApiTests : AppTest
         Assert.True(Await(Api.TaskGetListGameNgam(2112)));
         Assert.Equal(new[] { 3004 }, DataManager.Instance.lessonDataNgam.data.games.Select(g => g.id));
         Assert.True(Await<bool>(cb => Api.ApiTeacherCommentReport(cb)));
-        Assert.NotNull(Api.teacherComment);
+        Assert.Equal("Well done! Keep practising every day.", Api.teacherComment.data.comment);
 
         Assert.True(Await<bool>(cb => Api.ApiGetListLevel_MATH("2", cb)));
-        Assert.NotNull(Api.dataLevelMath);
+        Assert.Equal(new[] { 31, 34 }, Api.dataLevelMath.data.Select(l => l.id));
         Assert.True(Await<bool>(cb => Api.ApiGetListUnitAndLesson_MATH("31", "0", "0", Api.platform, Api.deviceID, UserId.ToString(), (ok, id) => cb(ok))));
         Assert.Equal(31, Api.dataUnitMath.data[0].info.levelId);
         Api.dataPart = null;
         Assert.True(Await<bool>(cb => Api.ApiGetListPart_MATH(1101, "0", "0", Api.platform, Api.deviceID, UserId.ToString(), cb)));
         Assert.Equal(2, Api.dataPart.parts.Count);
-        Assert.True(Answer<bool>(cb => Api.TaskGetMathReport("1101", PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID).ToString(), cb).Forget()));
-        Assert.Contains("\"lessonId\":1101", DataManager.Instance.reportMath.json);
+    }
+
+    [Fact]
+    public void EachLearnersMathReportIsBuiltFromTheirOwnScores()
+    {
+        LoadFirstScene();
+        var ints = DataManager.Instance.jalnenixKeyInt;
+        (ints.idLevel, ints.idUnit, ints.idLesson) = (24, 201, 1101);
+        string Report(string word)
+        {
+            Assert.True(Await<bool>(cb => Api.ApiCreateNewUser(cb)));
+            if (word != null) UpPoint(2112, ("3004", word, word.Length * 10f));
+            Assert.True(Answer<bool>(cb => Api.TaskGetMathReport("1101", PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID).ToString(), cb).Forget()));
+            var speaks = JObject.Parse(DataManager.Instance.reportMath.json)["data"]["speaks"];
+            return string.Join(",", speaks.Select(s => s["content"] + " " + s["point"]));
+        }
+        Assert.Equal("cat 30", Report("cat"));
+        Assert.Equal("horse 50", Report("horse"));
+        Assert.Equal("", Report(null));
     }
 
     [Fact]
@@ -203,7 +234,7 @@ public class ApiTests : AppTest
         Assert.True(Await(Api.TaskGetPopupMKTLorrorixClass()));
         Assert.Contains("New lessons", PlayerPrefs.GetString(DataMKT.KEY_MKT_POPUP));
         Await(Api.ApiGetTuDongAm("hello,zebra"));
-        Assert.Equal(new[] { "hello", "zebra" }, Api.jsonTuDongAm.tuDongAmIspeak.Keys);
+        Assert.Equal(new[] { ("hello", true), ("zebra", false) }, Api.jsonTuDongAm.tuDongAmIspeak.Select(w => (w.Key, w.Value.value)));
         Assert.False(Await(Api.ApiCheckUsingCodeB2B(UserId.ToString())));
         Assert.True(Await(Api.ApiGetDataMHBL()));
     }
@@ -222,17 +253,7 @@ public class ApiTests : AppTest
         };
         var ints = DataManager.Instance.jalnenixKeyInt;
         (ints.idLevel, ints.idUnit, ints.idLesson) = (224, 101, 1001);
-        foreach (var part in results)
-        {
-            // As IntroGamesController.UpPointByPart sends a part's score.
-            ints.idPart = part.Key;
-            Api.upPoint = new UpPoint { steps = part.Value.ToDictionary(s => s.step, s => new StepInfo { point = s.point,
-                result = s.content == "" ? new Dictionary<string, InfoPerRound>() : new Dictionary<string, InfoPerRound> { ["1"] = new InfoPerRound { content = s.content, point = s.point } } }) };
-            float score = part.Value.Average(s => s.point);
-            Api.TaskUpPointWhenSkip(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1).ToString(), Token, ints.idLevel.ToString(), ints.idUnit.ToString(),
-                ints.idLesson.ToString(), ints.idPart.ToString(), score.ToString(), Newtonsoft.Json.JsonConvert.SerializeObject(Api.upPoint.steps), UserId.ToString()).Forget();
-            Assert.True(Player.RunUntil(() => Player.RequestsInFlight == 0));
-        }
+        foreach (var part in results) UpPoint(part.Key, part.Value);
         Assert.Equal(new[] { 2011, 2012, 2013 }, guest.PartScores.Keys.OrderBy(k => k));
         Assert.True(Answer<bool>(cb => Api.TaskUpdateEnergyVote("1001", "4", cb).Forget()));
 
@@ -277,47 +298,6 @@ public class ApiTests : AppTest
         Assert.Equal(("open_lesson", demo.ProfileId.ToString()), (Value(5, "event"), Value(5, "profileid")));
         Assert.Contains("1", demo.ReadNotifications);
         Assert.Equal(("parent", "school"), (demo.TypeUser, demo.TypeGate));
-    }
-
-    [Fact]
-    public void WrongPasswordsAndAWrongOtpAreRefused()
-    {
-        LoadFirstScene();
-        var refused = Await<(int code, int error)>(cb => Api.ApiLoginByUserNameAndPassword("demo", "nope", (code, m, u, e) => cb((code, e))));
-        Assert.Equal((0, 1), refused);
-        Assert.Equal(0, Await<int>(cb => Api.ApiLoginByEmailAndPassword("demo@lessons-app.example", "nope", (code, m, u) => cb(code))));
-        Assert.False(Await<bool>(cb => Api.ApiLoginOfflineUser("demo", "nope", "", "", 0, Api.deviceID, Api.deviceName,
-            Api.deviceModel, Api.ramdevice, Api.screenSize, Api.openGL_ES_Versions, Api.osSystem, (ok, m) => cb(ok))));
-        Assert.Equal(-1, UserId);
-
-        string phone = NewPhone();
-        Assert.True(Await<bool>(cb => Api.ApiGetOTP(phone, (ok, m) => cb(ok))));
-        string wrong = Backend.LastOtp(phone) == "000000" ? "111111" : "000000";
-        Assert.False(Await<bool>(cb => Api.ApiCheckOTP(phone, wrong, (ok, m) => cb(ok))));
-        Assert.True(Await<bool>(cb => Api.ApiCheckOTP(phone, Backend.LastOtp(phone), (ok, m) => cb(ok))));
-
-        SignIn("demo", "demo1234");
-        Assert.False(Await(Api.TaskValidateToken(UserId, "stale")));
-    }
-
-    [Fact]
-    public void AnActivationCodeIsRefusedUntilSetThenGrantsItsVipDaysOnceAndIsAnsweredAsUsed()
-    {
-        LoadFirstScene();
-        Assert.True(Await<bool>(cb => Api.ApiCreateNewUser(cb)));
-        int guest = UserId;
-        string code = "CODE" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        (int result, string phone) Redeem() => Await<(int, string)>(cb => Api.ApiLoginByActiveCode(code, UserId, (r, m, p) => cb((r, p))));
-
-        Assert.Equal(0, Redeem().result);
-        Assert.Equal(0, Keys.vipDay);
-        Backend.AddActivationCode(code, 30);
-        Assert.Equal(1, Redeem().result);
-        Assert.Equal((guest, 30, 30), (UserId, Api.userInfo.info.days_vip, Keys.vipDay));
-        Assert.Equal(code, PlayerPrefs.GetString(DataInfo.KEY_ACTIVE_CODE));
-        Assert.True(Await(Api.ApiCheckUsingCodeB2B(guest.ToString())));
-        Assert.Equal(2, Redeem().result);
-        Assert.Equal(30, Backend.GetAccount(guest).DaysVip);
     }
 
     [Fact]

@@ -123,6 +123,7 @@ public class OnboardingTests : AppTest
         panel.OnClickNext();
         RunUntil(() => panel.IsCurrentStepOTP());
         Assert.True(Field<GameObject>(Find<TopController>(), "_stepOTP").activeSelf);
+        Assert.False(Await<bool>(cb => APIRequest.instance.ApiLoginByPhoneNumbers(phone, (ok, m) => cb(ok))));
 
         panel.inputOTP.text = "12";
         panel.OnVerifyOTP();

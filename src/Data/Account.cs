@@ -148,16 +148,35 @@ public class ProfileLevelInfoSchool
     public Dictionary<string, float> partPoints;
 }
 
-/// <summary>API_GET_LIST_DEVICE response (no field read).</summary>
+/// <summary>API_GET_LIST_DEVICE response: the devices the account signed in from.</summary>
 [Serializable]
 public class DataListDevice
 {
+    public List<DataListDeviceItem> data;
 }
 
-/// <summary>API_GET_USER_SETTING response (no field read).</summary>
+[Serializable]
+public class DataListDeviceItem
+{
+    public string deviceid;
+    public string deviceName;
+    public string deviceModel;
+    // "yyyy-MM-dd HH:mm:ss".
+    public string lastLogin;
+}
+
+/// <summary>API_GET_USER_SETTING response: the value saved under the key.</summary>
 [Serializable]
 public class DataGetUserSeting
 {
+    public DataGetUserSetingData data;
+}
+
+[Serializable]
+public class DataGetUserSetingData
+{
+    public string key;
+    public string value;
 }
 
 /// <summary>Declared by APIRequest; never filled or read.</summary>

@@ -135,9 +135,9 @@ public class GamePartRequest
     public int partId;
 }
 
-/// <summary>Maths level list (no field read).</summary>
+/// <summary>Maths level list (API_LIST_LEVEL_MATH), in the shape of the other level lists.</summary>
 [Serializable]
-public class DataLevelMath
+public class DataLevelMath : DataHome
 {
 }
 
@@ -292,10 +292,18 @@ public class LessonReportItem
     public string mp3OfSystem;
 }
 
-/// <summary>API_TEACHER_COMMENT response (no field read).</summary>
+/// <summary>API_TEACHER_COMMENT response: the comment for the learner's level.</summary>
 [Serializable]
 public class TeacherComment
 {
+    public TeacherCommentData data;
+}
+
+[Serializable]
+public class TeacherCommentData
+{
+    public string teacher;
+    public string comment;
 }
 
 /// <summary>One sticker topic (API_GET_STICKER_TOPIC_CLASS returns a list of these).</summary>
@@ -333,10 +341,11 @@ public class TuDongAm
     public Dictionary<string, TrueFalse> tuDongAmIspeak;
 }
 
-/// <summary>Value of TuDongAm (no field read).</summary>
+/// <summary>Value of TuDongAm: whether the word is known.</summary>
 [Serializable]
 public class TrueFalse
 {
+    public bool value;
 }
 
 // Declared by APIRequest; never filled or read.

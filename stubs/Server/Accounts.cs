@@ -86,6 +86,8 @@ namespace Server
         private readonly List<Account> accounts = new List<Account>();
         private readonly Dictionary<string, ActivationCode> activationCodes = new Dictionary<string, ActivationCode>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> otps = new Dictionary<string, string>();
+        /// <summary>Phones whose OTP was just checked; each allows one phone sign-in.</summary>
+        private readonly HashSet<string> checkedPhones = new HashSet<string>();
         private int nextUserId = 1001;
         private int nextProfileId = 5001;
 
@@ -162,16 +164,19 @@ namespace Server
             return SignedIn(account, request, "signed in");
         }
 
-        /// <summary>Phone sign-in (headers from ApiLoginByPhoneNumbers, form from SollabexTH_LoginService): finds or creates the account.</summary>
+        /// <summary>
+        /// Phone sign-in (headers from ApiLoginByPhoneNumbers, form from SollabexTH_LoginService) of a phone whose OTP
+        /// was just checked: finds or creates the account.
+        /// </summary>
         private object LoginByPhone(Request request)
         {
-            string phone = request.Get("phone");
-            if (string.IsNullOrWhiteSpace(phone)) return Fail("no phone number");
+            string phone = (request.Get("phone") ?? "").Trim();
+            if (!checkedPhones.Remove(phone)) return Fail("The phone number is not verified");
             Account account = accounts.FirstOrDefault(a => Same(a.Phone, phone));
             if (account == null)
             {
                 account = NewAccount();
-                account.Phone = phone.Trim();
+                account.Phone = phone;
                 account.FullName = request.Get("full_name") ?? "";
             }
             return SignedIn(account, request, "signed in");
@@ -230,6 +235,7 @@ namespace Server
                 return Fail("Incorrect OTP");
             }
             otps.Remove(phone);
+            checkedPhones.Add(phone);
             return new { resultCode = 1, message = "OTP accepted" };
         }
 
@@ -330,7 +336,7 @@ namespace Server
             string key = request.Get("key") ?? "";
             if (account == null) return Fail("invalid token");
             account.Settings.TryGetValue(key, out string value);
-            return new { resultCode = 1, data = new { key, hash = request.Get("hash") ?? "", value = value ?? "" } };
+            return new { resultCode = 1, data = new { key, value = value ?? "" } };
         }
 
         /// <summary>GET (accountid): whether the account redeemed a code. POST (ApiSaveTypeUser): records userid, type_user, type_gate.</summary>

@@ -12,7 +12,7 @@ namespace Server
     /// parts.json    {"lessonId":[{id,partCode,name,urlStickerBg,games:[exerciseId]}]}
     /// games.json    {"exerciseId":{"intro":{audioUrlVn, rounds:[{stickerUrl,questionUrlVn,questionUrlEn,subEn,subVn}]}, "data":Data}}
     /// tutorials.json {"lessonId":{week,name,vocalbulary,sentence,target,urlPdf,urlVideo,stickerFinishUrl}}
-    /// and sticker_topics, config, notifications, popups, words_info, teacher_comment, math_report.
+    /// and sticker_topics, config, notifications, popups, words_info, teacher_comment.
     /// </summary>
     internal sealed class Content
     {
@@ -32,7 +32,6 @@ namespace Server
             Popups = Read("popups.json") as JArray ?? new JArray();
             WordsInfo = Object("words_info.json");
             TeacherComments = Object("teacher_comment.json");
-            MathReport = Object("math_report.json");
         }
 
         public JObject Levels { get; }
@@ -46,7 +45,6 @@ namespace Server
         public JArray Popups { get; }
         public JObject WordsInfo { get; }
         public JObject TeacherComments { get; }
-        public JObject MathReport { get; }
 
         /// <summary>The units of a level, each lesson with its unitId and unit filled in as the app reads them.</summary>
         public JArray UnitsOf(int levelId)

@@ -55,12 +55,21 @@ namespace Server
             return new { resultCode = 1, data = content.UnitsOf(request.GetInt("id")) };
         }
 
-        /// <summary>UserCurrentWeek / WeekIndexByLevel: the class level and week the user is in.</summary>
+        /// <summary>
+        /// UserCurrentWeek / WeekIndexByLevel of header userid: the class level the account is in (the last English level
+        /// it has scores in, else the first) and its week (of the first unit with an unfinished lesson, else the last).
+        /// </summary>
         private object WeeklyClass(Request request)
         {
-            var english = (JArray)content.Levels["english"] ?? new JArray();
-            int levelId = english.Count > 0 ? (int)english[0]["id"] : 0;
-            return new { resultCode = 1, data = new { currentLevel = levelId, levelId, weekIndex = 0 } };
+            Account account = AccountById(request.GetInt("userid"));
+            if (account == null) return Fail("unknown user");
+            var english = ((JArray)content.Levels["english"] ?? new JArray()).Select(l => (int)l["id"]).ToList();
+            int levelId = english.LastOrDefault(id => account.PartScores.Values.Any(s => s.LevelId == id));
+            if (levelId == 0) levelId = english.FirstOrDefault();
+            JArray units = content.UnitsOf(levelId);
+            JToken unit = units.FirstOrDefault(u => u["lessons"].Any(l => !Finished(account, (int)l["id"]))) ?? units.LastOrDefault();
+            int weekIndex = (int?)unit?["info"]["weekIndex"] ?? 0;
+            return new { resultCode = 1, data = new { currentLevel = levelId, levelId, weekIndex } };
         }
 
         /// <summary>DataPart of the lesson in header "id": {"info":{"id":lessonId},"parts":[{id,partCode,name,lessonId}]}.</summary>
@@ -154,12 +163,12 @@ namespace Server
             return new { resultCode = 1, data = comment };
         }
 
-        /// <summary>The math report of the lesson in the JSON body {"partId":lessonId} (or header "id").</summary>
+        /// <summary>The math report of the lesson in the JSON body {"partId":lessonId} (or header "id") for header userid (a profile id).</summary>
         private object MathReport(Request request)
         {
-            var report = (JObject)content.MathReport.DeepClone();
-            if (report["data"] is JObject data) data["lessonId"] = request.GetInt("partId", "id");
-            return report;
+            Account account = ProgressAccount(request, "userid");
+            if (account == null) return Fail("unknown profile");
+            return Report(account, request.GetInt("partId", "id"));
         }
 
         /// <summary>Dictionary&lt;string, TrueFalse&gt; for the words in header "word" (comma separated).</summary>

@@ -64,11 +64,7 @@ namespace Server
             var partPoints = scores.ToDictionary(s => s.PartId.ToString(), s => s.Score);
             var lessonPoints = scores.GroupBy(s => s.LessonId).ToDictionary(g => g.Key.ToString(), g => g.Average(s => s.Score));
             List<int> lessons = content.LessonsOf(levelId);
-            var lessonFinished = lessons
-                .Where(lesson => content.PartsOf(lesson).Count > 0 &&
-                    content.PartsOf(lesson).All(p => account.PartScores.ContainsKey((int)p["id"])))
-                .Select(lesson => lesson.ToString())
-                .ToList();
+            var lessonFinished = lessons.Where(lesson => Finished(account, lesson)).Select(lesson => lesson.ToString()).ToList();
             int words = scores.SelectMany(Results).Select(r => r.content).Where(c => !c.Contains(' ')).Distinct().Count();
             return new
             {
@@ -78,6 +74,12 @@ namespace Server
                 lessonPoints,
                 partPoints
             };
+        }
+
+        /// <summary>A lesson is finished when all its parts are scored.</summary>
+        private bool Finished(Account account, int lessonId)
+        {
+            return content.PartsOf(lessonId).Count > 0 && content.PartsOf(lessonId).All(p => account.PartScores.ContainsKey((int)p["id"]));
         }
 
         /// <summary>
@@ -138,8 +140,12 @@ namespace Server
         {
             Account account = ProgressAccount(request, "profileid", "userid");
             if (account == null) return Fail("unknown profile or wrong token");
-            int lessonId = request.GetInt("lessonid");
+            return Report(account, request.GetInt("lessonid"));
+        }
 
+        /// <summary>The report of a lesson from the account's scores for its parts (LessonReport, MathReport).</summary>
+        private object Report(Account account, int lessonId)
+        {
             var reads = new List<object>();
             var listens = new List<object>();
             var writes = new List<object>();
