@@ -386,8 +386,7 @@ public class GameSpeechController : MonoBehaviour
     }
 
     /// <summary>
-    /// After a 1.5 second "thinking" pause, scoring branches on the round type. Types 2 and 3 call
-    /// empty methods, so those rounds never advance.
+    /// After a 1.5 second "thinking" pause, scoring branches on the round type.
     /// </summary>
     IEnumerator CalculateRound()
     {
@@ -441,10 +440,12 @@ public class GameSpeechController : MonoBehaviour
 
     public void tinhDiemListTu()
     {
+        tangDiem();
     }
 
     public void tinhDiemListCau()
     {
+        tangDiem();
     }
 
     private void tinhDiemCau()
@@ -479,9 +480,7 @@ public class GameSpeechController : MonoBehaviour
             if (!APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(data.questions[indexCauHoi].id.ToString()))
             {
                 List<string> list = new List<string>(data.answers[indexCauHoi].resource.Select(a => a.text).ToList());
-                // List.ToString returns the type name, not the answer texts, so that name is what
-                // gets stored as content.
-                APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(data.questions[indexCauHoi].id.ToString(), CreateInfoPerRound(list.ToString(), _diem));
+                APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(data.questions[indexCauHoi].id.ToString(), CreateInfoPerRound(string.Join(", ", list), _diem));
             }
             else
             {

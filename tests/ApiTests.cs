@@ -172,7 +172,7 @@ public class ApiTests : AppTest
         Assert.Equal((1101, true), Await<(int, bool)>(cb => Api.ApiGetListPartNgam(1101, (id, ok) => cb((id, ok)))));
         Assert.Equal(new[] { 2111, 2112 }, LessonAndPartIdentity.partIdentityNgam.Select(p => p.partIdentity));
         Assert.True(Await(Api.TaskGetListGameNgam(2112)));
-        Assert.Equal(new[] { 3004 }, DataManager.Instance.lessonDataNgam.data.games.Select(g => g.id));
+        Assert.Equal(new[] { 3007 }, DataManager.Instance.lessonDataNgam.data.games.Select(g => g.id));
         Assert.True(Await<bool>(cb => Api.ApiTeacherCommentReport(cb)));
         Assert.NotNull(Api.teacherComment);
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using Game_1_Demo;
+using Newtonsoft.Json.Linq;
 using QuanoLio;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -24,14 +25,14 @@ public class GamesTests : AppTest
     }
 
     /// <summary>As the home screen opens a part: a guest, the lesson's parts and the part's intro media, then the game scene.</summary>
-    static StatusManagerWhilePlayingGame PlayPart(int partId, string partCode)
+    static StatusManagerWhilePlayingGame PlayPart(int partId, string partCode, int lessonId = 1001)
     {
         LoadFirstScene();
         Assert.True(Await<bool>(cb => APIRequest.instance.ApiCreateNewUser(cb)));
         var ints = DataManager.Instance.jalnenixKeyInt;
-        (ints.idLevel, ints.idUnit, ints.idLesson, ints.idPart) = (224, 101, 1001, partId);
+        (ints.idLevel, ints.idUnit, ints.idLesson, ints.idPart) = (224, 101, lessonId, partId);
         DataManager.Instance.jalnenixKeyString.part_Code = partCode;
-        Assert.True(Await<bool>(cb => APIRequest.instance.ApiGetListPartSchool(1001, cb)));
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiGetListPartSchool(lessonId, cb)));
         IntroGamesController.GetGameDatasByPart(partId).Forget();
         Assert.True(Player.RunUntil(() => APIRequest.instance.IsValidPartInfo(partId) && Player.RequestsInFlight == 0));
         SceneManager.LoadScene(DEFINESchool.SCENE_GAME);
@@ -138,23 +139,38 @@ public class GamesTests : AppTest
         Assert.True(DataManager.Instance.jalnenixKeyBool.isFromSceneGame);
     }
 
-    [Fact]
-    public void EachSpokenRoundScoresOnceTheChildHasSpokenAndTheLastPartGoesToItsRating()
+    /// <summary>Two spoken rounds: the prompt plays, the mic shows, and after the child's turn the next button.</summary>
+    static void Speak()
     {
-        PlayPart(2013, "WRAP_UP");
-        DataManager.Instance.jalnenixKeyBool.isPartFinal = true;
         for (int round = 1; round <= 2; round++)
         {
-            // The prompt plays, the mic shows, and after the child's turn the next button.
             Assert.True(Player.RunUntil(() => GameObject.Find("mCalculationButton") != null));
             Assert.Equal($"{round}/2", Find<GameSpeechController>().Round.text);
             Assert.NotNull(GameObject.Find("recordButton"));
             Find<GameSpeechController>().StopRecording();
             CloseSticker();
         }
+    }
+
+    [Fact]
+    public void EachSpokenRoundScoresOnceTheChildHasSpokenAndTheLastPartGoesToItsRating()
+    {
+        PlayPart(2013, "WRAP_UP");
+        DataManager.Instance.jalnenixKeyBool.isPartFinal = true;
+        Speak();
         Assert.Equal(new[] { ("hello", 100f), ("goodbye", 100f) }, Step(3004).result.Values.Select(r => (r.content, r.point)));
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == Define.SCENE_PART_RATING && Player.RequestsInFlight == 0));
         Assert.Equal(100f, Account.PartScores[2013].Score);
+    }
+
+    [Fact]
+    public void SpokenListsOfWordsAndOfSentencesScoreEachRoundAndUploadTheirAnswerTexts()
+    {
+        PlayPart(2112, "WRAP_UP", 1101);
+        Speak();
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME && Player.RequestsInFlight == 0));
+        var rounds = Account.PartScores[2112].Steps["3007"]["result"].Values();
+        Assert.Equal(new[] { "cat, dog", "I like cats, I like dogs" }, rounds.Select(r => (string)r["content"]));
     }
 
     [Fact]
