@@ -48,6 +48,7 @@ public partial class APIRequest : MonoBehaviour
                             stickersUnlock.Add(id);
                         }
                     }
+                    LoadLevelId();
                     LocalStickerProfile.Instance.OverideProfileFromServer(stickersUnlock);
                     callback(true);
                 }
@@ -79,28 +80,34 @@ public partial class APIRequest : MonoBehaviour
                     }
                 }
                 //LOAD LEVEL ID
-                if (profileUser != null && profileUser.data != null)
-                {
-                    if (PlayerPrefs.HasKey("LevelId"))
-                    {
-                        DataManager.Instance.jalnenixKeyInt.idLevel = PlayerPrefs.GetInt("LevelId", DEFINESchool.ID_LEVEL_DEFAULT);
-                        DataManager.Instance.jalnenixKeyInt.level = DEFINESchool.getLevelByLevelId(DataManager.Instance.jalnenixKeyInt.idLevel);
-                    }
-                    else
-                    {
-                        DataManager.Instance.jalnenixKeyInt.idLevel = profileUser.data.schoolInfo.school_start_level;
-                        DataManager.Instance.jalnenixKeyInt.level = DEFINESchool.getLevelByLevelId(profileUser.data.schoolInfo.school_start_level);
-                        PlayerPrefs.SetInt("LevelId", DataManager.Instance.jalnenixKeyInt.idLevel);
-                    }
-                }
-                else
-                {
-                    DataManager.Instance.jalnenixKeyInt.idLevel = PlayerPrefs.GetInt("LevelId", DEFINESchool.ID_LEVEL_DEFAULT);
-                    DataManager.Instance.jalnenixKeyInt.level = DEFINESchool.getLevelByLevelId(DataManager.Instance.jalnenixKeyInt.idLevel);
-                }
+                LoadLevelId();
                 LocalStickerProfile.Instance.OverideProfileFromServer(stickersUnlock);
                 callback(true);
             }
+        }
+    }
+
+    /// <summary>The level id kept on this device, else the profile's school start level, into DataManager.</summary>
+    private void LoadLevelId()
+    {
+        if (profileUser != null && profileUser.data != null)
+        {
+            if (PlayerPrefs.HasKey("LevelId"))
+            {
+                DataManager.Instance.jalnenixKeyInt.idLevel = PlayerPrefs.GetInt("LevelId", DEFINESchool.ID_LEVEL_DEFAULT);
+                DataManager.Instance.jalnenixKeyInt.level = DEFINESchool.getLevelByLevelId(DataManager.Instance.jalnenixKeyInt.idLevel);
+            }
+            else
+            {
+                DataManager.Instance.jalnenixKeyInt.idLevel = profileUser.data.schoolInfo.school_start_level;
+                DataManager.Instance.jalnenixKeyInt.level = DEFINESchool.getLevelByLevelId(profileUser.data.schoolInfo.school_start_level);
+                PlayerPrefs.SetInt("LevelId", DataManager.Instance.jalnenixKeyInt.idLevel);
+            }
+        }
+        else
+        {
+            DataManager.Instance.jalnenixKeyInt.idLevel = PlayerPrefs.GetInt("LevelId", DEFINESchool.ID_LEVEL_DEFAULT);
+            DataManager.Instance.jalnenixKeyInt.level = DEFINESchool.getLevelByLevelId(DataManager.Instance.jalnenixKeyInt.idLevel);
         }
     }
 

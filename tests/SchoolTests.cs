@@ -346,6 +346,19 @@ public class SchoolTests : AppTest
     }
 
     [Fact]
+    public void OfflineTheHomeIsRebuiltFromTheCachedProfileWithItsLevel()
+    {
+        SignIn();
+        OpenHome();
+        Player.Reset();
+        SceneTable.Register();
+        StopBackend();
+        LoadFirstScene();
+        OpenHome();
+        Assert.Equal("Level 1", Text(Find<HomeUIManagerSchool>(), "_txtLevel"));
+    }
+
+    [Fact]
     public void WithoutTheServerTheLevelScreenShowsTheNetworkError()
     {
         LoadFirstScene();

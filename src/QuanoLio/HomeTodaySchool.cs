@@ -25,8 +25,8 @@ namespace QuanoLio
         private void ShowData()
         {
             // Uses the time from the server config, not the device clock, so the day follows the
-            // server's value.
-            _dt = Define.ConvertStringtoDateTime(APIRequest.instance.dataConfig.data.current_time);
+            // server's value; with no config loaded the conversion gives the device's time.
+            _dt = Define.ConvertStringtoDateTime(APIRequest.instance.dataConfig?.data?.current_time);
             if (_txtTime)
             {
                 _txtTime.text = getDaysOfWeek();
