@@ -1,8 +1,10 @@
+using IxtaNix;
 using UnityEngine;
 
 /// <summary>
 /// The English home's holder of prefabs and canvases that popups opened from it use, such as the
-/// parent gate.
+/// parent gate; once the profile has loaded it has the home leave loading and show the profile's level,
+/// top lists and gift.
 /// </summary>
 public class HomeManager : MonoBehaviour
 {
@@ -14,5 +16,20 @@ public class HomeManager : MonoBehaviour
     private void Awake()
     {
         instance = this;
+    }
+
+    private void Start()
+    {
+        this.RegisterListener(EventID.HOME_LOADING_PROFILE_SUCCESS, (param) => OnLoadingProfile((bool)param));
+    }
+
+    private void OnLoadingProfile(bool _isDone)
+    {
+        if (!_isDone)
+            return;
+        this.PostEvent(EventID.SHOW_LOADING_ALL, false);
+        this.PostEvent(EventID.HOME_SHOW_INFO_LEVEL);
+        this.PostEvent(EventID.HOME_SHOW_TOP_UI);
+        this.PostEvent(EventID.HOME_SHOW_GIFT);
     }
 }

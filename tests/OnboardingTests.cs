@@ -204,17 +204,14 @@ public class OnboardingTests : AppTest
     {
         LoadFirstScene();
         int user = SignIn("demo", "demo1234");
-        Load(Define.SCENE_HOME);
-        var home = Find<HomeUIManager>();
-        RunUntil(() => Field<GameObject>(home, "_panelHome").activeSelf);
-        Assert.True(Field<GameObject>(home, "_panelLoading").activeSelf);
         Assert.True(Await<bool>(cb => APIRequest.instance.ApiGetListLevelSchool(cb)));
         (Config.week, Config.currentUnitName) = (3, "Family");
-        var dispatcher = IxtaNix.EventDispatcher.Instance;
-        dispatcher.PostEvent(EventID.HOME_SHOW_INFO_LEVEL);
+        Load(Define.SCENE_HOME);
+        var home = Find<HomeUIManager>();
+        // Once the profile has loaded, HomeManager has the home leave loading and show the level, lists and gift.
+        RunUntil(() => Field<GameObject>(home, "_panelHome").activeSelf);
+        Assert.False(Field<GameObject>(home, "_panelLoading").activeSelf);
         Assert.Equal(("Level 1", "WEEK 3 - Family"), (Field<TMP_Text>(home, "_txtLevel").text, Field<TMP_Text>(home, "_txtTitle").text));
-        dispatcher.PostEvent(EventID.HOME_SHOW_GIFT);
-        dispatcher.PostEvent(EventID.HOME_SHOW_TOP_UI);
         Player.Run(0.2f);
         Assert.True(Field<GameObject>(home, "_giftHome").activeSelf);
         Assert.Equal(DEFINE.isCompleteL1ByMKT(), Field<GameObject>(home, "_giftPart").activeSelf);
@@ -222,6 +219,7 @@ public class OnboardingTests : AppTest
 
         Backend.SetVipDays(user, 0, 30);
         Assert.True(Await<bool>(cb => APIRequest.instance.ApiUserInfo(user.ToString(), cb)));
+        var dispatcher = IxtaNix.EventDispatcher.Instance;
         dispatcher.PostEvent(EventID.HOME_SHOW_GIFT);
         dispatcher.PostEvent(EventID.HOME_SHOW_TOP_UI);
         Player.Run(0.2f);
