@@ -379,8 +379,8 @@ public class OnboardingTests : AppTest
     public void BenefitBannerOpensTheRegisterSceneWhoseQuitAndSuccessLeadHome()
     {
         LoadFirstScene();
-        Await(APIRequest.instance.TaskGetPopupMKT());
         Load(Define.SCENE_HOME);
+        // No pop-up list is kept yet: the footer fetches the server's.
         var footer = Find<AdjustMKTPopup.BannerFooter>();
         RunUntil(() => Field<AudioSource>(footer, "audioSource").clip != null);
         Assert.True(footer.gameObject.activeSelf);

@@ -12,8 +12,8 @@ namespace AdjustMKTPopup
 {
     /// <summary>
     /// A marketing popup whose art and sound come from the marketing popup list that
-    /// APIRequest.TaskGetPopupMKT keeps under DataMKT.KEY_MKT_POPUP: the entry named after the
-    /// popup. Without such an entry the popup hides.
+    /// APIRequest.TaskGetPopupMKT keeps under DataMKT.KEY_MKT_POPUP (fetched when none is kept): the
+    /// entry named after the popup. Without such an entry the popup hides.
     /// </summary>
     public class MarketingPopup : MonoBehaviour
     {
@@ -23,6 +23,8 @@ namespace AdjustMKTPopup
 
         protected async UniTaskVoid FetchDataPopup(string popupName, Image background, Image close, AudioSource audio, Action callback)
         {
+            if (!PlayerPrefs.HasKey(DataMKT.KEY_MKT_POPUP))
+                await APIRequest.instance.TaskGetPopupMKT();
             string json = PlayerPrefs.GetString(DataMKT.KEY_MKT_POPUP, "");
             DataMKTItem popup = string.IsNullOrEmpty(json) ? null
                 : JsonConvert.DeserializeObject<DataMKT>(json)?.data?.FirstOrDefault(x => x.name == popupName);
