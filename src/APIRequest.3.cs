@@ -459,6 +459,8 @@ public partial class APIRequest : MonoBehaviour
                     }
                 }
             }
+            if (CasePushNotificationCtrls.instance)
+                CasePushNotificationCtrls.instance.FetchDataFromConfig();
             continuation.TrySetResult(true);
         }
         www.Dispose();

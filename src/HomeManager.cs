@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The English home's holder of prefabs and canvases that popups opened from it use, such as the
 /// parent gate; once the profile has loaded it has the home leave loading and show the profile's level,
-/// top lists and gift.
+/// top lists and gift, and schedules a VIP-class user's reminders.
 /// </summary>
 public class HomeManager : MonoBehaviour
 {
@@ -31,5 +31,10 @@ public class HomeManager : MonoBehaviour
         this.PostEvent(EventID.HOME_SHOW_INFO_LEVEL);
         this.PostEvent(EventID.HOME_SHOW_TOP_UI);
         this.PostEvent(EventID.HOME_SHOW_GIFT);
+        if (CasePushNotificationCtrls.instance && APIRequest.instance.IsVIPClass())
+        {
+            CasePushNotificationCtrls.instance.SendRemindToStudyVIPClass();
+            CasePushNotificationCtrls.instance.HandlerNotiTet2024();
+        }
     }
 }

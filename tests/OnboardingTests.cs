@@ -403,6 +403,23 @@ public class OnboardingTests : AppTest
     }
 
     [Fact]
+    public void OnceTheEnglishHomesProfileLoadsOnlyAVipClassUserGetsTheStudyReminders()
+    {
+        Load(Define.SCENE_FIRST_SCENE);
+        var pending = Field<GameNotificationsManager>(CasePushNotificationCtrls.instance, "manager").PendingNotifications;
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiCreateNewUser(cb)));
+        int user = PlayerPrefs.GetInt(DataInfo.KEY_USER_ID);
+        Load(Define.SCENE_HOME);
+        RunUntil(() => !Field<GameObject>(Find<HomeUIManager>(), "_panelLoading").activeSelf);
+        Assert.Empty(pending);
+        Backend.SetVipDays(user, 0, 30);
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiUserInfo(user.ToString(), cb)));
+        Load(Define.SCENE_HOME);
+        RunUntil(() => pending.Count > 0);
+        Assert.Equal(Enumerable.Repeat("us_1", 30), pending.Select(p => p.Notification.Data));
+    }
+
+    [Fact]
     public void StudyRemindersAreScheduledOncePerDayAndTetRemindersOnlyForVipClass()
     {
         Load(Define.SCENE_FIRST_SCENE);
