@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using Lean.Localization;
@@ -200,6 +201,32 @@ public partial class APIRequest : MonoBehaviour
     {
         NodeConfig node = dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("BABICLASS_IS_ON_EVENT_TET2025"));
         return node != null && "ON".Equals(node.value?.ToUpper());
+    }
+
+    #endregion
+
+    #region categories
+
+    /// <summary>The lists of the categories screen (API_GET_CATEGORIES) into dataCategories.</summary>
+    public IEnumerator ApiGetCategories(Action<bool> callback)
+    {
+        WWWForm form = new WWWForm();
+        using (UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_GET_CATEGORIES, form))
+        {
+            www.SetRequestHeader("userid", DataManager.Instance.jalnenixKeyProfile.userId);
+            www.SetRequestHeader("lang", GetLanguageString());
+            yield return www.SendWebRequest();
+            if (www.isNetworkError || www.isHttpError)
+            {
+                Debug.Log(www.error + LocalPathUtils.API_GET_CATEGORIES);
+                callback(false);
+            }
+            else
+            {
+                dataCategories = JsonConvert.DeserializeObject<DataCategories>(www.downloadHandler.text);
+                callback(true);
+            }
+        }
     }
 
     #endregion

@@ -60,8 +60,9 @@ public class CategoryControllerByType : MonoBehaviour
     }
     void SetItemToShow(int type, int index)
     {
-        // Only the first two groups are shown; groups with no items keep their list hidden.
+        // Only the first two groups are shown; groups with no items have their list hidden.
         listTypeGroup = APIRequest.instance.dataCategories.data[index].items;
+        listChildScrollHor.ForEach(list => list.gameObject.SetActive(false));
         categoryType = type;
 
         // Set 1st list

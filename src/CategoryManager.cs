@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The categories screen: a button for each category type the server lists (1 videos, 2 stories);
-/// a button opens that type's lists in the detail panel.
+/// The categories screen: a button for each category type the server lists (1 videos, 2 stories),
+/// fetched when it starts; a button opens that type's lists in the detail panel.
 /// </summary>
 public class CategoryManager : MonoBehaviour
 {
@@ -23,7 +23,7 @@ public class CategoryManager : MonoBehaviour
 
     private void Start()
     {
-        CheckShowButton();
+        StartCoroutine(APIRequest.instance.ApiGetCategories(_isDone => CheckShowButton()));
     }
 
     public void CheckShowButton()

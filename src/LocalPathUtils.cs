@@ -58,6 +58,7 @@ public static class LocalPathUtils
     public static string API_GET_CONFIG = domain + "/api/get_config";
     public static string API_GET_NOTIFY = domain + "/api/get_notify";
     public static string API_GET_POPUP_MKT = domain + "/api/get_popup_mkt";
+    public static string API_GET_CATEGORIES = domain + "/api/get_categories";
     public static string API_MARK_READ_NOTIFY = domain + "/api/mark_read_notify";
     public static string API_CHECK_USING_CODE_B2B = domain + "/api/check_using_code_b2b";
     public static string API_GET_DATA_MHBL = domain + "/api/get_data_mhbl";

@@ -22,26 +22,16 @@ public class MiscTests : AppTest
 
     static string Text(Component c, string child) => c.transform.Find(child).GetComponent<TMP_Text>().text;
 
-    static CategoryTypeGroup Group(string name, int firstId, int count) => new CategoryTypeGroup
-    {
-        categoryName = name,
-        items = Enumerable.Range(firstId, count).Select(i => new CategoryChildItem { id = i, name = "item" + i, thumbnailPath = "/files/blank.png" }).ToList()
-    };
-
     [Fact]
     public void CategoryListsPageSixAtATimeAndMarkCompletedItems()
     {
         LoadFirstScene();
-        Api.dataCategories = new DataCategories
-        {
-            resultCode = 1,
-            data = new List<DataCategoriesItem> { new DataCategoriesItem { categoryType = 1, items = new List<CategoryTypeGroup> { Group("Songs", 1, 14), Group("Cartoons", 101, 3) } } }
-        };
         CategoryPointData.idStepCompleted = new List<int> { 2, 102 };
         SceneManager.LoadScene(Define.SCENE_CATEGORIES);
+        // The screen fetches the server's categories: a video one and a story one.
+        Assert.True(Player.RunUntil(() => Api.dataCategories != null && Player.RequestsInFlight == 0));
         Player.Step();
-        Assert.True(Child(CategoryManager.Instance, "btnVideo").activeSelf);
-        Assert.False(Child(CategoryManager.Instance, "btnStory").activeSelf);
+        Assert.True(Child(CategoryManager.Instance, "btnVideo").activeSelf && Child(CategoryManager.Instance, "btnStory").activeSelf);
 
         CategoryManager.Instance.OnClickCategory(1);
         var detail = Object.FindObjectOfType<CategoryControllerByType>();
@@ -51,7 +41,7 @@ public class MiscTests : AppTest
         Assert.Equal("Songs", Text(detail.listChildScrollHor[0], "title"));
         Assert.Equal("1,2*,3,4,5,6", Marks(0));
         Assert.Equal("101,102*,103", Marks(1));
-        Assert.Equal("item1", Text(Shown(0)[0], "textName"));
+        Assert.Equal("Song 1", Text(Shown(0)[0], "textName"));
         Assert.True(detail.itemNext1st.activeSelf && !detail.itemPrevious1st.activeSelf);
         Assert.False(detail.itemNext2nd.activeSelf || detail.itemPrevious2nd.activeSelf);
 
@@ -69,6 +59,9 @@ public class MiscTests : AppTest
         Assert.Equal(-1, CategoryTabRecentPlay.categoryType);
         Assert.Equal(1, DataManager.Instance.jalnenixCategoryConfig.countBackCategory);
         Assert.True(Child(CategoryManager.Instance, "btnVideo").activeSelf);
+        // The stories have one list: the videos' second list is hidden.
+        CategoryManager.Instance.OnClickCategory(2);
+        Assert.Equal(("Fairy tales", false), (Text(detail.listChildScrollHor[0], "title"), detail.listChildScrollHor[1].gameObject.activeSelf));
         Assert.Empty(Player.Exceptions);
     }
 

@@ -12,6 +12,7 @@ namespace Server
     /// parts.json    {"lessonId":[{id,partCode,name,urlStickerBg,games:[exerciseId]}]}
     /// games.json    {"exerciseId":{"intro":{audioUrlVn, rounds:[{stickerUrl,questionUrlVn,questionUrlEn,subEn,subVn}]}, "data":Data}}
     /// tutorials.json {"lessonId":{week,name,vocalbulary,sentence,target,urlPdf,urlVideo,stickerFinishUrl}}
+    /// categories.json [{categoryType, items:[{categoryId,categoryName,items:[{id,thumbnailPath,name,status,duration}]}]}]
     /// and sticker_topics, config, notifications, popups, words_info, teacher_comment, math_report.
     /// </summary>
     internal sealed class Content
@@ -30,6 +31,7 @@ namespace Server
             Config = Object("config.json");
             Notifications = Read("notifications.json") as JArray ?? new JArray();
             Popups = Read("popups.json") as JArray ?? new JArray();
+            Categories = Read("categories.json") as JArray ?? new JArray();
             WordsInfo = Object("words_info.json");
             TeacherComments = Object("teacher_comment.json");
             MathReport = Object("math_report.json");
@@ -44,6 +46,7 @@ namespace Server
         public JObject Config { get; }
         public JArray Notifications { get; }
         public JArray Popups { get; }
+        public JArray Categories { get; }
         public JObject WordsInfo { get; }
         public JObject TeacherComments { get; }
         public JObject MathReport { get; }

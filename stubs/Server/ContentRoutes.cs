@@ -37,6 +37,7 @@ namespace Server
             routes["/api/get_config"] = Config;
             routes["/api/get_notify"] = Notifications;
             routes["/api/get_popup_mkt"] = Popups;
+            routes["/api/get_categories"] = r => new { resultCode = 1, data = content.Categories };
             routes["/api/get_data_mhbl"] = r => new { resultCode = 1, message = "" };
             AddProgressRoutes();
         }
