@@ -520,6 +520,10 @@ public partial class APIRequest : MonoBehaviour
                 }
             }
         }
+        if (node.key.Equals(JalnenixConfigAPI.KEY_RANGE_VERIFY_AGE_FREE_USER_MATH_NEW))
+        {
+            DataManager.Instance.jalnenixConfigAPI.rangeVerifyAgeFreeUserMathNew = node.value;
+        }
 
     }
 

@@ -193,7 +193,7 @@ public class ApiTests : AppTest
         LoadFirstScene();
         SignIn("demo", "demo1234");
         Assert.True(Await(Api.TaskGetConfig(Api.deviceID, "0", "0", Api.platform)));
-        Assert.Equal(new[] { "BABICLASS_IS_ON_EVENT_TET2025", "BABICLASS_DAYS_NOTI_TET_2025" }, Api.dataConfig.data.configs.Select(c => c.key));
+        Assert.Equal(new[] { "BABICLASS_IS_ON_EVENT_TET2025", "BABICLASS_DAYS_NOTI_TET_2025", "BABICLASS_RANGE_VERIFY_AGE_FREE_USER_MATH_NEW" }, Api.dataConfig.data.configs.Select(c => c.key));
         Assert.False(Api.IsShowLiXiTetEvent());
         Assert.True(Await(Api.TaskGetNotification()));
         Assert.Contains("Welcome!", PlayerPrefs.GetString(DataNotification.KEY_NOTIFICATION));

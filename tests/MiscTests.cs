@@ -169,8 +169,8 @@ public class MiscTests : AppTest
     [Fact]
     public void AgeGateVerifiesABirthYearInTheConfiguredRangeThenOpensRegistration()
     {
+        // The range comes from the remote config the first scene loads.
         LoadFirstScene();
-        DataManager.Instance.jalnenixConfigAPI.rangeVerifyAgeFreeUserMathNew = "4-10";
         OpenStickerAlbum()[1].OnClickTopic(false);
         Player.Step();
         var gate = Object.FindObjectOfType<StickerMathGateForFreeUser>();

@@ -84,7 +84,9 @@ public class JalnenixConfigL1
 [Serializable]
 public class JalnenixConfigAPI
 {
-    // "min-max" age.
+    public const string KEY_RANGE_VERIFY_AGE_FREE_USER_MATH_NEW = "BABICLASS_RANGE_VERIFY_AGE_FREE_USER_MATH_NEW";
+
+    // "min-max" age, from the remote config's KEY_RANGE_VERIFY_AGE_FREE_USER_MATH_NEW.
     public string rangeVerifyAgeFreeUserMathNew = "";
 }
 
