@@ -186,7 +186,7 @@ public class ApiTests : AppTest
         Assert.Equal((1101, true), Await<(int, bool)>(cb => Api.ApiGetListPartNgam(1101, (id, ok) => cb((id, ok)))));
         Assert.Equal(new[] { 2111, 2112 }, LessonAndPartIdentity.partIdentityNgam.Select(p => p.partIdentity));
         Assert.True(Await(Api.TaskGetListGameNgam(2112)));
-        Assert.Equal(new[] { 3004 }, DataManager.Instance.lessonDataNgam.data.games.Select(g => g.id));
+        Assert.Equal(new[] { 3007 }, DataManager.Instance.lessonDataNgam.data.games.Select(g => g.id));
         Assert.True(Await<bool>(cb => Api.ApiTeacherCommentReport(cb)));
         Assert.Equal("Well done! Keep practising every day.", Api.teacherComment.data.comment);
 
@@ -224,7 +224,7 @@ public class ApiTests : AppTest
         LoadFirstScene();
         SignIn("demo", "demo1234");
         Assert.True(Await(Api.TaskGetConfig(Api.deviceID, "0", "0", Api.platform)));
-        Assert.Equal(new[] { "BABICLASS_IS_ON_EVENT_TET2025", "BABICLASS_DAYS_NOTI_TET_2025" }, Api.dataConfig.data.configs.Select(c => c.key));
+        Assert.Equal(new[] { "BABICLASS_IS_ON_EVENT_TET2025", "BABICLASS_DAYS_NOTI_TET_2025", "BABICLASS_RANGE_VERIFY_AGE_FREE_USER_MATH_NEW" }, Api.dataConfig.data.configs.Select(c => c.key));
         Assert.False(Api.IsShowLiXiTetEvent());
         Assert.True(Await(Api.TaskGetNotification()));
         Assert.Contains("Welcome!", PlayerPrefs.GetString(DataNotification.KEY_NOTIFICATION));

@@ -205,17 +205,14 @@ public class OnboardingTests : AppTest
     {
         LoadFirstScene();
         int user = SignIn("demo", "demo1234");
-        Load(Define.SCENE_HOME);
-        var home = Find<HomeUIManager>();
-        RunUntil(() => Field<GameObject>(home, "_panelHome").activeSelf);
-        Assert.True(Field<GameObject>(home, "_panelLoading").activeSelf);
         Assert.True(Await<bool>(cb => APIRequest.instance.ApiGetListLevelSchool(cb)));
         (Config.week, Config.currentUnitName) = (3, "Family");
-        var dispatcher = IxtaNix.EventDispatcher.Instance;
-        dispatcher.PostEvent(EventID.HOME_SHOW_INFO_LEVEL);
+        Load(Define.SCENE_HOME);
+        var home = Find<HomeUIManager>();
+        // Once the profile has loaded, HomeManager has the home leave loading and show the level, lists and gift.
+        RunUntil(() => Field<GameObject>(home, "_panelHome").activeSelf);
+        Assert.False(Field<GameObject>(home, "_panelLoading").activeSelf);
         Assert.Equal(("Level 1", "WEEK 3 - Family"), (Field<TMP_Text>(home, "_txtLevel").text, Field<TMP_Text>(home, "_txtTitle").text));
-        dispatcher.PostEvent(EventID.HOME_SHOW_GIFT);
-        dispatcher.PostEvent(EventID.HOME_SHOW_TOP_UI);
         Player.Run(0.2f);
         Assert.True(Field<GameObject>(home, "_giftHome").activeSelf);
         Assert.Equal(DEFINE.isCompleteL1ByMKT(), Field<GameObject>(home, "_giftPart").activeSelf);
@@ -223,6 +220,7 @@ public class OnboardingTests : AppTest
 
         Backend.SetVipDays(user, 0, 30);
         Assert.True(Await<bool>(cb => APIRequest.instance.ApiUserInfo(user.ToString(), cb)));
+        var dispatcher = IxtaNix.EventDispatcher.Instance;
         dispatcher.PostEvent(EventID.HOME_SHOW_GIFT);
         dispatcher.PostEvent(EventID.HOME_SHOW_TOP_UI);
         Player.Run(0.2f);
@@ -382,8 +380,8 @@ public class OnboardingTests : AppTest
     public void BenefitBannerOpensTheRegisterSceneWhoseQuitAndSuccessLeadHome()
     {
         LoadFirstScene();
-        Await(APIRequest.instance.TaskGetPopupMKT());
         Load(Define.SCENE_HOME);
+        // No pop-up list is kept yet: the footer fetches the server's.
         var footer = Find<AdjustMKTPopup.BannerFooter>();
         RunUntil(() => Field<AudioSource>(footer, "audioSource").clip != null);
         Assert.True(footer.gameObject.activeSelf);
@@ -403,6 +401,23 @@ public class OnboardingTests : AppTest
         RunUntil(() => Scene == Define.SCENE_HOME);
         Assert.Equal(DateTime.Now.ToShortDateString(), PlayerPrefs.GetString(BenefitClass.KEY_TIME_SHOW_POPUP_BENEFIT));
         Assert.Equal(BenefitClass.BENEFIT_SOUCRE.None, BenefitClass.source);
+    }
+
+    [Fact]
+    public void OnceTheEnglishHomesProfileLoadsOnlyAVipClassUserGetsTheStudyReminders()
+    {
+        Load(Define.SCENE_FIRST_SCENE);
+        var pending = Field<GameNotificationsManager>(CasePushNotificationCtrls.instance, "manager").PendingNotifications;
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiCreateNewUser(cb)));
+        int user = PlayerPrefs.GetInt(DataInfo.KEY_USER_ID);
+        Load(Define.SCENE_HOME);
+        RunUntil(() => !Field<GameObject>(Find<HomeUIManager>(), "_panelLoading").activeSelf);
+        Assert.Empty(pending);
+        Backend.SetVipDays(user, 0, 30);
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiUserInfo(user.ToString(), cb)));
+        Load(Define.SCENE_HOME);
+        RunUntil(() => pending.Count > 0);
+        Assert.Equal(Enumerable.Repeat("us_1", 30), pending.Select(p => p.Notification.Data));
     }
 
     [Fact]
