@@ -26,9 +26,9 @@ public static partial class SceneTable
         Player.RegisterScene("School_FirstScene", () =>
         {
             Dispatchers();
-            Player.Spawn<DataManager>()._homeLessonCurrentSchool = new QuanoLio.LessonInfoSchool();
+            Player.Spawn<DataManager>();
             Player.Spawn<SoundManager>();
-            Player.Spawn<APIRequest>().profileUser = new ProfileUser();
+            Player.Spawn<APIRequest>();
             Player.Spawn<ReloadSceneOnKeyDown>();
         });
     }

@@ -91,7 +91,7 @@ public partial class APIRequest : MonoBehaviour
     /// <summary>The week the class has reached: the last week of the loaded units.</summary>
     private void GetMaxLessonIndexWeekly()
     {
-        DataManager.Instance.ixtaNixConfig.week = allUnit?.data?.Max(x => x.info.weekIndex) ?? 0;
+        DataManager.Instance.ixtaNixConfig.week = allUnit?.data?.Count > 0 ? allUnit.data.Max(x => x.info.weekIndex) : 0;
     }
 
     /// <summary>The week shown is the week reached, unless the learner picked another.</summary>

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 
 // Remote config, notifications and marketing responses (Newtonsoft.Json).
 
-/// <summary>Remote config as APIRequest.dataConfig holds it.</summary>
-[Serializable]
+/// <summary>Remote config as APIRequest.dataConfig holds it. Not [Serializable]: null until loaded, as DEFINESchool.GetTimeCurrent checks.</summary>
 public class DataConfig
 {
     public DataConfigInfo data;

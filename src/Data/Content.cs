@@ -3,8 +3,7 @@ using System.Collections.Generic;
 
 // Lesson content responses: levels, units, lessons, parts, games, reports (Newtonsoft.Json).
 
-/// <summary>Level list (API_LIST_LEVEL*).</summary>
-[Serializable]
+/// <summary>Level list (API_LIST_LEVEL*). Not [Serializable]: APIRequest.dataHome is null until loaded, as LevelControllerSchool checks.</summary>
 public class DataHome
 {
     public List<Level> data;
@@ -239,8 +238,7 @@ public class School_RoundDetail
     public string subVn;
 }
 
-/// <summary>Lesson overview (school tutorial).</summary>
-[Serializable]
+/// <summary>Lesson overview (school tutorial). Not [Serializable]: null until fetched, as HomeManagerSchool.OnClickLearnGuide checks.</summary>
 public class DataTutorialSchool
 {
     public int resultCode;

@@ -126,6 +126,7 @@ namespace UnityHost
             foreach (var f in SerializedFields(c.GetType()))
             {
                 var type = f.FieldType;
+                if (!typeof(Object).IsAssignableFrom(type) && f.GetValue(c) == null) f.SetValue(c, Serialized(type, 1));
                 if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || f.GetValue(c) as Object != null) continue;
                 if (type == typeof(GameObject))
                     f.SetValue(c, Child(c, f.Name).gameObject);
@@ -150,6 +151,24 @@ namespace UnityHost
                     f.SetValue(c, asset);
                 }
             }
+        }
+
+        /// <summary>
+        /// What Unity's serializer gives a field of a [Serializable] class of the app: an instance whose strings are
+        /// empty, lists and arrays empty and nested serializable classes created, down to its depth limit (10); else null.
+        /// </summary>
+        static object Serialized(Type type, int depth)
+        {
+            if (depth > 10 || !type.IsClass || type.IsAbstract || typeof(Object).IsAssignableFrom(type) || type.Assembly == typeof(object).Assembly
+                || !type.IsDefined(typeof(SerializableAttribute), false) || type.GetConstructor(Type.EmptyTypes) == null) return null;
+            var value = Activator.CreateInstance(type);
+            foreach (var f in SerializedFields(type).Where(f => f.GetValue(value) == null))
+            {
+                var t = f.FieldType;
+                f.SetValue(value, t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
+                    : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t) : Serialized(t, depth + 1));
+            }
+            return value;
         }
 
         static Transform Child(Component c, string name)
