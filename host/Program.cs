@@ -1,10 +1,13 @@
 // The start: plays the Unity player's part for the app, headless, driven by commands on standard input.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using UnityHost;
 using Object = UnityEngine.Object;
 
@@ -17,7 +20,7 @@ public static class Program
     {
         using var server = StartBackend();
         SceneTable.Register();
-        SceneManager.LoadScene(args.Length > 0 ? args[0] : "School_FirstScene");
+        SceneManager.LoadScene(args.Length > 0 ? args[0] : Define.SCENE_FIRST_SCENE);
         Player.Run(1f);
         string line;
         while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
@@ -54,9 +57,11 @@ public static class Program
             case "scene": SceneManager.LoadScene(rest); Player.Step(); return true;
             case "show": Show(rest); return true;
             case "call": Call(rest); break;
+            case "click": Click(rest); break;
+            case "drag": Drag(rest); break;
             case "set": Set(rest); break;
             case "post": Post(rest); break;
-            default: Console.WriteLine("? commands: call, set, post, wait, key, show, scene, quit"); return true;
+            default: Console.WriteLine("? commands: call, click, drag, set, post, wait, key, show, scene, quit"); return true;
         }
         Player.Step();
         return true;
@@ -67,13 +72,29 @@ public static class Program
             .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.FullName == name || t.Name == name)
         ?? throw new ArgumentException("no type " + name);
 
-    static Component Active(Type type) =>
-        Object.FindObjectsOfType<Component>().FirstOrDefault(type.IsInstanceOfType) ?? throw new ArgumentException("no active " + type.Name);
+    /// <summary>The active objects in `show` order: each root object, then its children depth first.</summary>
+    static IEnumerable<Transform> Shown(Transform t) => t.gameObject.activeSelf ? t.Cast<Transform>().SelectMany(Shown).Prepend(t) : Enumerable.Empty<Transform>();
+    static IEnumerable<Transform> Shown() => Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(Shown);
+
+    /// <summary>The n-th (from 1, in `show` order) of what "word#n" names; "word" is the first.</summary>
+    static T Nth<T>(string wordAndIndex, Func<string, IEnumerable<T>> find)
+    {
+        var parts = wordAndIndex.Split('#');
+        int n = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+        return find(parts[0]).Skip(n - 1).FirstOrDefault() ?? throw new ArgumentException("no active " + wordAndIndex);
+    }
+
+    /// <summary>The active component named "Type" or "Type#n".</summary>
+    static Component Active(string typeAndIndex) =>
+        Nth(typeAndIndex, name => Shown().SelectMany(t => t.gameObject.GetComponents<Component>()).Where(FindType(name).IsInstanceOfType));
+
+    /// <summary>The active object named "NAME" or "NAME#n".</summary>
+    static GameObject Named(string nameAndIndex) => Nth(nameAndIndex, name => Shown().Where(t => t.name == name).Select(t => t.gameObject));
 
     static (Component target, string member) Target(string typeDotMember)
     {
         int dot = typeDotMember.LastIndexOf('.');
-        return (Active(FindType(typeDotMember.Substring(0, dot))), typeDotMember.Substring(dot + 1));
+        return (Active(typeDotMember.Substring(0, dot)), typeDotMember.Substring(dot + 1));
     }
 
     static object Convert(string text, Type type) =>
@@ -88,6 +109,40 @@ public static class Program
         var result = method.Invoke(target, args);
         if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
         else if (method.ReturnType != typeof(void)) Console.WriteLine(result);
+    }
+
+    /// <summary>A tap on the named object's Button: its onClick, when the button is enabled and interactable, as Unity's Button does.</summary>
+    static void Click(string name)
+    {
+        var button = Named(name).GetComponent<Button>() ?? throw new ArgumentException(name + " holds no Button");
+        if (!button.isActiveAndEnabled || !button.interactable) throw new ArgumentException(name + " does not take taps now");
+        button.onClick.Invoke();
+    }
+
+    /// <summary>
+    /// A finger on NAME moved over TARGET and lifted there: down, drag (by the distance between them) and end drag on NAME,
+    /// with the drop on TARGET between them, and up; each goes to the first object up the hierarchy that handles it.
+    /// </summary>
+    static void Drag(string rest)
+    {
+        var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        GameObject item = Named(words[0]), target = Named(words[1]);
+        var data = new PointerEventData { pointerDrag = item, delta = target.transform.position - item.transform.position };
+        Send<IPointerDownHandler>(item, h => h.OnPointerDown(data));
+        Send<IDragHandler>(item, h => h.OnDrag(data));
+        Send<IDropHandler>(target, h => h.OnDrop(data));
+        Send<IEndDragHandler>(item, h => h.OnEndDrag(data));
+        Send<IPointerUpHandler>(item, h => h.OnPointerUp(data));
+    }
+
+    static void Send<T>(GameObject g, Action<T> handle)
+    {
+        for (var t = g.transform; t != null; t = t.parent)
+        {
+            var handlers = t.GetComponents<Component>().OfType<T>().ToList();
+            handlers.ForEach(handle);
+            if (handlers.Count > 0) return;
+        }
     }
 
     /// <summary>Types into the input field held in that field: its text setter raises the change events.</summary>
@@ -117,7 +172,7 @@ public static class Program
     {
         if (typeName != "")
         {
-            var target = Active(FindType(typeName));
+            var target = Active(typeName);
             for (var t = target.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     Console.WriteLine($"{f.Name} = {Describe(f.GetValue(target))}");
