@@ -13,14 +13,6 @@ public static partial class SceneTable
 {
     static GameObject Obj(string name, Transform parent, params Type[] components) => Player.Spawn(name, parent, components);
 
-    /// <summary>An inactive child holding templates that are instantiated active, as prefab assets would be.</summary>
-    static Transform Prefabs(Component owner)
-    {
-        var holder = Obj("prefabs", owner.transform);
-        holder.SetActive(false);
-        return holder.transform;
-    }
-
     static T Template<T>(Transform gameRoot, int platform, List<GameObject> gameType) where T : Component
     {
         var game = Player.Spawn<T>("Game" + platform, gameRoot);

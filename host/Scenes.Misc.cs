@@ -23,6 +23,7 @@ public static partial class SceneTable
         {
             Dispatchers();
             Player.Spawn<CategoryManager>();
+            Player.Spawn<IxtaNix.CategoriesBuyVipPanel>("BuyVipPopup");
             var detail = Player.Spawn<CategoryControllerByType>();
             detail.gameObject.SetActive(false);
             detail.Hold("itemVideoAndStory", false, typeof(CategoryItem));

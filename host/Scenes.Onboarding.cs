@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Benefit;
 using IxtaNix;
 using TMPro;
@@ -20,7 +19,8 @@ public static partial class SceneTable
 
     static partial void RegisterOnboarding()
     {
-        Player.RegisterScene(Define.SCENE_FIRST_SCENE, () =>
+        // The start; SplashScene, loaded after two hours away, holds the same.
+        foreach (var scene in new[] { Define.SCENE_FIRST_SCENE, Define.SCENE_SPLASH }) Player.RegisterScene(scene, () =>
         {
             Dispatchers();
             Player.Spawn<DataManager>();
@@ -35,20 +35,28 @@ public static partial class SceneTable
             var snap = Player.Spawn<HorizontalScrollSnap>("HScr", main.transform);
             for (int i = 0; i < 5; i++) Player.Spawn("Page" + i, snap.transform);
             Set(main, "HScr", snap);
+            snap.OnSelectionPageChangedEvent.AddListener(page => main.NextScreen());
             var login = Player.Spawn<OnboardingLogin>("Login", root);
-            var account = Panel<OnboardingLoginByAccount>(login, "_panelLoginByAccount");
-            Hidden(account, "_error").AddComponent<TextMeshProUGUI>();
+            var account = login.Hold("_panelLoginByAccount", false, typeof(OnboardingLoginByAccount)).GetComponent<OnboardingLoginByAccount>();
+            account.Hold("_error", false, typeof(TextMeshProUGUI));
             Set(account, "showHidePassword", new List<Button> { Player.Spawn<Button>("Show", account.transform), Player.Spawn<Button>("Hide", account.transform) });
-            var phone = Panel<OnboardingForgotStepPhone>(login, "_panelLoginByPhone");
+            var phone = login.Hold("_panelLoginByPhone", false, typeof(OnboardingForgotStepPhone)).GetComponent<OnboardingForgotStepPhone>();
             (phone.panelOTP = Player.Spawn("panelOTP", phone.transform)).SetActive(false);
-            var code = Panel<OnboardingActiveCode>(login, "_panelActiveCode");
+            var code = login.Hold("_panelActiveCode", false, typeof(OnboardingActiveCode)).GetComponent<OnboardingActiveCode>();
+            Set(code, "_panelMain", code.gameObject);
             foreach (var result in new[] { "_panelActiveFail", "_panelActiveSuccess", "_panelOldCode", "_panelConfirmPhone" })
-                Hidden(code, result);
+                code.Hold(result, false);
             login.gameObject.SetActive(false);
             var register = Player.Spawn<OnboardingRegister>("Register", root);
             var trial = Player.Spawn<TrialPhoneInputValidateController>("phoneInput", register.transform);
             (trial.panelOTP = Player.Spawn("panelOTP", trial.transform)).SetActive(false);
             register.gameObject.SetActive(false);
+        });
+
+        Player.RegisterScene(Define.SCENE_SHOW_LOADING_MAIN, () =>
+        {
+            Dispatchers();
+            Player.Spawn<ShowLoadingController>();
         });
 
         Player.RegisterScene(Define.SCENE_HOME, () =>
@@ -57,16 +65,25 @@ public static partial class SceneTable
             Player.Spawn<DataManager>();
             Player.Spawn<APIRequest>();
             Player.Spawn<SoundManager>();
-            var prefabs = Player.Spawn("Prefabs", null);
-            prefabs.SetActive(false);
+            var prefabs = Prefabs();
             var home = Player.Spawn("Home", null, typeof(HomeUIManager), typeof(LoadingController)).GetComponent<HomeUIManager>();
             foreach (var panel in new[] { "_panelHome", "_panelPart", "_panelShop", "_giftHome", "_giftPart" })
-                Hidden(home, panel);
-            Hidden(home, "_btnHoliday").AddComponent<TextMeshProUGUI>();
-            Set(home, "_holidayEventPopup", Player.Spawn<TetEventPopupMenu>("HolidayPopup", prefabs.transform).gameObject);
-            Set(home, "_UIListsFree", new List<GameObject> { Hidden(home, "FreeList") });
-            Set(home, "_UIListVip", new List<GameObject> { Hidden(home, "VipList") });
-            Player.Spawn<HomeManager>().PanelParentLock = ParentGate(prefabs.transform);
+                home.Hold(panel, false);
+            home.Hold("_btnHoliday", false, typeof(TextMeshProUGUI));
+            Set(home, "_holidayEventPopup", Player.Spawn<TetEventPopupMenu>("HolidayPopup", prefabs).gameObject);
+            // The buy-VIP pop-ups, each the app's class made for it; the flash-sale ones open while a flash sale is on.
+            foreach (var (field, popup) in new[] { ("_popupFull", typeof(PopupFullStickerClass)), ("_popupFullFlashSale", typeof(GameBuyVipPanelFlashSale)),
+                ("_popupOpenVip", typeof(RegisterMHBLFromStickerClass)), ("_popupUnlockFlashSale", typeof(RegisterMHBLFromStickerClassFlashSale)) })
+                Set(home, field, Player.Spawn(field, prefabs, popup));
+            foreach (var (field, name) in new[] { ("_UIListsFree", "FreeList"), ("_UIListVip", "VipList") })
+            {
+                var list = Player.Spawn(name, home.transform);
+                list.SetActive(false);
+                Set(home, field, new List<GameObject> { list });
+            }
+            Player.Spawn<HomeManager>().PanelParentLock = ParentGate(prefabs);
+            Player.Spawn<BenefitPopupController>("BenefitPopup");
+            Player.Spawn("ScrollView", null, typeof(MyScrollRect), typeof(WheelRotatingManager), typeof(MeshRenderer), typeof(BackGroundRepeat));
             Player.Spawn<AdjustMKTPopup.BannerFooter>();
             Player.Spawn<BenefitSettingCtrl>();
         });
@@ -93,23 +110,5 @@ public static partial class SceneTable
             Player.Spawn<Button>(key, gate.Input.transform);
         gate.NUM = Enumerable.Range(1, 3).Select(i => Player.Spawn<Text>("Num" + i, gate.transform)).ToList();
         return gate.gameObject;
-    }
-
-    /// <summary>A hidden child, held in that field of its parent if it has one.</summary>
-    static GameObject Hidden(Component parent, string field)
-    {
-        var child = Player.Spawn(field, parent.transform);
-        child.SetActive(false);
-        if (parent.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic) != null) Set(parent, field, child);
-        return child;
-    }
-
-    /// <summary>A sub-panel held in a GameObject field of its parent panel, hidden until opened.</summary>
-    static T Panel<T>(Component parent, string field) where T : Component
-    {
-        var panel = Player.Spawn<T>(field, parent.transform);
-        Set(parent, field, panel.gameObject);
-        panel.gameObject.SetActive(false);
-        return panel;
     }
 }

@@ -111,10 +111,11 @@ public static partial class SceneTable
         _colorNormal = color, _colorSelected = new Color((color.r + 1) / 2, (color.g + 1) / 2, (color.b + 1) / 2), _colorDisable = Grey,
     };
 
-    /// <summary>An inactive holder of the scene's prefabs: each template is active itself, so its copies wake.</summary>
-    static Transform Prefabs()
+    /// <summary>An inactive holder of the scene's prefabs (a root, or under owner): each template is active itself, so its copies wake.</summary>
+    static Transform Prefabs(Component owner = null)
     {
         var holder = new GameObject("Prefabs");
+        holder.transform.SetParent(owner?.transform, false);
         holder.SetActive(false);
         return holder.transform;
     }

@@ -6,6 +6,11 @@ namespace UnityEngine.UI.Extensions
         public int CurrentPage { get; private set; }
         public bool _pointerDown;
 
+        public class SelectionPageChangedEvent : Events.UnityEvent<int> { }
+        Owned<SelectionPageChangedEvent> pageChanged;
+        /// <summary>Raised with the page each time the snap goes to one, as the plug-in's ScreenChange does.</summary>
+        public SelectionPageChangedEvent OnSelectionPageChangedEvent => pageChanged.Get(this);
+
         int Pages
         {
             get
@@ -23,6 +28,7 @@ namespace UnityEngine.UI.Extensions
             CurrentPage = screenIndex;
             var scroll = GetComponent<ScrollRect>();
             if (scroll != null) scroll.horizontalNormalizedPosition = Pages > 1 ? screenIndex / (float)(Pages - 1) : 0f;
+            OnSelectionPageChangedEvent.Invoke(screenIndex);
         }
     }
 }
