@@ -2,7 +2,6 @@ using System.Linq;
 using Game_1_Demo;
 using QuanoLio;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityHost;
@@ -40,16 +39,16 @@ public class GamesTests : AppTest
         return Find<StatusManagerWhilePlayingGame>();
     }
 
-    /// <summary>A round's sticker pauses the game until its Next button is pressed.</summary>
+    /// <summary>A round's sticker pauses the game until its Next button is tapped.</summary>
     static void CloseSticker()
     {
         Assert.True(Player.RunUntil(() => GameObject.Find("mNextButton") != null));
         Assert.Equal(0f, Time.timeScale);
-        GameObject.Find("mNextButton").GetComponent<Button>().onClick.Invoke();
+        Program.Command("click mNextButton");
         Assert.Equal(1f, Time.timeScale);
     }
 
-    /// <summary>Plays the picture choice: per round, the wrong option first where asked, then the right one.</summary>
+    /// <summary>Plays the picture choice with taps: per round, the wrong option first where asked, then the right one.</summary>
     static void ChoosePictures(params bool[] wrongFirst)
     {
         var form = Find<Game1Form>();
@@ -60,26 +59,21 @@ public class GamesTests : AppTest
             int right = data.answers[round].resource.FindIndex(o => o.value);
             if (wrongFirst[round])
             {
-                form.btn[1 - right].onClick.Invoke();
+                Program.Command($"click option{1 - right}");
                 Assert.True(Player.RunUntil(() => form.btn[right].enabled));
             }
-            form.btn[right].onClick.Invoke();
+            Program.Command($"click option{right}");
             CloseSticker();
         }
     }
 
-    /// <summary>Drags a card of the current question onto the target, as the pointer events come.</summary>
-    static void Drop(bool correct)
+    /// <summary>Drags a card of the current question onto the target with a finger (the cards share a name).</summary>
+    static Transform Drop(bool correct)
     {
-        var game = GameKeoThaController.instance;
-        var card = game.transformAns.Cast<Transform>().First(c => c.GetChild(0).GetComponent<Text>().text == correct.ToString()).gameObject;
-        var e = new PointerEventData { pointerDrag = card, delta = new Vector2(5, 5) };
-        var item = card.GetComponent<ItemDragDropGameKeoTha>();
-        item.OnPointerDown(e);
-        item.OnDrag(e);
-        PlaceDropGameKeoTha.instance.OnDrop(e);
-        item.OnEndDrag(e);
-        item.OnPointerUp(e);
+        var cards = GameKeoThaController.instance.transformAns.Cast<Transform>().ToList();
+        int n = cards.FindIndex(c => c.GetChild(0).GetComponent<Text>().text == correct.ToString());
+        Program.Command($"drag card#{n + 1} PlaceVungChon");
+        return cards[n];
     }
 
     [Fact]
@@ -120,8 +114,10 @@ public class GamesTests : AppTest
         ChoosePictures(false, false);
         Assert.True(Player.RunUntil(() => Find<GameKeoThaController>()?.CheckKeoItem == true));
         var game = GameKeoThaController.instance;
-        Drop(false);
+        var wrong = Drop(false);
         Assert.True(game.checkNuaDiem);
+        Player.Run(0.3f);
+        Assert.Equal(wrong.GetComponent<ItemDragDropGameKeoTha>().startPos, wrong.localPosition);
         Assert.True(Player.RunUntil(() => game.CheckKeoItem && !game.LopPhu.activeSelf));
         Drop(true);
         CloseSticker();

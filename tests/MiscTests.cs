@@ -204,15 +204,15 @@ public class MiscTests : AppTest
         Directory.CreateDirectory(Path.Combine(DataPath, "theme"));
         File.Copy(Path.Combine(Server.BackendServer.DefaultDataFolder, "files", "blank.png"), Path.Combine(DataPath, "theme", "bg.png"));
         Api.themeInApp = new ThemeResponse { bgFolder = { bg_Home_long = "/theme/bg.png" } };
-        var scroll = Player.Spawn("home", null, typeof(MyScrollRect), typeof(WheelRotatingManager)).GetComponent<MyScrollRect>();
-        var background = Player.Spawn("bg", null, typeof(MeshRenderer), typeof(BackGroundRepeat));
+        SceneManager.LoadScene(Define.SCENE_HOME);
+        Player.Step();
+        var scroll = Object.FindObjectOfType<MyScrollRect>();
         var wheels = new[] { new GameObject("wheel1").transform, new GameObject("wheel2").transform };
         foreach (var wheel in wheels) scroll.GetComponent<WheelRotatingManager>().AddWheel(wheel);
-        Player.Step();
-        var material = background.GetComponent<MeshRenderer>().material;
+        var material = scroll.GetComponent<MeshRenderer>().material;
         Assert.True(material.mainTexture is Texture2D);
 
-        scroll.horizontalNormalizedPosition = 0.5f;
+        Program.Command("call MyScrollRect.set_horizontalNormalizedPosition 0.5");
         Assert.Equal(0.5f - 0.41f / 5f, material.mainTextureOffset.x, 4);
         Assert.All(wheels, w => Assert.Equal(Quaternion.Euler(0, 0, 7500), w.localRotation));
         Assert.Empty(Player.Exceptions);

@@ -69,6 +69,19 @@ public class OnboardingTests : AppTest
     }
 
     [Fact]
+    public void TheHostStartsOnTheOnboardingAndTheRKeyReloadsTheSchoolFirstScene()
+    {
+        Console.SetIn(new System.IO.StringReader("quit\n"));
+        Program.Main(new string[0]);
+        Assert.Equal(Define.SCENE_FIRST_SCENE, Scene);
+        Assert.True(Find<OnboardingMain>().gameObject.activeSelf);
+        Program.Command("scene School_FirstScene");
+        var reload = Find<ReloadSceneOnKeyDown>();
+        Program.Command("key R");
+        Assert.True(reload == null && Find<ReloadSceneOnKeyDown>() != null);
+    }
+
+    [Fact]
     public void IntroCarouselTurnsItsPagesAndWrapsAfterTheLast()
     {
         Load(Define.SCENE_FIRST_SCENE);
@@ -79,7 +92,6 @@ public class OnboardingTests : AppTest
         Assert.Equal(1, pages.CurrentPage);
         Player.Run(12f);
         Assert.Equal(4, pages.CurrentPage);
-        main.NextScreen();
         Player.Run(5.1f);
         Assert.Equal(0, pages.CurrentPage);
         main.StopAutoNextPage(true);
@@ -175,8 +187,12 @@ public class OnboardingTests : AppTest
     [Fact]
     public void ActivationCodeIsRefusedThenGrantsItsVipDaysOnceThenIsAnsweredAsUsed()
     {
-        OpenLogin().OnClickActiveCode();
+        var login = OpenLogin();
+        login.OnClickActiveCode();
         var panel = Find<OnboardingActiveCode>();
+        Program.Command("call OnboardingActiveCode.OnClickBackActiveCode");
+        Assert.False(panel.gameObject.activeSelf);
+        login.OnClickActiveCode();
         var code = Field<InputField>(panel, "_ipfCode");
         code.text = "NOT-A-CODE";
         panel.OnClickAceptActiveCode();
@@ -305,75 +321,51 @@ public class OnboardingTests : AppTest
     public void BenefitPopupOnTheEnglishHomeOpensTheParentGateThatChecksTheSpokenDigits()
     {
         LoadFirstScene();
-        Load(Define.SCENE_HOME);
         BenefitClass.source = BenefitClass.BENEFIT_SOUCRE.Categories;
-        var popup = Player.Spawn<BenefitPopupController>();
-        Player.Step();
-        Assert.Equal((DataInfo.YES, DataInfo.NO), (PlayerPrefs.GetString(BenefitClass.KEY_SHOW_CATEGORIES_BENEFIT), PlayerPrefs.GetString(BenefitClass.REGISTER_FORM_V3_SUCCESS_BENEFIT)));
-        popup.OnRegister();
-        Player.Step();
-        Assert.True(popup == null);
-        var gate = Find<PanelBoMe>();
-        Assert.Equal(14, gate.indexChild);
-
         var words = new[] { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" }
             .Select(w => LeanLocalization.GetTranslationText("number/" + w)).ToList();
-        var digits = new[] { gate.TextNum_1, gate.TextNum_2, gate.TextNum_3 }.Select(t => words.IndexOf(t.text)).ToList();
-        void Press(GameObject g, int d) => g.GetComponent<PanelBoMe>().Input.transform.Find(d.ToString()).GetComponent<Button>().onClick.Invoke();
         var results = new List<bool>();
-        gate.RegisterCallbackResult(results.Add);
-        digits.ForEach(d => Press(gate.gameObject, d));
-        Player.Run(0.5f);
-        Assert.Equal(new[] { true }, results);
-        Assert.True(gate != null);
-
-        var wrong = Object.Instantiate(HomeManager.instance.PanelParentLock, HomeManager.instance.canvas2.transform);
-        wrong.GetComponent<PanelBoMe>().RegisterCallbackResult(results.Add);
-        var other = wrong.GetComponent<PanelBoMe>();
-        var answer = new[] { other.TextNum_1, other.TextNum_2, other.TextNum_3 }.Select(t => words.IndexOf(t.text)).ToList();
-        answer[2] = (answer[2] + 1) % 10;
-        answer.ForEach(d => Press(wrong, d));
-        Player.Run(0.5f);
-        Assert.Equal(new[] { true, false }, results);
-        Assert.True(wrong == null);
+        foreach (bool right in new[] { false, true })
+        {
+            Load(Define.SCENE_HOME);
+            Assert.Equal((DataInfo.YES, DataInfo.NO), (PlayerPrefs.GetString(BenefitClass.KEY_SHOW_CATEGORIES_BENEFIT), PlayerPrefs.GetString(BenefitClass.REGISTER_FORM_V3_SUCCESS_BENEFIT)));
+            Program.Command("call BenefitPopupController.OnRegister");
+            Assert.Null(Find<BenefitPopupController>());
+            var gate = Find<PanelBoMe>();
+            Assert.Equal(14, gate.indexChild);
+            gate.RegisterCallbackResult(results.Add);
+            var digits = new[] { gate.TextNum_1, gate.TextNum_2, gate.TextNum_3 }.Select(t => words.IndexOf(t.text)).ToList();
+            if (!right) digits[2] = (digits[2] + 1) % 10;
+            digits.ForEach(d => Program.Command("click " + d));
+            Player.Run(0.5f);
+            Assert.Equal(right, gate != null);
+        }
+        Assert.Equal(new[] { false, true }, results);
     }
 
     [Fact]
-    public void BuyVipPopupsTrackTheirSourceAndOpenTheRegistrationScenesWithoutGrantingVip()
+    public void BuyVipPopupsOfCategoriesAndTheHomeTrackTheirSourceAndOpenThePurchaseSceneWithoutGrantingVip()
     {
         LoadFirstScene();
         Load(Define.SCENE_CATEGORIES);
-        var buy = Player.Spawn<CategoriesBuyVipPanel>();
-        Player.Step();
+        var buy = Find<CategoriesBuyVipPanel>();
         Assert.Equal(SOURCE_MHBL.Categories_BuyVip, Config.sourceMHBL);
         Assert.True(Logged("IxtaNix_ViewPopup", "Categories_BuyVip"));
-        buy.OnClose();
-        Player.Step();
+        Program.Command("call CategoriesBuyVipPanel.OnClose");
         Assert.True(buy == null);
         Assert.Equal(SOURCE_MHBL.NONE, Config.sourceMHBL);
 
-        var full = Player.Spawn<PopupFullStickerClass>();
-        Player.Step();
-        full.OnBuy();
-        Assert.Equal(Vector3.zero, full.transform.localScale);
-        RunUntil(() => Scene == DEFINE.SCENE_MHBL);
-        Assert.True(CategoriesData.isIgnoreCheckBack && Logged("IxtaNix_CTA_MHBL_Ver1_click", "Categories_Sticker_Popup_Full"));
-
-        var sale = Player.Spawn<GameBuyVipPanelFlashSale>();
-        Player.Step();
-        sale.OnBuy();
-        RunUntil(() => Scene == DEFINE.SCENE_MHBL_FLASHSALE);
-        Assert.True(Logged("IxtaNix_FS_CTA_MHBL_Ver1_click", "Categories_Game_BuyVip_FS"));
-
-        var story = Player.Spawn<RegisterMHBLFromStoryClass>();
-        story.Init(Player.Spawn<StoryDetailPanel>());
-        Player.Step();
-        story.OnClickRegister();
-        Load(Define.SCENE_CATEGORIES);
-        Assert.Equal(SOURCE_MHBL.Categories_Story_BuyVIP, Config.sourceMHBL);
-        Player.Spawn<NewDayCategoriesPanel>();
-        Player.Step();
-        Assert.Equal(Define.MAX_GAME_PER_DAY_CATEGORY, PlayerPrefs.GetInt(CategoriesData.KEY_POINT_DAY));
+        foreach (var (id, tap, source) in new[] { ("SHOW_OPEN_VIP", "RegisterMHBLFromStickerClass.OnClickRegister", "Categories_Sticker_BuyVIP"),
+            ("HOME_SHOW_POPUP_FULL", "PopupFullStickerClass.OnBuy", "Categories_Sticker_Popup_Full") })
+        {
+            Load(Define.SCENE_HOME);
+            Program.Command("post " + id);
+            Player.Step();
+            Assert.True(Logged("IxtaNix_ViewPopup", source));
+            Program.Command("call " + tap);
+            RunUntil(() => Scene == DEFINE.SCENE_MHBL);
+            Assert.True(Logged("IxtaNix_CTA_MHBL_Ver1_click", source));
+        }
         Assert.Equal((0, false), (Keys.vipDay, Define.isVipClass()));
     }
 

@@ -161,6 +161,33 @@ public class SchoolTests : AppTest
     }
 
     [Fact]
+    public void TheSecondPartRowTappedThroughTheHostOpensPracticeWithItsOwnGames()
+    {
+        Score(SignIn(), 1001, 2011, 80);
+        Downloaded(1001);
+        OpenHome();
+        Program.Command("call LessonSchool.OnClickLesson");
+        WaitForParts();
+        Program.Command("call HomePartSchool#2.OnClickPart");
+        Until(() => Scene == "LorrorixSchoolGame");
+        Assert.Equal((2012, "PRACTICE"), (DataManager.Instance.getIdPart(), DataManager.Instance.getPartCode()));
+        Assert.Equal(new[] { 3002, 3003 }, APIRequest.instance.dataListGame.games.Select(g => g.id));
+    }
+
+    [Fact]
+    public void TheAllLessonListStraightAfterSigningInOpensALessonsDownloadAndGoesBack()
+    {
+        SignIn();
+        OpenHome();
+        Program.Command("scene School_AllLesson");
+        Until(() => All<AllLessonItem>().Length > 0);
+        Program.Command("call AllLessonItem#2.OnClickLesson");
+        Until(() => Shown(Find<AllLessonControllerSchool>(), "_panelDownload"));
+        Program.Command("call AllLessonControllerSchool.OnClickBack");
+        Until(() => Scene == "School_Home");
+    }
+
+    [Fact]
     public void ALessonNotYetDownloadedShowsTheDownloadPanelInsteadOfItsParts()
     {
         SignIn();
