@@ -29,7 +29,7 @@ public class MiscTests : AppTest
         CategoryPointData.idStepCompleted = new List<int> { 2, 102 };
         SceneManager.LoadScene(Define.SCENE_CATEGORIES);
         // The screen fetches the server's categories: a video one and a story one.
-        Assert.True(Player.RunUntil(() => Api.dataCategories != null && Player.RequestsInFlight == 0));
+        Assert.True(Player.RunUntil(() => Api.dataCategories.resultCode == 1 && Player.RequestsInFlight == 0));
         Player.Step();
         Assert.True(Child(CategoryManager.Instance, "btnVideo").activeSelf && Child(CategoryManager.Instance, "btnStory").activeSelf);
 
@@ -197,15 +197,15 @@ public class MiscTests : AppTest
         Directory.CreateDirectory(Path.Combine(DataPath, "theme"));
         File.Copy(Path.Combine(Server.BackendServer.DefaultDataFolder, "files", "blank.png"), Path.Combine(DataPath, "theme", "bg.png"));
         Api.themeInApp = new ThemeResponse { bgFolder = { bg_Home_long = "/theme/bg.png" } };
-        var scroll = Player.Spawn("home", null, typeof(MyScrollRect), typeof(WheelRotatingManager)).GetComponent<MyScrollRect>();
-        var background = Player.Spawn("bg", null, typeof(MeshRenderer), typeof(BackGroundRepeat));
+        SceneManager.LoadScene(Define.SCENE_HOME);
+        Player.Step();
+        var scroll = Object.FindObjectOfType<MyScrollRect>();
         var wheels = new[] { new GameObject("wheel1").transform, new GameObject("wheel2").transform };
         foreach (var wheel in wheels) scroll.GetComponent<WheelRotatingManager>().AddWheel(wheel);
-        Player.Step();
-        var material = background.GetComponent<MeshRenderer>().material;
+        var material = scroll.GetComponent<MeshRenderer>().material;
         Assert.True(material.mainTexture is Texture2D);
 
-        scroll.horizontalNormalizedPosition = 0.5f;
+        Program.Command("call MyScrollRect.set_horizontalNormalizedPosition 0.5");
         Assert.Equal(0.5f - 0.41f / 5f, material.mainTextureOffset.x, 4);
         Assert.All(wheels, w => Assert.Equal(Quaternion.Euler(0, 0, 7500), w.localRotation));
         Assert.Empty(Player.Exceptions);

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 // Remote config, notifications and marketing responses (Newtonsoft.Json).
 
-/// <summary>Remote config as API_GET_CONFIG returns it and APIRequest.dataConfig holds it.</summary>
-[Serializable]
+/// <summary>Remote config as API_GET_CONFIG returns it and APIRequest.dataConfig holds it. Not [Serializable]: null until
+/// loaded, as DEFINESchool.GetTimeCurrent checks.</summary>
 public class DataCMS
 {
     public int code;
