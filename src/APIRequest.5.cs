@@ -236,30 +236,32 @@ public partial class APIRequest : MonoBehaviour
     /// <summary>Fills school_PartInfo: the part's sticker background and each step's audio and round stickers.</summary>
     public async UniTask<bool> TaskGetSchoolPartStikerBg(int partId)
     {
-        using (UnityWebRequest www = new UnityWebRequest(LocalPathUtils.API_SCHOOL_PART_INFO, UnityWebRequest.kHttpVerbPOST))
-        {
-            www.SetRequestHeader("partId", partId.ToString());
-            www.SetRequestHeader("lang", GetLanguageString());
-            www.SetRequestHeader("product", "babischool");
-            www.downloadHandler = new DownloadHandlerBuffer();
-            www.timeout = 20;
-            await www.SendWebRequest();
-            if (www.isNetworkError || www.isHttpError)
-            {
-                Debug.Log(www.error + LocalPathUtils.API_SCHOOL_PART_INFO);
-                return false;
-            }
-            school_PartInfo = JsonConvert.DeserializeObject<School_PartInfo>(www.downloadHandler.text);
-            return IsValidPartInfo(partId);
-        }
+        string text = await PostSchool(LocalPathUtils.API_SCHOOL_PART_INFO, "partId", partId);
+        if (text == null)
+            return false;
+        school_PartInfo = JsonConvert.DeserializeObject<School_PartInfo>(text);
+        return IsValidPartInfo(partId);
     }
 
     /// <summary>Fills dataTutorialSchool: the lesson's guide (video, PDF, target, vocabulary, finish sticker).</summary>
     public async UniTaskVoid TaskGetTutorialSchool(int lessonId, Action<bool> callback)
     {
-        using (UnityWebRequest www = new UnityWebRequest(LocalPathUtils.API_SCHOOL_TUTORIAL, UnityWebRequest.kHttpVerbPOST))
+        string text = await PostSchool(LocalPathUtils.API_SCHOOL_TUTORIAL, "lessonId", lessonId);
+        if (text == null)
         {
-            www.SetRequestHeader("lessonId", lessonId.ToString());
+            callback(false);
+            return;
+        }
+        dataTutorialSchool = JsonConvert.DeserializeObject<DataTutorialSchool>(text);
+        callback(IsValidLessonOverview(lessonId));
+    }
+
+    /// <summary>A school content request with the id in its header: the answer's text, or null when it failed.</summary>
+    private async UniTask<string> PostSchool(string url, string idHeader, int id)
+    {
+        using (UnityWebRequest www = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST))
+        {
+            www.SetRequestHeader(idHeader, id.ToString());
             www.SetRequestHeader("lang", GetLanguageString());
             www.SetRequestHeader("product", "babischool");
             www.downloadHandler = new DownloadHandlerBuffer();
@@ -267,12 +269,10 @@ public partial class APIRequest : MonoBehaviour
             await www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError)
             {
-                Debug.Log(www.error + LocalPathUtils.API_SCHOOL_TUTORIAL);
-                callback(false);
-                return;
+                Debug.Log(www.error + url);
+                return null;
             }
-            dataTutorialSchool = JsonConvert.DeserializeObject<DataTutorialSchool>(www.downloadHandler.text);
-            callback(IsValidLessonOverview(lessonId));
+            return www.downloadHandler.text;
         }
     }
 
