@@ -449,9 +449,8 @@ public partial class APIRequest : MonoBehaviour
 
     }
     /// <summary>
-    /// Despite the log text and the return value, this reports through the callback. The callback
-    /// gets false on a request error and true on success, once reportMath holds the report. The
-    /// returned bool is never set to true.
+    /// Despite the log text, this fetches the math report. The callback and the returned bool
+    /// get false on a request error and true on success, once reportMath holds the report.
     /// </summary>
     public async UniTask<bool> TaskGetMathReport(string lessonId, string profileId, System.Action<bool> callback)
     {
@@ -485,6 +484,7 @@ public partial class APIRequest : MonoBehaviour
                 {
                     string s = www.downloadHandler.text;
                     DataManager.Instance.reportMath.Init(s);
+                    isSuccess = true;
                     callback(true);
                 }
             }
@@ -845,7 +845,7 @@ public partial class APIRequest : MonoBehaviour
     /// <summary>
     /// Sends the sign-in to the phone endpoint when types is the phone type, and to the Google
     /// endpoint otherwise. Only the matching field, user name or phone, is added. The callback's
-    /// first argument is always 0, so success can only be told apart by the message.
+    /// first argument is 1 on success and 0 otherwise.
     /// </summary>
     public IEnumerator SollabexTH_LoginService(string userName, string phoneNumbers, string token, int types, string fullName, string grade, System.Action<int, string> callback)
     {
@@ -904,7 +904,7 @@ public partial class APIRequest : MonoBehaviour
                     DataManager.Instance.jalnenixKeyProfile.profileid = userInfo.users[0].id.ToString();
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
                     DataManager.Instance.ixtaNixConfig.ReadData(userInfo);
-                    callback(0, response.message);
+                    callback(1, response.message);
                 }
                 else
                 {

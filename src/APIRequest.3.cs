@@ -799,7 +799,7 @@ public partial class APIRequest : MonoBehaviour
         form.AddField("userid", userId);
         form.AddField("type_user", typeUser);
         form.AddField("type_gate", typeGate);
-        UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_CHECK_USING_CODE_B2B, form);
+        UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_SAVE_TYPE_USER, form);
         www.SetRequestHeader("lang", GetLanguageString());
         await www.SendWebRequest();
         if (www.isNetworkError || www.isHttpError)

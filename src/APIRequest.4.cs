@@ -785,7 +785,12 @@ public partial class APIRequest : MonoBehaviour
                             if (!IsVIPClass() && unit.info.levelId == 124 && unit.info.weekIndex == 0)
                             {
                                 var listPartLock = DataManager.Instance.ixtaNixConfig.listPartLock;
-                                return unit.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()) && !listPartLock.Contains(m.id.ToString()));
+                                var unlockedLesson = unit.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()) && !listPartLock.Contains(m.id.ToString()));
+                                if (unlockedLesson != null)
+                                {
+                                    return unlockedLesson;
+                                }
+                                continue;
                             }
                         }
 

@@ -247,8 +247,7 @@ public partial class APIRequest : MonoBehaviour
                 dataHome = new DataHome();
                 string jsonString = www.downloadHandler.text;
                 // A body of exactly "{}" is treated as no data: dataHome stays a fresh empty
-                // object and the callback is never invoked, so a caller waiting on it gets no
-                // answer for this case.
+                // object and the callback gets false.
                 if (jsonString != "{}")
                 {
                     dataHome = JsonConvert.DeserializeObject<DataHome>(jsonString);
@@ -259,6 +258,10 @@ public partial class APIRequest : MonoBehaviour
                     levels.Sort((x, y) => x.levelId.CompareTo(y.levelId));
                     dataHome.data = levels;
                     callback(true);
+                }
+                else
+                {
+                    callback(false);
                 }
             }
         }
@@ -289,7 +292,7 @@ public partial class APIRequest : MonoBehaviour
                 dataHome = new DataHome();
                 string jsonString = www.downloadHandler.text;
                 // Same rule as the plain level list: an exact "{}" body leaves dataHome empty and
-                // skips the callback entirely.
+                // the callback gets false.
                 if (jsonString != "{}")
                 {
                     dataHome = JsonConvert.DeserializeObject<DataHome>(jsonString);
@@ -298,6 +301,10 @@ public partial class APIRequest : MonoBehaviour
                     levels.Sort((x, y) => x.levelId.CompareTo(y.levelId));
                     dataHome.data = levels;
                     callback(true);
+                }
+                else
+                {
+                    callback(false);
                 }
             }
         }
@@ -671,11 +678,11 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("version", Application.version);
             www.SetRequestHeader("devicetype", deviceOS);
             www.SetRequestHeader("lang", GetLanguageString());
-            // When the network check fails the callback fires here, and the request is still sent
-            // afterwards, so the callback can be invoked twice.
+            // When the network check fails the callback fires here once and no request is sent.
             if (Define.isNetworkError())
             {
                 callback(false, idLevel.ToString());
+                yield break;
             }
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError)

@@ -306,6 +306,7 @@ public class Define
 			Debug.Log ("Error: " + www.error);
 
 		}		
+		www.Dispose ();
 	}
 
 	public static void SaveImage(string path, byte[]imageBytes)

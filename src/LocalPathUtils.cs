@@ -61,6 +61,7 @@ public static class LocalPathUtils
     public static string API_GET_CATEGORIES = domain + "/api/get_categories";
     public static string API_MARK_READ_NOTIFY = domain + "/api/mark_read_notify";
     public static string API_CHECK_USING_CODE_B2B = domain + "/api/check_using_code_b2b";
+    public static string API_SAVE_TYPE_USER = domain + "/api/save_type_user";
     public static string API_GET_DATA_MHBL = domain + "/api/get_data_mhbl";
     public static string API_SAVE_TRACKING = domain + "/api/save_tracking";
     public static string API_SAVE_LOG_REPORT = domain + "/api/save_log_report";

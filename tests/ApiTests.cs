@@ -76,7 +76,7 @@ public class ApiTests : AppTest
         Assert.Equal(teacher, SignInByPhone(teacher.Phone));
         AssertSignedInAs(teacher);
         string google = "kid" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@mail.example";
-        Await<int>(cb => Api.SollabexTH_LoginService(google, "", "google-token", (int)UserType.MEMBER_TYPE_USER_NAME, "Kid", "1", (code, m) => cb(code)));
+        Assert.Equal(1, Await<int>(cb => Api.SollabexTH_LoginService(google, "", "google-token", (int)UserType.MEMBER_TYPE_USER_NAME, "Kid", "1", (code, m) => cb(code))));
         AssertSignedInAs(Backend.FindAccount(google));
         Assert.True(Await(Api.TaskValidateToken(UserId, Token)));
         Assert.False(Await(Api.TaskValidateToken(UserId, "stale")));
@@ -197,6 +197,18 @@ public class ApiTests : AppTest
         Api.dataPart = null;
         Assert.True(Await<bool>(cb => Api.ApiGetListPart_MATH(1101, "0", "0", Api.platform, Api.deviceID, UserId.ToString(), cb)));
         Assert.Equal(2, Api.dataPart.parts.Count);
+
+        // Offline, the maths unit list answers false once.
+        var answers = new List<bool>();
+        Player.InternetReachability = NetworkReachability.NotReachable;
+        try
+        {
+            Api.StartCoroutine(Api.ApiGetListUnitAndLesson_MATH("31", "0", "0", Api.platform, Api.deviceID, UserId.ToString(), (ok, id) => answers.Add(ok)));
+            Player.Run(0.2f);
+            Assert.True(Player.RunUntil(() => Player.RequestsInFlight == 0));
+        }
+        finally { Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+        Assert.Equal(new[] { false }, answers);
     }
 
     [Fact]
@@ -291,7 +303,7 @@ public class ApiTests : AppTest
         var log = Backend.Log.Skip(before).ToList();
         string Value(int i, string key) => log[i].Values.TryGetValue(key, out string v) ? v : null;
         Assert.Equal(new[] { "save_log_report", "save_log_report", "save_log_report", "save_log_report", "save_log_report", "save_tracking",
-            "mark_read_notify", "check_using_code_b2b" }, log.Select(l => l.Path.Substring("/api/".Length)));
+            "mark_read_notify", "save_type_user" }, log.Select(l => l.Path.Substring("/api/".Length)));
         Assert.Equal(new[] { "1001", "1001", "1001", null, null }, Enumerable.Range(0, 5).Select(i => Value(i, "lessonid")));
         Assert.Equal(new[] { null, "5", "6", "16", "17" }, Enumerable.Range(0, 5).Select(i => Value(i, "action")));
         Assert.Equal(("12", "/files/x.png", user), (Value(2, "timer"), Value(3, "file_path"), Value(4, "userid")));

@@ -126,7 +126,8 @@ namespace Server
             routes["/api/delete_device"] = DeleteDevice;
             routes["/api/update_user_setting"] = UpdateUserSetting;
             routes["/api/get_user_setting"] = GetUserSetting;
-            routes["/api/check_using_code_b2b"] = CheckUsingCodeOrSaveTypeUser;
+            routes["/api/check_using_code_b2b"] = CheckUsingCode;
+            routes["/api/save_type_user"] = SaveTypeUser;
         }
 
         // ---- sign-in ----
@@ -339,18 +340,20 @@ namespace Server
             return new { resultCode = 1, data = new { key, value = value ?? "" } };
         }
 
-        /// <summary>GET (accountid): whether the account redeemed a code. POST (ApiSaveTypeUser): records userid, type_user, type_gate.</summary>
-        private object CheckUsingCodeOrSaveTypeUser(Request request)
+        /// <summary>ApiSaveTypeUser: records userid, type_user, type_gate.</summary>
+        private object SaveTypeUser(Request request)
         {
-            if (request.Method == "POST")
-            {
-                Record(request);
-                Account user = AccountById(request.GetInt("userid"));
-                if (user == null) return Fail("unknown user");
-                user.TypeUser = request.Get("type_user") ?? "";
-                user.TypeGate = request.Get("type_gate") ?? "";
-                return new { resultCode = 1, message = "saved" };
-            }
+            Record(request);
+            Account user = AccountById(request.GetInt("userid"));
+            if (user == null) return Fail("unknown user");
+            user.TypeUser = request.Get("type_user") ?? "";
+            user.TypeGate = request.Get("type_gate") ?? "";
+            return new { resultCode = 1, message = "saved" };
+        }
+
+        /// <summary>GET (accountid): whether the account redeemed a code.</summary>
+        private object CheckUsingCode(Request request)
+        {
             Account account = AccountById(request.GetInt("accountid"));
             bool used = account != null && account.ActiveCode.Length > 0;
             return new { resultCode = used ? 1 : 0, message = used ? "code in use" : "no code" };

@@ -34,6 +34,8 @@ namespace UnityEngine
         }
 
         public byte[] bytes => operation.isDone ? request.downloadHandler.data ?? Array.Empty<byte>() : Array.Empty<byte>();
+
+        public void Dispose() => request.Dispose();
     }
 
     public class WWWForm
