@@ -474,7 +474,7 @@ public partial class APIRequest : MonoBehaviour
                 www.uploadHandler = new UploadHandlerRaw(byteJson);
                 Debug.Log(byteJson);
                 www.timeout = 20;
-                await www.SendWebRequest();
+                try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
                 if (www.isNetworkError || www.isHttpError)
                 {
                     Debug.Log(www.error);

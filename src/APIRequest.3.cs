@@ -243,7 +243,7 @@ public partial class APIRequest : MonoBehaviour
         byte[] formData = webForm.data;
         www.uploadHandler = new UploadHandlerRaw(formData);
         www.timeout = 5;
-        await www.SendWebRequest();
+        try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error + LocalPathUtils.API_VALIDATE_TOKEN);
@@ -434,7 +434,7 @@ public partial class APIRequest : MonoBehaviour
         www.uploadHandler = new UploadHandlerRaw(formData);
         www.downloadHandler = new DownloadHandlerBuffer();
         www.timeout = 5;
-        await www.SendWebRequest();
+        try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
         if (www.isNetworkError || www.isHttpError)
         {
             continuation.TrySetResult(true);
@@ -537,7 +537,7 @@ public partial class APIRequest : MonoBehaviour
         www.SetRequestHeader("userid", DataManager.Instance.jalnenixKeyProfile.userId.ToString());
         www.downloadHandler = new DownloadHandlerBuffer();
         www.timeout = 5;
-        await www.SendWebRequest();
+        try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
         if (www.isNetworkError || www.isHttpError)
         {
             continuation.TrySetResult(true);
@@ -585,7 +585,7 @@ public partial class APIRequest : MonoBehaviour
         www.SetRequestHeader("deviceid", deviceID);
         www.downloadHandler = new DownloadHandlerBuffer();
         www.timeout = 5;
-        await www.SendWebRequest();
+        try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
         if (www.isNetworkError || www.isHttpError)
         {
             continuation.TrySetResult(true);
@@ -626,7 +626,7 @@ public partial class APIRequest : MonoBehaviour
         www.SetRequestHeader("lang", GetLanguageString());
         www.downloadHandler = new DownloadHandlerBuffer();
         www.timeout = 5;
-        await www.SendWebRequest();
+        try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
         if (www.isNetworkError || www.isHttpError)
         {
             continuation.TrySetResult(true);
@@ -739,7 +739,7 @@ public partial class APIRequest : MonoBehaviour
         www.SetRequestHeader("lang", GetLanguageString());
         www.downloadHandler = new DownloadHandlerBuffer();
         www.timeout = 5;
-        await www.SendWebRequest();
+        try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
         if (www.isNetworkError || www.isHttpError)
         {
             continuation.TrySetResult(false);
@@ -769,7 +769,7 @@ public partial class APIRequest : MonoBehaviour
         www.SetRequestHeader("lang", GetLanguageString());
         www.downloadHandler = new DownloadHandlerBuffer();
         www.timeout = 5;
-        await www.SendWebRequest();
+        try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
         if (www.isNetworkError || www.isHttpError)
         {
             continuation.TrySetResult(false);
@@ -801,7 +801,7 @@ public partial class APIRequest : MonoBehaviour
         form.AddField("type_gate", typeGate);
         UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_SAVE_TYPE_USER, form);
         www.SetRequestHeader("lang", GetLanguageString());
-        await www.SendWebRequest();
+        try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
         if (www.isNetworkError || www.isHttpError)
         {
             continuation.TrySetResult(true);

@@ -266,7 +266,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("product", "babischool");
             www.downloadHandler = new DownloadHandlerBuffer();
             www.timeout = 20;
-            await www.SendWebRequest();
+            try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error + url);
@@ -293,7 +293,7 @@ public partial class APIRequest : MonoBehaviour
         {
             www.SetRequestHeader("lang", GetLanguageString());
             www.SetRequestHeader("product", "babischool");
-            await www.SendWebRequest();
+            try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error + LocalPathUtils.API_UP_POINT);
@@ -313,7 +313,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("token", GetTokenString());
             www.SetRequestHeader("lang", GetLanguageString());
             www.SetRequestHeader("product", "babischool");
-            await www.SendWebRequest();
+            try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error + LocalPathUtils.API_UPDATE_ENERGY_VOTE);

@@ -600,7 +600,7 @@ public partial class APIRequest : MonoBehaviour
             www.downloadHandler = new DownloadHandlerBuffer();
             // A short 5 second timeout; on failure this returns false with no cache fallback.
             www.timeout = 5;
-            await www.SendWebRequest();
+            try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
 
             if (www.isNetworkError || www.isHttpError)
             {
@@ -646,7 +646,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("product", "babischool");
             www.downloadHandler = new DownloadHandlerBuffer();
             www.timeout = 5;
-            await www.SendWebRequest();
+            try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error + LocalPathUtils.API_GET_WEEKLY_INDEX_CLASS);

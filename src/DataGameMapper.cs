@@ -205,7 +205,7 @@ public class DataGameMapper
     {
         using (UnityWebRequest www = UnityWebRequest.Get(url))
         {
-            await www.SendWebRequest();
+            try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error + " " + url);

@@ -326,6 +326,8 @@ public class ApiTests : AppTest
         Assert.Equal(224, Api.profileUser.data.schoolInfo.school_start_level);
         PlayerPrefs.DeleteKey(DEFINESchool.JSON_PROFILE_OFFLINE);
         Assert.False(Await<bool>(cb => Api.ApiProfileUser(cb)));
+        // The config request answers true when the server can't be reached.
+        Assert.True(Await(Api.TaskGetConfig(Api.deviceID, "0", "0", Api.platform)));
     }
 
     [Fact]

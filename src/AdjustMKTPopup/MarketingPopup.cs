@@ -40,7 +40,7 @@ namespace AdjustMKTPopup
                 string url = popup.audio.Contains("://") ? popup.audio : LocalPathUtils.domain + popup.audio;
                 using (UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(url, AudioType.WAV))
                 {
-                    await www.SendWebRequest();
+                    try { await www.SendWebRequest(); } catch (UnityWebRequestException) { }
                     if (!www.isNetworkError && !www.isHttpError)
                     {
                         audio.clip = DownloadHandlerAudioClip.GetContent(www);

@@ -194,12 +194,17 @@ namespace Cysharp.Threading.Tasks
         public static void Forget<T>(this UniTask<T> task) => task.ForgetCore();
     }
 
+    /// <summary>What awaiting a request that ended in an HTTP or network error throws.</summary>
+    public class UnityWebRequestException : Exception
+    {
+        public UnityWebRequestException(UnityWebRequest request) : base(request.error) { }
+    }
+
     public static class UnityAsyncExtensions
     {
         /// <summary>
-        /// Awaiting a sent request gives the request back when it has finished. Unlike UniTask's, an HTTP or network
-        /// error does not throw: the app checks isNetworkError/isHttpError after the await, and where it also has a
-        /// catch, that catch leads to the same result.
+        /// Awaiting a sent request gives the request back when it has finished; as UniTask's, an HTTP or network
+        /// error throws UnityWebRequestException.
         /// </summary>
         public static UnityWebRequestAwaiter GetAwaiter(this UnityWebRequestAsyncOperation asyncOperation) => new UnityWebRequestAwaiter(asyncOperation);
 
@@ -208,7 +213,12 @@ namespace Cysharp.Threading.Tasks
             readonly UnityWebRequestAsyncOperation operation;
             internal UnityWebRequestAwaiter(UnityWebRequestAsyncOperation operation) { this.operation = operation; }
             public bool IsCompleted => operation.isDone;
-            public UnityWebRequest GetResult() => operation.webRequest;
+            public UnityWebRequest GetResult()
+            {
+                if (operation.webRequest.isNetworkError || operation.webRequest.isHttpError)
+                    throw new UnityWebRequestException(operation.webRequest);
+                return operation.webRequest;
+            }
             public void OnCompleted(Action continuation)
             {
                 var op = operation;
