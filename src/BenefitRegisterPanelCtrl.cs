@@ -30,6 +30,9 @@ public class BenefitRegisterPanelCtrl : MonoBehaviour
     private void InitData()
     {
         loading?.SetActive(true);
+        // The orientation and canvas scaler match on entry, put back on disable.
+        portrait = Screen.orientation == ScreenOrientation.Portrait;
+        if (FullScreen.instance.scalers.Count > 0) previousMatch = FullScreen.instance.scalers[0].matchWidthOrHeight;
 
         mKeepUserPopup.SetActive(false);
         mBodyDefault?.SetActive(true);
@@ -47,8 +50,8 @@ public class BenefitRegisterPanelCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// On disable, orientation and canvas scaler match are set from the stored fields, which this
-    /// class never assigns.
+    /// On disable, orientation and canvas scaler match are set back from the fields InitData
+    /// stored.
     /// </summary>
     private void OnDisable()
     {

@@ -372,6 +372,10 @@ public class CasePushNotificationCtrls : MonoBehaviour
         // Nếu push notification tet2024 bị tắt
         NodeConfig nodeConfig = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("BABICLASS_IS_ON_EVENT_TET2025"));
         if (nodeConfig != null && nodeConfig.value.Equals("OFF")) return;
+        // Content left unread at start, while the switch was off, is read now; without any there
+        // is nothing to schedule.
+        if (notifyTet2025 == null) FetchDataHoliday2025();
+        if (notifyTet2025 == null) return;
 
         NotificationDetails notificationDetails = new NotificationDetails();
         IGameNotification notification = manager.CreateNotification();
@@ -379,26 +383,27 @@ public class CasePushNotificationCtrls : MonoBehaviour
         switch (type)
         {
             case TYPE_NOTIFICATION.US_TET_1:
-                // Only the first item of each event list is used. Its timePush also sets the hour
-                // of delivery.
-                notificationDetails = notifyTet2025.notifyTet2024.N1TET[0];
+                // Only the first item of each event list is used; an empty list schedules nothing.
+                // Its timePush also sets the hour of delivery.
+                notificationDetails = notifyTet2025.notifyTet2024.N1TET.FirstOrDefault();
                 break;
             case TYPE_NOTIFICATION.US_TET_2:
-                notificationDetails = notifyTet2025.notifyTet2024.N2TET[0];
+                notificationDetails = notifyTet2025.notifyTet2024.N2TET.FirstOrDefault();
                 break;
             case TYPE_NOTIFICATION.US_TET_3:
-                notificationDetails = notifyTet2025.notifyTet2024.N3TET[0];
+                notificationDetails = notifyTet2025.notifyTet2024.N3TET.FirstOrDefault();
                 break;
             case TYPE_NOTIFICATION.US_TET_4:
-                notificationDetails = notifyTet2025.notifyTet2024.N4TET[0];
+                notificationDetails = notifyTet2025.notifyTet2024.N4TET.FirstOrDefault();
                 break;
             case TYPE_NOTIFICATION.US_TET_5:
-                notificationDetails = notifyTet2025.notifyTet2024.N5TET[0];
+                notificationDetails = notifyTet2025.notifyTet2024.N5TET.FirstOrDefault();
                 break;
             case TYPE_NOTIFICATION.US_TET_6:
-                notificationDetails = notifyTet2025.notifyTet2024.N6TET[0];
+                notificationDetails = notifyTet2025.notifyTet2024.N6TET.FirstOrDefault();
                 break;
         }
+        if (notificationDetails == null) return;
 
         int countNotifi = GetCountNotifiByTypeTet2024(type);
         var startTime = string.Empty;

@@ -29,6 +29,7 @@ public class WheelRotatingManager : MonoBehaviour
 
     TransformAccessArray wheelsArray;
     WheelRotateJob rotateJob;
+    JobHandle rotateHandle;
 
     private void Awake()
     {
@@ -53,9 +54,11 @@ public class WheelRotatingManager : MonoBehaviour
             {
                 wheelsArray = new TransformAccessArray(wheels.ToArray());
             }
+            // The previous job finishes before the next one on the same transforms is scheduled.
+            rotateHandle.Complete();
             // Angle in degrees tracks scroll position: 0.5 gives 7500, about 20.8 turns.
             rotateJob.delta = scroll.horizontalNormalizedPosition * 15000; 
-            rotateJob.Schedule(wheelsArray);
+            rotateHandle = rotateJob.Schedule(wheelsArray);
         }
     }
 
@@ -63,6 +66,7 @@ public class WheelRotatingManager : MonoBehaviour
     {
         if (wheelsArray.isCreated)
         {
+            rotateHandle.Complete();
             wheelsArray.Dispose();
         }
     }

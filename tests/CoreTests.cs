@@ -51,6 +51,28 @@ public class CoreTests : AppTest
     }
 
     [Fact]
+    public void MathDispatcherOutlivesADestroyedDuplicateAndPostsWithoutOneAreDropped()
+    {
+        SceneManager.LoadScene("School_FirstScene");
+        var host = Player.Spawn<ZPositionReset>();
+        var dispatcher = MATH_JALNENIX.EventDispatcher.Instance;
+        Assert.True(MATH_JALNENIX.EventDispatcher.HasInstance());
+        Object.Destroy(Player.Spawn<MATH_JALNENIX.EventDispatcher>("Duplicate").gameObject);
+        Player.Step();
+        Assert.Same(dispatcher, MATH_JALNENIX.EventDispatcher.Instance);
+        var heard = new List<object>();
+        MATH_JALNENIX.EventDispatcherExtension.RegisterListener(host, EventID.HOME_SHOW_PART, heard.Add);
+        MATH_JALNENIX.EventDispatcherExtension.PostEvent(host, EventID.HOME_SHOW_PART, 1);
+        Assert.Equal(new object[] { 1 }, heard);
+
+        dispatcher.DestroySingleton();
+        Player.Step();
+        Assert.False(MATH_JALNENIX.EventDispatcher.HasInstance());
+        MATH_JALNENIX.EventDispatcherExtension.PostEvent(host, EventID.HOME_SHOW_PART, 2);
+        Assert.Equal(new object[] { 1 }, heard);
+    }
+
+    [Fact]
     public void SavedLessonDataSurvivesARestartAndIsKeptPerLesson()
     {
         new SaveOffline().SaveData(7, "{\"parts\":3}", "JSON_TEST");

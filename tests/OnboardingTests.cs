@@ -343,6 +343,29 @@ public class OnboardingTests : AppTest
     }
 
     [Fact]
+    public void ParentGateShownAgainTakesEachTappedDigitOnce()
+    {
+        LoadFirstScene();
+        Load(Define.SCENE_HOME);
+        Program.Command("call BenefitPopupController.OnRegister");
+        var gate = Find<PanelBoMe>();
+        var results = new List<bool>();
+        gate.RegisterCallbackResult(results.Add);
+        gate.gameObject.SetActive(false);
+        gate.gameObject.SetActive(true);
+        var words = new[] { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" }
+            .Select(w => LeanLocalization.GetTranslationText("number/" + w)).ToList();
+        var digits = new[] { gate.TextNum_1, gate.TextNum_2, gate.TextNum_3 }.Select(t => words.IndexOf(t.text)).ToList();
+        Program.Command("click " + digits[0]);
+        Assert.Equal(new[] { digits[0].ToString(), "  ", "  " }, gate.NUM.Select(t => t.text));
+        digits.Skip(1).ToList().ForEach(d => Program.Command("click " + d));
+        Player.Run(0.5f);
+        Assert.Equal(new[] { true }, results);
+        Assert.True(gate != null);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
     public void BuyVipPopupsOfCategoriesAndTheHomeTrackTheirSourceAndOpenThePurchaseSceneWithoutGrantingVip()
     {
         LoadFirstScene();

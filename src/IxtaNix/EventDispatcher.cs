@@ -19,11 +19,11 @@ namespace IxtaNix
         private static EventDispatcher s_instance;
         public static EventDispatcher Instance;
         /// <summary>
-        /// Checks s_instance, which nothing shown assigns; Instance is the field that Awake sets.
+        /// Checks Instance, the field that Awake sets.
         /// </summary>
         public static bool HasInstance()
         {
-            return s_instance != null;
+            return Instance != null;
         }
 
         private void Awake()
@@ -42,11 +42,14 @@ namespace IxtaNix
         }
 
         /// <summary>
-        /// Clears Instance even when this object was not the registered instance.
+        /// Clears Instance only when this object is the registered instance.
         /// </summary>
         private void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         public void RegisterListener(EventID eventID, Action<object> callback)
@@ -116,10 +119,11 @@ namespace IxtaNix
 
         public static void PostEvent(this MonoBehaviour listener, EventID eventID, object param)
         {
-            // This only logs; the next line still dereferences Instance.
+            // A missing dispatcher is logged and the event is dropped.
             if(EventDispatcher.Instance == null)
             {
                 Debug.Log("Event Dispacher null: " + eventID);
+                return;
             }
             EventDispatcher.Instance.PostEvent(eventID, param);
         }
@@ -131,6 +135,10 @@ namespace IxtaNix
 
         public static void RemoveListener(this MonoBehaviour sender, EventID eventID, Action<object> callback)
         {
+            if (EventDispatcher.Instance == null)
+            {
+                return;
+            }
             EventDispatcher.Instance.RemoveListener(eventID, callback);
         }
     }

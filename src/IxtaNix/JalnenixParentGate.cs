@@ -97,6 +97,7 @@ namespace IxtaNix
             }
             listDA = new List<int>();
             listANS = new List<int>();
+            UpdatePoint(0);
             // The int overload of Random.Range excludes the upper bound, so each digit is 0 to 9.
             int _n1 = Random.Range(0, 10);
             listDA.Add(_n1);
@@ -109,9 +110,10 @@ namespace IxtaNix
             listDA.Add(_n3);
             TextNum_3.text = ChangeNumToText(_n3);
             // Keypad buttons are matched by child object name. Children with other names get no
-            // handler.
+            // handler. The handlers of an earlier enable are removed first, so a key counts once.
             foreach (Transform child in Input.transform)
             {
+                if (child.GetComponent<Button>() != null) child.GetComponent<Button>().onClick.RemoveAllListeners();
                 if (child.name == "1") child.GetComponent<Button>().onClick.AddListener(() => UserInput(1));
                 if (child.name == "2") child.GetComponent<Button>().onClick.AddListener(() => UserInput(2));
                 if (child.name == "3") child.GetComponent<Button>().onClick.AddListener(() => UserInput(3));
@@ -127,17 +129,20 @@ namespace IxtaNix
             }
             // Back shrinks the panel over 0.3 seconds, then destroys the gate without calling the
             // result callback.
+            btnBack.onClick.RemoveAllListeners();
             btnBack.onClick.AddListener(() => transform.GetChild(0).DOScale(new Vector3(0, 0, 0), .3f).OnComplete(() =>
             {
                 Destroy(gameObject);
             }));
         }
         /// <summary>
-        /// Appends a digit and redraws the slots. The third digit submits automatically.
+        /// Appends a digit and redraws the slots. The third digit submits automatically; later taps
+        /// are ignored.
         /// </summary>
         private void UserInput(int _num)
         {
 
+            if (listANS.Count == listDA.Count) return;
             listANS.Add(_num);
             foreach (Text NumTXT in NUM)
             {

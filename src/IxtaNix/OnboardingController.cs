@@ -31,18 +31,17 @@ namespace IxtaNix
 
         private void CreateNewUser()
         {
-            // HideCycle runs right after the coroutine starts, so the spinner only covers the
-            // synchronous part of the request.
+            // The spinner covers the request until its callback hides it.
             WaitingCycle.WaitingForResponse();
             StartCoroutine(APIRequest.instance.ApiCreateNewUser(CallbackCreateNewUser));
-            WaitingCycle.HideCycle();
         }
 
         /// <summary>
-        /// A false result produces no UI change.
+        /// A false result produces no UI change beyond hiding the spinner.
         /// </summary>
         private void CallbackCreateNewUser(bool result)
         {
+            WaitingCycle.HideCycle();
             if (result == true)
             {
                 // In the old flow, the register panel opens and the free-trial click is tracked;

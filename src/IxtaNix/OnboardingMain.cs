@@ -63,7 +63,8 @@ namespace IxtaNix
 
         /// <summary>
         /// On the last page, the timer pauses for 5 seconds, then wraps to page 0 and resumes
-        /// unless it was stopped meanwhile.
+        /// unless it was stopped meanwhile. A second pending wrap replaces the timer rather than
+        /// adding one.
         /// </summary>
         public void NextScreen()
         {
@@ -75,6 +76,7 @@ namespace IxtaNix
                     if (isAutoNextPage)
                     {
                         HScr.GoToScreen(0);
+                        CancelInvoke("NextPage");
                         InvokeRepeating("NextPage", 4f, 4f);
                     }
                 }, 5f);

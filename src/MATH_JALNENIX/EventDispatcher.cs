@@ -17,7 +17,7 @@ namespace MATH_JALNENIX
 
         public static bool HasInstance()
         {
-            return s_instance != null;
+            return Instance != null;
         }
 
         void Awake()
@@ -36,12 +36,14 @@ namespace MATH_JALNENIX
         }
 
         /// <summary>
-        /// Any dispatcher being destroyed clears Instance, including a duplicate that never owned
-        /// it.
+        /// Only the dispatcher that is Instance clears it; a duplicate leaves it to the live one.
         /// </summary>
         void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         public void RegisterListener(EventID eventID, Action<object> callback)
@@ -110,11 +112,11 @@ namespace MATH_JALNENIX
 
         public static void PostEvent(this MonoBehaviour listener, EventID eventID, object param)
         {
-            // A missing dispatcher is logged, but the next line still dereferences Instance and
-            // throws.
+            // A missing dispatcher is logged and the event is dropped.
             if (EventDispatcher.Instance == null)
             {
                 Debug.Log("Event Dispacher null: " + eventID.ToString());
+                return;
             }
             EventDispatcher.Instance.PostEvent(eventID, param);
         }
@@ -126,6 +128,10 @@ namespace MATH_JALNENIX
 
         public static void RemoveListener(this MonoBehaviour sender, EventID eventID, System.Action<object> callback)
         {
+            if (EventDispatcher.Instance == null)
+            {
+                return;
+            }
             EventDispatcher.Instance.RemoveListener(eventID, callback);
         }
     }

@@ -22,11 +22,11 @@ namespace QuanoLio
         public static EventDispatcher Instance = null;
 
         /// <summary>
-        /// Reads s_instance, which nothing here assigns, so this does not reflect Instance.
+        /// True while a dispatcher is Instance.
         /// </summary>
         public static bool HasInstance()
         {
-            return (s_instance != null);
+            return (Instance != null);
         }
 
         void Awake()
@@ -44,7 +44,11 @@ namespace QuanoLio
 
         void OnDestroy()
         {
-            Instance = null;
+            // A duplicate being destroyed leaves the live dispatcher as Instance.
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         // Register new listener

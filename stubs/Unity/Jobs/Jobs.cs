@@ -4,7 +4,10 @@ using System;
 namespace Unity.Jobs
 {
     /// <summary>A job that has already run: there is nothing to wait for.</summary>
-    public struct JobHandle { }
+    public struct JobHandle
+    {
+        public void Complete() { }
+    }
 }
 
 namespace Unity.Burst
