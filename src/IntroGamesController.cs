@@ -118,10 +118,11 @@ public class IntroGamesController
                     return false;
                 }
 
-                // The local file written for an HTTP error response stays on disk and will be
+                // The local file written for an HTTP error response is removed so that it is not
                 // treated as cached next time.
                 if (webRequest.isNetworkError || webRequest.isHttpError)
                 {
+                    File.Delete(fileName);
                     return false;
                 }
 
@@ -223,8 +224,7 @@ public class IntroGamesController
     }
 
     /// <summary>
-    /// Plain mean of all step points, e.g. 80, 90 and 100 give 90; with no steps this divides by
-    /// zero and yields NaN.
+    /// Plain mean of all step points, e.g. 80, 90 and 100 give 90; with no steps it is 0.
     /// </summary>
     private static float CalAvgPoint()
     {
@@ -235,6 +235,6 @@ public class IntroGamesController
             totalPointOfAllPart += stepInfo.point;
         }
 
-        return totalPointOfAllPart / APIRequest.instance.upPoint.steps.Values.Count;
+        return APIRequest.instance.upPoint.steps.Values.Count > 0 ? totalPointOfAllPart / APIRequest.instance.upPoint.steps.Values.Count : 0;
     }
 }

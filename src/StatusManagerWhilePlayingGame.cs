@@ -444,7 +444,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
     /// <summary>
     /// Loads synchronously and returns the instantiated inactive story game, or null on any
-    /// failure. The caller adds the result to listGame even when it is null.
+    /// failure. The caller adds the result to listGame only when it is not null.
     /// </summary>
     protected virtual GameObject LoadStoryLvl3Game(eGamePlatform platformID, int gameID, string bundleData, Transform parent)
     {
@@ -526,7 +526,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 else if (platformId == (int)eGamePlatform.G_PLATFORM_STORY_LVL3)
                 {
                     GameObject gameObj = LoadStoryLvl3Game((eGamePlatform)platformId, currentPartResources.listStepsId[i], bundleData, gameRoot);
-                    listGame.Add(gameObj);
+                    if (gameObj != null)
+                    {
+                        listGame.Add(gameObj);
+                    }
                 }
                 else if (platformId >= 200)
                 {
@@ -1080,8 +1083,8 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     public virtual void PlayCurrentVideo()
     {
         // serialStep can equal listGame.Count after the last step, and indexing listGame there
-        // throws. The pause path checks this bound; these video helpers do not.
-        if (listGame != null && listGame.Count > 0)
+        // throws, so these video helpers check this bound as the pause path does.
+        if (listGame != null && serialStep < listGame.Count)
         {
             if (listGame[serialStep].CompareTag("Video"))
             {
@@ -1094,7 +1097,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     }
     protected virtual void PauseCurrentVideo()
     {
-        if (listGame != null && listGame.Count > 0)
+        if (listGame != null && serialStep < listGame.Count)
         {
             if (listGame[serialStep].CompareTag("Video"))
             {
@@ -1259,10 +1262,13 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         // DelayTime restores timeScale first, because its WaitForSeconds would never finish while
         // the game is paused at 0.
         StartCoroutine(DelayTime());
-        // The state is set and the bundles are unloaded before the delayed quit decides between
-        // the next step and going home.
+        // The state is set before the delayed quit decides between the next step and going home.
+        // The bundles are unloaded only when it goes home, as the next step still needs them.
         DataManager.Instance.jalnenixState.stateGame = STATE_GAME.QUIT;
-        OnUserQuitPart();
+        if (!IsUpPointExtraGames())
+        {
+            OnUserQuitPart();
+        }
         FullScreen.instance.ShowPortraid();
     }
 

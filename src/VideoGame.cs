@@ -192,6 +192,7 @@ public class VideoGame : MonoBehaviour {
         }
         else if (reloadCoroutine != null)
         {
+            mIsVideoStuck = false;
             Debug.LogError("reload");
             StopCoroutine(reloadCoroutine);
         }
@@ -301,6 +302,11 @@ public class VideoGame : MonoBehaviour {
 
     private void OnMovieFinished(VideoPlayer player)
     {
+        // A looping clip raises this at each loop point and plays on.
+        if (player.isLooping)
+        {
+            return;
+        }
         vp.Stop();
         gameManager.HideSkipVideoButton();
         vp.targetTexture.DiscardContents();

@@ -64,11 +64,19 @@ public class VideoGameTT : MonoBehaviour
 
 	private void OnMovieFinished(VideoPlayer player)
 	{
+		// A looping clip raises this at each loop point and plays on.
+		if (player.isLooping)
+		{
+			return;
+		}
 		player.Stop();
-        gameManager.btnBack.SetActive(true);
+        if (gameManager)
+        {
+            gameManager.btnBack.SetActive(true);
+        }
         vp.targetTexture.DiscardContents();
         vp.targetTexture.Release();
-        // The whole object is removed once the clip ends, so Repeat only works until then.
+        // The whole object is removed once the clip ends unless it loops, so Repeat only works until then.
         Destroy (gameObject);
 	}
 
@@ -82,7 +90,10 @@ public class VideoGameTT : MonoBehaviour
 
 	public void OnClickButtonBack()
 	{
-        gameManager.btnBack.SetActive(true);
+        if (gameManager)
+        {
+            gameManager.btnBack.SetActive(true);
+        }
 		Destroy(gameObject); 
 	}
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Game_1_Demo;
 using Newtonsoft.Json.Linq;
@@ -5,6 +7,7 @@ using QuanoLio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using UnityHost;
 using Xunit;
 
@@ -182,6 +185,57 @@ public class GamesTests : AppTest
     }
 
     [Fact]
+    public void TheVideoStepPlaysAgainWhileItsLoopButtonIsOnAndEndsOnceItIsOff()
+    {
+        PlayPart(2011, "WARM_UP");
+        Assert.True(Player.RunUntil(() => Find<VideoGame>()?.IsPlaying == true));
+        var video = Find<VideoGame>();
+        video.LoopVideo();
+        Player.Run(2.5f);
+        Assert.True(video && video.IsPlaying);
+        Assert.Null(Find<GameFlashCardStoryController>());
+        video.LoopVideo();
+        Assert.True(Player.RunUntil(() => Find<GameFlashCardStoryController>() != null, 1.5f));
+    }
+
+    /// <summary>As a prefab holds it: the player object with its VideoPlayer and RawImage, playing the clip's file.</summary>
+    VideoGameTT VideoTT()
+    {
+        Directory.CreateDirectory(Path.Combine(DataPath, "VideoGame"));
+        File.WriteAllBytes(Path.Combine(DataPath, "VideoGame", "clip.mp4"), new byte[1]);
+        GameObject video = null;
+        Player.Build(() =>
+        {
+            video = new GameObject("VideoGameTT");
+            video.SetActive(false);
+            video.AddComponent<VideoGameTT>().url = "clip.mp4";
+        });
+        GameObject player = video.transform.Find("videoPlayerObject").gameObject;
+        player.AddComponent<VideoPlayer>();
+        player.AddComponent<RawImage>();
+        video.SetActive(true);
+        return video.GetComponent<VideoGameTT>();
+    }
+
+    [Fact]
+    public void AVideoOutsideTheGameSceneLoopsWhileAskedAndIsRemovedAtItsEndOrOnBack()
+    {
+        var video = VideoTT();
+        Assert.True(Player.RunUntil(() => video.IsPlaying));
+        video.LoopVideo();
+        Player.Run(2.5f);
+        Assert.True(video && video.IsPlaying);
+        video.LoopVideo();
+        Assert.True(Player.RunUntil(() => !video, 1.5f));
+
+        var back = VideoTT();
+        Player.Step();
+        back.OnClickButtonBack();
+        Player.Step();
+        Assert.False(back);
+    }
+
+    [Fact]
     public void TheStoryTurnsItsPagesAndItsLastRoundsStickerEndsThePart()
     {
         PlayPart(2011, "WARM_UP");
@@ -196,6 +250,29 @@ public class GamesTests : AppTest
         CloseSticker();
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME && Player.RequestsInFlight == 0));
         Assert.Equal(100f, Account.PartScores[2011].Score);
+    }
+
+    [Fact]
+    public void StoryPagesWhoseNarrationCannotBeReadStillTurnBothWays()
+    {
+        // The narration of the first two pages was saved unreadable.
+        string audio = Path.Combine(DataPath, "AudioClip", "1001");
+        Directory.CreateDirectory(audio);
+        File.WriteAllBytes(Path.Combine(audio, "3005A0.mp3"), new byte[0]);
+        File.WriteAllBytes(Path.Combine(audio, "3005A1.mp3"), new byte[0]);
+        PlayPart(2011, "WARM_UP");
+        Assert.True(Player.RunUntil(() => Find<GameFlashCardStoryController>()?.mListPage.Count == 3 && Find<IntroPanelController>() == null));
+        var story = Find<GameFlashCardStoryController>();
+        Assert.Null(story.mListPageAudio[0]);
+        story.NextPage();
+        Assert.True(Player.RunUntil(() => story.mListPage[1].mCurrentStage == ePageStage.ePage_back && !story.mListPage[0].gameObject.activeSelf));
+        story.BackPage();
+        Assert.True(Player.RunUntil(() => story.mListPage[1].mCurrentStage == ePageStage.ePage_front && !story.mListPage[2].gameObject.activeSelf));
+        story.NextPage();
+        Assert.True(Player.RunUntil(() => story.mListPage[1].mCurrentStage == ePageStage.ePage_back && !story.mListPage[0].gameObject.activeSelf));
+        story.NextPage();
+        CloseSticker();
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME && Player.RequestsInFlight == 0));
     }
 
     [Fact]
@@ -223,5 +300,19 @@ public class GamesTests : AppTest
         Assert.Equal(STATE_GAME.QUIT, DataManager.Instance.jalnenixState.stateGame);
         Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
         Assert.Empty(Account.PartScores);
+    }
+
+    [Fact]
+    public void APartWithNoStepPointsScoresZero()
+    {
+        LoadFirstScene();
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiCreateNewUser(cb)));
+        var ints = DataManager.Instance.jalnenixKeyInt;
+        (ints.idLevel, ints.idUnit, ints.idLesson, ints.idPart) = (224, 101, 1001, 2011);
+        DataManager.Instance.jalnenixKeyString.part_Code = "WARM_UP";
+        APIRequest.instance.upPoint = new UpPoint { steps = new Dictionary<string, StepInfo>() };
+        IntroGamesController.UpPointByPart().Forget();
+        Assert.True(Player.RunUntil(() => Account.PartScores.ContainsKey(2011) && Player.RequestsInFlight == 0));
+        Assert.Equal(0f, DataManager.Instance.jalnenixDictionary.dicTotalPart["WARM_UP"]);
     }
 }

@@ -248,8 +248,8 @@ namespace QuanoLio
 
             gameManager.ResetSub();
 
-            // Cleared only by PlayvideoEnd after the narration delay. Input stays locked until
-            // that delay runs.
+            // Cleared only by PlayvideoEnd after the narration delay, at once for a page with no
+            // narration. Input stays locked until that delay runs.
             mIsPageTransitioning = true;
 
             // Next btn preview
@@ -266,6 +266,10 @@ namespace QuanoLio
             if (mListPageAudio[mCurrentPageIndex] != null)
             {
                 ResetToSwipePage(mListPageAudio[mCurrentPageIndex].length);
+            }
+            else
+            {
+                ResetToSwipePage(0);
             }
         }
 
@@ -289,7 +293,7 @@ namespace QuanoLio
 
             _btnPreview.SetActive(mCurrentPageIndex > 0);
 
-            ResetToSwipePage(mListPageAudio[mCurrentPageIndex].length);
+            ResetToSwipePage(mListPageAudio[mCurrentPageIndex] != null ? mListPageAudio[mCurrentPageIndex].length : 0);
         }
         /// <summary>
         /// Reports the current round, then unlocks page turns after _time seconds.
