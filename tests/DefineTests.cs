@@ -74,6 +74,16 @@ public class DefineTests : AppTest
     }
 
     [Fact]
+    public void TheNewestLevelWithoutProfileDataOrLevelInfosIsTheFirstLevel()
+    {
+        LoadFirstScene();
+        APIRequest.instance.profileUser = new ProfileUser();
+        Assert.Equal(224, DEFINESchool.getLevelIdNewAvailable());
+        APIRequest.instance.profileUser.data = new ProfileUserData { schoolInfo = new ProfileSchoolInfo { school_start_level = 224 } };
+        Assert.Equal(224, DEFINESchool.getLevelIdNewAvailable());
+    }
+
+    [Fact]
     public void StarsWordsAndTimes()
     {
         Assert.Equal(new[] { 0, 1, 1, 2, 2, 3 }, Array.ConvertAll(new[] { 0, 1, 30, 31, 79, 80 }, Define.getStarByPoint));

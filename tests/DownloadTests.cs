@@ -120,6 +120,18 @@ public class DownloadTests : AppTest
     }
 
     [Fact]
+    public void ARetryThatFailsAgainShowsFailedAgain()
+    {
+        OpenLesson();
+        GameObject panel = ShowPanel();
+        StopBackend();
+        Assert.True(Player.RunUntil(() => Shows(panel, "_objFailed")));
+        panel.GetComponent<PanelDownloadController>().OnRetry();
+        Assert.True(Shows(panel, "_objNormal_2"));
+        Assert.True(Player.RunUntil(() => Shows(panel, "_objFailed"), 5));
+    }
+
+    [Fact]
     public void CloseCancelsTheDownloadAndHidesThePanel()
     {
         OpenLesson();

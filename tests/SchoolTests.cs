@@ -175,6 +175,24 @@ public class SchoolTests : AppTest
     }
 
     [Fact]
+    public void APartWhoseGameListFailsUnblocksTheHomeAndShowsTheNetworkError()
+    {
+        SignIn();
+        Downloaded(1001);
+        OpenHome();
+        Find<LessonSchool>().OnClickLesson();
+        WaitForParts();
+        StopBackend();
+        Part("Warm-up").OnClickPart();
+        Player.RunUntil(() => Player.RequestsInFlight == 0, 5);
+        Player.Run(0.2f);
+        Assert.Empty(Player.Exceptions);
+        Assert.Equal("School_Home", Scene);
+        Assert.False(Shown(Find<HomeUIManagerSchool>(), "_blockInput"));
+        Assert.NotNull(GameObject.Find("_popupNetworkError(Clone)"));
+    }
+
+    [Fact]
     public void TheAllLessonListStraightAfterSigningInOpensALessonsDownloadAndGoesBack()
     {
         SignIn();
@@ -256,6 +274,26 @@ public class SchoolTests : AppTest
         Player.Run(0.5f);
         Assert.Null(Find<LessonReportSchool>());
         Assert.True(Shown(Find<HomeUIManagerSchool>(), "_panelPart"));
+    }
+
+    [Fact]
+    public void AFinishedLessonKeepsAZeroScorePartLockedAndItsReportOpensWithoutItsLevelInTheProfile()
+    {
+        var account = SignIn();
+        Score(account, 1001, 2011, 80);
+        Score(account, 1001, 2012, 0);
+        Score(account, 1001, 2013, 50);
+        Downloaded(1001);
+        OpenHome();
+        OpenFromAllLessons(1001);
+        var practice = Part("Practice");
+        practice.setPartJalnenixCall(false);
+        Assert.False(practice._data._isCurrentActive || Shown(practice, "_iconLearn"));
+
+        APIRequest.instance.profileUser.data.levelInfosSchool.Remove("224");
+        Part("Report").OnClickPart();
+        Until(() => Find<LessonReportSchool>() != null);
+        Assert.Equal("Lớp đã học 0/592 từ vựng", Text(Find<LessonReportSchool>(), "_txtWorkProgress"));
     }
 
     [Fact]
@@ -341,7 +379,7 @@ public class SchoolTests : AppTest
         Assert.Equal(new[] { "Grade 1", "Grade 2", "Grade 3" }, grade.options.Select(o => o.text));
         Assert.Equal(new[] { "1A", "1B" }, classes.options.Select(o => o.text));
         grade.value = 1;
-        Assert.Equal("Grade 2", chooser._currentGrade);
+        Assert.Equal(("Grade 2", "2A"), (chooser._currentGrade, chooser._currentClass));
         Assert.Equal(new[] { "2A", "2B" }, classes.options.Select(o => o.text));
 
         classes.Show();
@@ -354,6 +392,22 @@ public class SchoolTests : AppTest
         chooser.OnSelect();
         Player.Step();
         Assert.Null(Find<HomeChooseTypeSchool>());
+    }
+
+    [Fact]
+    public void APresetGradeAndClassAreShownAndTheFirstGradeCanStillBePicked()
+    {
+        LoadFirstScene();
+        SceneManager.LoadScene("School_Account");
+        var chooser = Find<HomeChooseTypeSchool>();
+        (chooser._currentGrade, chooser._currentClass) = ("Grade 2", "2B");
+        Player.Run(0.2f);
+        TMP_Dropdown grade = Field<TMP_Dropdown>(chooser, "_dropdownGrade"), classes = Field<TMP_Dropdown>(chooser, "_dropdownClass");
+        Assert.Equal(("Grade 2", "2B"), (grade.captionText.text, classes.captionText.text));
+
+        grade.value = 0;
+        Assert.Equal(("Grade 1", "1A"), (chooser._currentGrade, chooser._currentClass));
+        Assert.Equal(new[] { "1A", "1B" }, classes.options.Select(o => o.text));
     }
 
     [Fact]
@@ -383,6 +437,21 @@ public class SchoolTests : AppTest
         LoadFirstScene();
         OpenHome();
         Assert.Equal("Level 1", Text(Find<HomeUIManagerSchool>(), "_txtLevel"));
+    }
+
+    [Fact]
+    public void ALevelListShorterThanTheSlotsFillsItsSlotsHidesTheRestAndTheLoading()
+    {
+        SignIn();
+        OpenHome();
+        Assert.True(Await<bool>(cb => APIRequest.instance.ApiGetListLevelSchool(cb)));
+        APIRequest.instance.dataHome.data.RemoveAt(2);
+        Find<HomeManagerSchool>().OnClickListLevel();
+        Until(() => Text(Find<LevelItemSchool>(), "_txtVocab") != "");
+        Player.Run(0.2f);
+        Assert.Empty(Player.Exceptions);
+        Assert.Equal(new[] { "120 words", "150 words" }, All<LevelItemSchool>().Select(l => Text(l, "_txtVocab")));
+        Assert.False(Shown(Find<LevelControllerSchool>(), "_loading"));
     }
 
     [Fact]

@@ -117,8 +117,6 @@ namespace QuanoLio
         public static int getLevelNewAvailable(){
             // Without a last-log entry the first level id, 224, is assumed.
             int _levelIdLast = -1;
-            // Only data being null is guarded before data.schoolInfo is read further down, so a
-            // null profile data still throws there.
             if (APIRequest.instance.profileUser.data == null
                 || APIRequest.instance.profileUser.data.schoolLastLog == null){
                 // ChÆ°a há»c cáº¥p nÃ o, id cáº¥p há»c Ä‘áº§u lÃ  224
@@ -126,11 +124,16 @@ namespace QuanoLio
             } else {
                 _levelIdLast = APIRequest.instance.profileUser.data.schoolLastLog.levelid;
             }
+            // Without profile data the assumed first level is the newest available.
+            if (APIRequest.instance.profileUser.data == null) {
+                return getLevelByLevelId(_levelIdLast);
+            }
             
             // Only when the last played level is the school's start level can the result move past
             // the start level.
             if (APIRequest.instance.profileUser.data.schoolInfo.school_start_level == _levelIdLast) {
-                if (APIRequest.instance.profileUser.data.levelInfosSchool.Any(x => x.Key.Equals(_levelIdLast.ToString()))) {
+                if (APIRequest.instance.profileUser.data.levelInfosSchool != null
+                    && APIRequest.instance.profileUser.data.levelInfosSchool.Any(x => x.Key.Equals(_levelIdLast.ToString()))) {
                     if (APIRequest.instance.profileUser.data.levelInfosSchool[_levelIdLast.ToString()].isFinishedLevel) {
                         // A finished start level jumps five levels ahead, capped at the number of
                         // home entries; e.g. level 1 with 3 entries gives 3, not 6.
@@ -254,8 +257,8 @@ namespace QuanoLio
                 return false;
             }
             
-            // Unanchored: any single letter, digit or underscore makes the whole name valid.
-            if (Regex.IsMatch(textInput, @"[a-zA-Z0-9_]"))
+            // Only letters, digits and underscores, from start to end.
+            if (Regex.IsMatch(textInput, @"^[a-zA-Z0-9_]+$"))
             {
                 return true;
             }
@@ -337,7 +340,7 @@ namespace QuanoLio
                 return;
             }
 
-            if (!_url.Contains("https://"))
+            if (!_url.Contains("https://") && !_url.Contains("http://"))
             {
                 _url = LocalPathUtils.domain + _url;
             }
@@ -384,8 +387,8 @@ namespace QuanoLio
             if (string.IsNullOrEmpty(_www.error)) {
                 SaveImage(_savePath, _www.bytes);
                 if(_img != null){
-                    // Reads back the saved file, so if saving failed the texture gets null bytes.
-                    byte[] imageBytes = LoadImageByte(_savePath);
+                    // Reads back the saved file, or takes the downloaded bytes if saving failed.
+                    byte[] imageBytes = LoadImageByte(_savePath) ?? _www.bytes;
                     Texture2D imageTexture = new Texture2D(2, 2);
                     imageTexture.LoadImage(imageBytes);
                     Sprite minSprite = Sprite.Create((Texture2D)imageTexture, new Rect(0, 0, imageTexture.width, imageTexture.height), Vector2.one / 2);

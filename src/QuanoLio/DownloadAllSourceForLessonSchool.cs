@@ -25,6 +25,8 @@ namespace QuanoLio
 
         private async UniTaskVoid GetDataLesson()
         {
+            // Counted afresh on each enable, so the wait below can end again.
+            _indexTotalGetPartSuccess = 0;
             // Requests run in parallel; completion order does not matter because only the count is
             // tracked.
             for (int i = 0; i < LessonAndPartIdentity.partIdentity.Count; i++)
@@ -52,14 +54,10 @@ namespace QuanoLio
 
         public void CallbackListGame(bool callback)
         {
-            if (callback)
+            // A success with a null game list is a failure too.
+            if (callback && APIRequest.instance.dataListGame.games != null)
             {
-                // A success with a null game list also leaves the count short and posts no
-                // failure.
-                if (APIRequest.instance.dataListGame.games != null)
-                {
-                    _indexTotalGetPartSuccess++;
-                }
+                _indexTotalGetPartSuccess++;
             }
             else
             {

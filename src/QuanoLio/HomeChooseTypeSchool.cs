@@ -46,11 +46,12 @@ namespace QuanoLio
             string sudentgidssss;
             sudentgidssss = change.options[change.value].text;
             // Re-picking the shown grade does nothing, so the class list and the chosen class are
-            // kept.
+            // kept; another grade takes its first class, the one its list then shows.
             if (!sudentgidssss.Equals(_currentGrade))
             {
                 _currentGrade = sudentgidssss;
                 ShowDatabByType(_currentGrade);
+                _currentClass = _optionClass.FirstOrDefault();
             }
         }
 
@@ -90,12 +91,13 @@ namespace QuanoLio
             _dropdownGrade.AddOptions(_optionGrade);
             _dropdownGrade.RefreshShownValue();
 
-            // Captions are written after RefreshShownValue so a preset _currentGrade or
-            // _currentClass is shown even though the dropdown value stays at index 0.
+            // The dropdown values are set to a preset _currentGrade and _currentClass, so their
+            // captions and list marks show them and picking the first item still raises a change.
+            _dropdownGrade.value = Math.Max(0, _optionGrade.IndexOf(_currentGrade));
             _dropdownGrade.captionText.text = _currentGrade;
-            _dropdownClass.captionText.text = _currentClass;
 
             ShowDatabByType(_currentGrade);
+            _dropdownClass.value = Math.Max(0, _optionClass.IndexOf(_currentClass));
         }
 
         private void ShowDatabByType(string _type)

@@ -268,9 +268,8 @@ public class HomeManagerSchool : MonoBehaviour
                         }
                     }
 
-                    // This is overwritten for every lesson, so after the loop a unit's _isFinished
-                    // reflects only its last lesson.
-                    _unitItems._isFinished = _lessonItem._isFinished;
+                    // A unit is finished only when every one of its lessons is.
+                    _unitItems._isFinished = (j == 0 || _unitItems._isFinished) && _lessonItem._isFinished;
                     _unitItems._items.Add(_lessonItem);
 
                     DataManager.Instance.quanoLioConfig._allLessonSchool.Add(_lessonItem);
@@ -752,7 +751,8 @@ public class HomeManagerSchool : MonoBehaviour
 
     private async UniTaskVoid CallApiListGame(int idPart, System.Action<bool> callback)
     {
-        // Input stays blocked while the game list loads; no path in this method unblocks it.
+        // Input stays blocked while the game list loads; CallbackListGame unblocks it when the
+        // list does not come.
         this.PostEvent(EventID.HOME_SHOW_BLOCK_INPUT, true);
 
         // Intro data for the part is fetched in the background, alongside the game list.
@@ -767,7 +767,7 @@ public class HomeManagerSchool : MonoBehaviour
 
     public void CallbackListGame(bool callback)
     {
-        // A successful call with no games list does nothing, so the loading state stays as it is.
+        // A failed call or one with no games list unblocks input and shows the network error.
         if (callback && APIRequest.instance.dataListGame.games != null)
         {
             DataManager.Instance.jalnenixKeyBool.isPauseAutoNextPart = false;
@@ -790,6 +790,11 @@ public class HomeManagerSchool : MonoBehaviour
                 this.PostEvent(EventID.SHOW_LOADING_CIRCLE, true);
                 DEFINESchool.LoadScene(DEFINESchool.SCENE_GAME);
             }
+        }
+        else
+        {
+            this.PostEvent(EventID.HOME_SHOW_BLOCK_INPUT, false);
+            this.PostEvent(EventID.SHOW_NETWORK_DISCONNECT, true);
         }
     }
 

@@ -127,15 +127,16 @@ namespace QuanoLio
         {
             _data._isPartJalnenixCall =  _isJalnenixCall;
             // When the lesson is complete, the score read here is the one already stored, so
-            // SetScorePart must run first for passed to show.
+            // SetScorePart must run first for passed to show. A zero score shows as current only
+            // on a call part; any other keeps the look SetScorePart gave it.
             if(DataManager.Instance.jalnenixKeyBool.isLessonComplete)
             {
-                if(_data._scorePart == 0)
+                if(_data._scorePart == 0 && _isJalnenixCall)
                 {
                     OnShowCurrentLearn();
                     SetCurrentActive(true);
                 }
-                else
+                else if(_data._scorePart != 0)
                 {
                     OnShowPassed();
                     SetCurrentActive(true);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using TMPro;
@@ -48,11 +49,18 @@ namespace QuanoLio
         }
 
         /// <summary>
-        /// Clears the references so lambdas still registered cannot reach these objects after the
-        /// screen is gone.
+        /// Removes this screen's listeners, so an event posted after the screen is gone reaches
+        /// none of its handlers, and clears the references.
         /// </summary>
         private void OnDestroy()
         {
+            if (EventDispatcher.Instance != null)
+            {
+                foreach (var _listener in _listeners)
+                {
+                    EventDispatcher.Instance.RemoveListener(_listener.Key, _listener.Value);
+                }
+            }
             _bottomMenu = null;
             _panelLoading = null;
             _panelVoteEnergy = null;
@@ -64,6 +72,18 @@ namespace QuanoLio
         #endregion
 
         #region lister
+
+        private readonly Dictionary<EventID, System.Action<object>> _listeners = new Dictionary<EventID, System.Action<object>>();
+
+        /// <summary>
+        /// Registers on the dispatcher as the extension does and keeps the listener for OnDestroy;
+        /// as a member it is the one this.RegisterListener calls here.
+        /// </summary>
+        private void RegisterListener(EventID eventID, System.Action<object> callback)
+        {
+            _listeners[eventID] = callback;
+            EventDispatcherExtension.RegisterListener(this, eventID, callback);
+        }
 
         /// <summary>
         /// The full loading panel is shown before any listener is set up. It stays up until

@@ -82,8 +82,8 @@ namespace QuanoLio
 
         public void OnClickWatchVideo()
         {
-            // An empty URL does nothing.
-            if (!String.IsNullOrEmpty(APIRequest.instance.dataTutorialSchool.data.urlVideo))
+            // No tutorial data or an empty URL does nothing.
+            if (!String.IsNullOrEmpty(APIRequest.instance.dataTutorialSchool.data?.urlVideo))
             {
                 Application.OpenURL(APIRequest.instance.dataTutorialSchool.data.urlVideo);
             }

@@ -86,10 +86,11 @@ namespace QuanoLio
             // The level's word count is the slider's denominator; if it is zero, the fill division
             // yields infinity or NaN.
             _totalWord = Define.getWordByLevel(DataManager.Instance.jalnenixKeyInt.level);
-            // _currentWorld keeps its default of 0 when the profile has no school level info. The
-            // indexer throws if the current level id is not a key.
-            if (APIRequest.instance.profileUser.data.levelInfosSchool != null)
-                _currentWorld = APIRequest.instance.profileUser.data.levelInfosSchool[DataManager.Instance.getIdLevel().ToString()].totalWordLearned;
+            // _currentWorld keeps its default of 0 when the profile has no school level info for
+            // the current level id.
+            if (APIRequest.instance.profileUser.data.levelInfosSchool != null
+                && APIRequest.instance.profileUser.data.levelInfosSchool.TryGetValue(DataManager.Instance.getIdLevel().ToString(), out var _levelInfo))
+                _currentWorld = _levelInfo.totalWordLearned;
 
             ShowSkill_1(APIRequest.instance.lessonReport.data.totalWord.ToString());
             ShowSkill_2(APIRequest.instance.lessonReport.data.totalSentence.ToString());

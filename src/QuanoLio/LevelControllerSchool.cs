@@ -71,10 +71,12 @@ namespace QuanoLio
         {
             // A zero-delay await pushes filling to a later Update, after Start has finished.
             await UniTask.Delay(0, false, PlayerLoopTiming.Update, new CancellationToken());
-            // Iterates the scene's item slots, not the API data, so the data must have at least
-            // _level.Count entries or the index throws.
+            // Iterates the scene's item slots, not the API data; a slot with no level in the data
+            // is hidden.
             for (int i = 0; i < _level.Count; i++)
             {
+                _level[i].gameObject.SetActive(i < APIRequest.instance.dataHome.data.Count);
+                if (i >= APIRequest.instance.dataHome.data.Count) continue;
                 var _tempItem = new LevelData();
                 {
                     _tempItem._id = APIRequest.instance.dataHome.data[i].levelId;

@@ -89,9 +89,9 @@ namespace QuanoLio
 
         private void ShowProgress()
         {
-            // Ratio of files done, e.g. 3 of 12 gives 0.25 and "LOADING 25". When the total is 0
-            // the float division gives NaN, not an exception.
-            float _currentFill = (DEFINESchool.TOTAL_FILE_DOWNLOADED / (float)DEFINESchool.TOTAL_FILE_NEED_DOWNLOAD);
+            // Ratio of files done, e.g. 3 of 12 gives 0.25 and "LOADING 25"; 0 while the total is
+            // still 0.
+            float _currentFill = DEFINESchool.TOTAL_FILE_NEED_DOWNLOAD == 0 ? 0 : (DEFINESchool.TOTAL_FILE_DOWNLOADED / (float)DEFINESchool.TOTAL_FILE_NEED_DOWNLOAD);
             _imgProgress.fillAmount = _currentFill;
             _txtProgress.text = $"{"LOADING"} {Mathf.RoundToInt(_currentFill * 100)}{"%"}";
         }
@@ -108,8 +108,10 @@ namespace QuanoLio
                 return;
             }
 
-            // Counters are reset before DOWNLOAD_START so the progress text starts at zero.
+            // Counters are reset before DOWNLOAD_START so the progress text starts at zero, and
+            // both error flags so a failure of this download is shown.
             DEFINESchool.isDownloadError = false;
+            _isCheckDownloadError = false;
             DEFINESchool._totalPartLoaded = 0;
             DEFINESchool._totalPartNeedDownload = 0;
             DEFINESchool.TOTAL_FILE_DOWNLOADED = 0;
@@ -132,9 +134,8 @@ namespace QuanoLio
         public void OnRetry()
         {
             Debug.LogError("Re try");
-            // Left true so a leftover error flag is not reported again; Update's error branch will
-            // not fire again for this panel.
-            _isCheckDownloadError = true;
+            // Cleared with the error flag, so a failure of the new download is reported.
+            _isCheckDownloadError = false;
             DEFINESchool.isDownloadError = false;
             DEFINESchool._totalPartLoaded = 0;
             DEFINESchool._totalPartNeedDownload = 0;
