@@ -115,14 +115,14 @@ public class IntroGamesController
                 catch (Exception)
                 {
                     webRequest.Dispose();
+                    // The local file written for an HTTP error response is removed so that it is not
+                    // treated as cached next time.
+                    File.Delete(fileName);
                     return false;
                 }
 
-                // The local file written for an HTTP error response is removed so that it is not
-                // treated as cached next time.
                 if (webRequest.isNetworkError || webRequest.isHttpError)
                 {
-                    File.Delete(fileName);
                     return false;
                 }
 
