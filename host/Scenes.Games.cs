@@ -1,8 +1,9 @@
-// The game scene: the part manager with its panels, and each platform's step prefab (inactive, under gameRoot).
+// The game scene: the part manager with its panels and character prefabs, and each platform's step prefab (inactive, under gameRoot).
 using System;
 using System.Collections.Generic;
 using Game_1_Demo;
 using QuanoLio;
+using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,6 +38,8 @@ public static partial class SceneTable
             var prefabs = Prefabs(manager);
             manager.panelQuitPrefab = Obj("PanelQuit", prefabs, typeof(Canvas));
             manager.panelQuitPrefab.tag = "PanelQuit";
+            // The characters a round may show, in CharacterID.TypeChar order.
+            manager.listCharacter = new List<GameObject> { Obj("Owl", prefabs, typeof(SkeletonGraphic), typeof(CanvasGroup)) };
             var intro = Player.Spawn<IntroPanelController>("mIntroStep", manager.transform);
             intro.Hold("owl", true).AddComponent<Animator>();
             intro.gameObject.SetActive(false);

@@ -14,10 +14,13 @@ public class ButtonPhatAmChuan : MonoBehaviour
         UnityWebRequest www1 = UnityWebRequestMultimedia.GetAudioClip(urlClip, AudioType.MPEG);
 
         yield return www1.SendWebRequest();
-        // The clip is read without checking the request result.
-        AudioClip ac = DownloadHandlerAudioClip.GetContent(www1);
-        audioSource.clip = ac;
-        audioSource.Play();
+        // Only a downloaded clip is read and played.
+        if (!www1.isNetworkError && !www1.isHttpError)
+        {
+            AudioClip ac = DownloadHandlerAudioClip.GetContent(www1);
+            audioSource.clip = ac;
+            audioSource.Play();
+        }
         www1.Dispose();
     }
 

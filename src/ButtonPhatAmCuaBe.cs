@@ -89,11 +89,17 @@ public class ButtonPhatAmCuaBe : MonoBehaviour
         UnityWebRequest www1 = UnityWebRequestMultimedia.GetAudioClip(urlClip, audioType);
 
         yield return www1.SendWebRequest();
-        audioClipUser = DownloadHandlerAudioClip.GetContent(www1);
+        // Only a downloaded clip is read and kept for later taps; a failed one shows the error alert.
+        bool isDone = !www1.isNetworkError && !www1.isHttpError;
+        if (isDone)
+        {
+            audioClipUser = DownloadHandlerAudioClip.GetContent(www1);
 
-        // The clip goes to the report listener; the done callback passed in is never invoked here.
-        PanelLessonReportL1.actionSpeakOnClick?.Invoke(audioClipUser);       
+            // The clip goes to the report listener too.
+            PanelLessonReportL1.actionSpeakOnClick?.Invoke(audioClipUser);       
+        }
         www1.Dispose();
+        callback(isDone);
 
     }
 }

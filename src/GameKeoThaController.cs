@@ -49,6 +49,8 @@ public class GameKeoThaController : MonoBehaviour
     public Coroutine cortinFalseSound;
     public Coroutine cortinTrue;
     public Coroutine cortinFalse;
+    // The "true" entries of this round's characters still playing; the last one to end advances the round.
+    private int aniTrueLeft;
 
     public delegate void IntroStateCallback(int mStepId);
     private IntroStateCallback mIntroStateCallback;
@@ -311,9 +313,10 @@ public class GameKeoThaController : MonoBehaviour
         }
         else
         {
-            // Integer division: the step score is the average in whole points. For example, 250
-            // points over 3 questions gives 83. On the last question the timeout writes no
-            // per-round result.
+            // The last question's timeout is recorded as the others are. Integer division: the
+            // step score is the average in whole points. For example, 250 points over 3 questions
+            // gives 83.
+            APIRequest.instance.upPoint.steps[gameId.ToString()].result[cauHoiHienTai.ToString()] = CreateInfoPerRound(data.answers[cauHoiHienTai].resource[ReturnPosTrueValue(cauHoiHienTai)].text, 0);
             APIRequest.instance.upPoint.steps[gameId.ToString()].point = diem/tongCauHoi;
             GameOver();
 
@@ -489,6 +492,7 @@ public class GameKeoThaController : MonoBehaviour
         }
 
         int i = 0;
+        aniTrueLeft = data.characters.Where(c => c.id == cauHoiHienTai + 1).Sum(c => c.resource.Count(r => r.status == "true"));
         foreach (Character item in data.characters)
         {
             if (item.id == cauHoiHienTai + 1)
@@ -497,9 +501,9 @@ public class GameKeoThaController : MonoBehaviour
                 i = i + 1;
             }
         }
-        // With no characters for this round, nothing else would advance the game, so delayTrue
-        // moves on after the feedback audio.
-        if (i == 0)
+        // With no character reacting to a right answer in this round, nothing else would advance
+        // the game, so delayTrue moves on after the feedback audio.
+        if (aniTrueLeft == 0)
         {
             if (cortinTrueSound != null)
             {
@@ -516,9 +520,8 @@ public class GameKeoThaController : MonoBehaviour
         int index = ReturnPosTrueValue(cauHoiHienTai);
         SoundManager.instance.PlayFxSound("right");
         yield return new WaitForSeconds(0.5f);
-        // Find returns null when no clip matches that name, and dereferencing .audio would then
-        // throw.
-        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(index.ToString())).audio;
+        // Find returns null when no clip matches that name; the round then goes on without it.
+        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(index.ToString()))?.audio;
         if (audioStep != null)
         {
             SoundManager.instance.PlayClip(audioStep);
@@ -586,8 +589,11 @@ public class GameKeoThaController : MonoBehaviour
                     }
                 }
 
-                // This runs after every "true" entry, so a character with several such entries, or
-                // several characters, would advance the round more than once.
+                // Only the last "true" entry of this round's characters to end advances the round.
+                if (--aniTrueLeft > 0)
+                {
+                    continue;
+                }
                 DeliverNextRoundState(cauHoiHienTai + 1);
                 if (cauHoiHienTai < data.answers.Count - 1)
                 {
@@ -613,7 +619,7 @@ public class GameKeoThaController : MonoBehaviour
         playAniTrue();
         SoundManager.instance.PlayFxSound("right");
         yield return new WaitForSeconds(0.5f);
-        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(stt.ToString())).audio;
+        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(stt.ToString()))?.audio;
         if (audioStep != null)
         {
             SoundManager.instance.PlayClip(audioStep);
@@ -627,7 +633,7 @@ public class GameKeoThaController : MonoBehaviour
         playAniFalse();
         SoundManager.instance.PlayFxSound("wrong");
         yield return new WaitForSeconds(0.5f);
-        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(stt.ToString())).audio;
+        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(stt.ToString()))?.audio;
         if (audioStep != null)
         {
             SoundManager.instance.PlayClip(audioStep);

@@ -99,8 +99,8 @@ public class GameSpeechController : MonoBehaviour
 
         DeliverStartIntroState();
         CreateBgOrVideo();
-        // This moves the star anchor and the paper-firework point out of Panel100Diem and records
-        // the owl's start position; DefaultInit and aniParticleStar depend on both.
+        // The first start moves the star anchor and the paper-firework point out of Panel100Diem
+        // and records the owl's start position; DefaultInit and aniParticleStar depend on both.
         CreatPointParticleStar();
     }
 
@@ -229,6 +229,9 @@ public class GameSpeechController : MonoBehaviour
     #region CELEBRATE
     private void CreatPointParticleStar()
     {
+        // Made once: a game started again keeps the anchor and the point already moved out.
+        if (_pointStarObj)
+            return;
         _pointStarObj = new GameObject("pointStar");
         Panel100Diem.transform.GetChild(0).SetParent(_pointStarObj.transform);
         PointPhaoHoaGiay.SetParent(_pointStarObj.transform);
@@ -237,11 +240,10 @@ public class GameSpeechController : MonoBehaviour
 
     /// <summary>
     /// Callbacks are dropped on disable, so a component that is enabled again needs them registered
-    /// again.
+    /// again. The star anchor stays for a later start and goes at destroy.
     /// </summary>
     private void OnDisable()
     {
-        Destroy(_pointStarObj);
         mIntroStateCallback = null;
         mNextRoundCallback = null;
         mGetRoundCallback = null;
@@ -381,6 +383,9 @@ public class GameSpeechController : MonoBehaviour
 
     public void StopRecording()
     {
+        // The record timer stops with the child's turn, so it cannot show the next button again later.
+        if (corRecord != null)
+            StopCoroutine(corRecord);
         microIcon.StopSwitching();
         cortinWaiting = StartCoroutine(CalculateRound());
     }

@@ -61,8 +61,8 @@ public class ItemDragDropGameKeoTha : MonoBehaviour, IDragHandler, IEndDragHandl
         {
             tran.GetComponent<CanvasGroup>().blocksRaycasts = true;
         }
-        // The target's pulsing is stopped on release; OnEndDrag also resets its scale after a
-        // drag.
+        // The target's pulsing is stopped on release and its scale reset, with or without a drag.
         GameKeoThaController.instance.PlaceVungChon.DOKill();
+        GameKeoThaController.instance.PlaceVungChon.localScale = Vector3.one;
     }
 }

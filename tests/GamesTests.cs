@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Game_1_Demo;
 using Newtonsoft.Json.Linq;
@@ -61,7 +62,10 @@ public class GamesTests : AppTest
             if (wrongFirst[round])
             {
                 Program.Command($"click option{1 - right}");
+                // No pick is taken while the wrong answer's feedback plays; then only the options still in play come back.
+                Assert.False(form.btn[right].enabled);
                 Assert.True(Player.RunUntil(() => form.btn[right].enabled));
+                Assert.False(form.btn[1 - right].enabled);
             }
             Program.Command($"click option{right}");
             CloseSticker();
@@ -109,6 +113,26 @@ public class GamesTests : AppTest
     }
 
     [Fact]
+    public void ASecondWrongPictureLeavesTheFirstWrongOneOutOfPlay()
+    {
+        PlayPart(2012, "PRACTICE");
+        // The second round offers a third picture.
+        APIRequest.instance.dicData["3002"].answers[1].resource.Add(new Node { text = "bird", localPos = new List<Vector3> { Vector3.zero } });
+        ChoosePictures(false);
+        var form = Find<Game1Form>();
+        Assert.True(Player.RunUntil(() => form.btn[2].enabled && form.questsCount.text == "2/2"));
+        Program.Command("click option0");
+        Assert.True(Player.RunUntil(() => form.btn[1].enabled));
+        Program.Command("click option2");
+        Assert.True(Player.RunUntil(() => form.btn[1].enabled));
+        Assert.Equal((false, false), (form.btn[0].enabled, form.btn[2].enabled));
+        Program.Command("click option1");
+        CloseSticker();
+        // The right one on the last of three tries scores 0.
+        Assert.Equal(new[] { 100f, 0f }, Step(3002).result.Values.Select(r => r.point));
+    }
+
+    [Fact]
     public void DragAndDropHalvesOnlyAQuestionWithAWrongDropAndTheScoresAreUploadedAtTheEnd()
     {
         PlayPart(2012, "PRACTICE");
@@ -135,6 +159,42 @@ public class GamesTests : AppTest
         Assert.True(DataManager.Instance.jalnenixKeyBool.isFromSceneGame);
     }
 
+    static Character Owl(int round, params (string status, string action)[] entries) => new Character
+    {
+        id = round, code = "Owl", localPos = new List<Vector3> { Vector3.zero },
+        resource = entries.Select(e => new AnimDescription { status = e.status, action = e.action, scale = 1, alpha = 1 }).ToList()
+    };
+
+    [Fact]
+    public void ARoundsCharacterReactsToTheRightDropAndTheRoundMovesOnOnceAfterItsLastReaction()
+    {
+        PlayPart(2012, "PRACTICE");
+        // The first question's two owls show themselves at a right drop; the second's has nothing to do
+        // at one, and the second question's right card has no clip of its own.
+        APIRequest.instance.dicData["3003"].characters.AddRange(new[]
+        {
+            Owl(1, ("idle", "idle"), ("true", "show")),
+            Owl(1, ("idle", "idle"), ("true", "show")),
+            Owl(2, ("idle", "idle"), ("false", "sad")),
+        });
+        GameDataPool.resources["3003"].allAudio["step2"].RemoveAll(a => a.resourceName == "0");
+        ChoosePictures(false, false);
+        Assert.True(Player.RunUntil(() => Find<GameKeoThaController>()?.CheckKeoItem == true));
+        var game = GameKeoThaController.instance;
+        Assert.Equal(2, game.listCharacter.Count);
+        Drop(true);
+        CloseSticker();
+        Assert.True(Player.RunUntil(() => game.CauHoiTrenTongCauHoi.text == "2/2" && game.CheckKeoItem));
+        // The second question waits for the child's drop.
+        Player.Run(1f);
+        Assert.Null(GameObject.Find("mNextButton"));
+        Drop(true);
+        CloseSticker();
+        Assert.Equal(new[] { ("cat", 100f), ("dog", 100f) }, Step(3003).result.Values.Select(r => (r.content, r.point)));
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME && Player.RequestsInFlight == 0));
+        Assert.Equal(100f, Account.PartScores[2012].Score);
+    }
+
     /// <summary>Two spoken rounds: the prompt plays, the mic shows, and after the child's turn the next button.</summary>
     static void Speak()
     {
@@ -157,6 +217,46 @@ public class GamesTests : AppTest
         Assert.Equal(new[] { ("hello", 100f), ("goodbye", 100f) }, Step(3004).result.Values.Select(r => (r.content, r.point)));
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == Define.SCENE_PART_RATING && Player.RequestsInFlight == 0));
         Assert.Equal(100f, Account.PartScores[2013].Score);
+    }
+
+    [Fact]
+    public void AChildWhoStopsBeforeTheRecordTimeoutGetsNoNextButtonFromThatRoundLater()
+    {
+        PlayPart(2013, "WRAP_UP");
+        Assert.True(Player.RunUntil(() => GameObject.Find("recordButton") != null && Find<IntroPanelController>() == null));
+        var speech = Find<GameSpeechController>();
+        speech.StopRecording();
+        CloseSticker();
+        Assert.True(Player.RunUntil(() => GameObject.Find("recordButton") != null && speech.Round.text == "2/2"));
+        // The second round's own timer shows the next button only after its timeout.
+        Player.Run(2f);
+        Assert.Null(GameObject.Find("mCalculationButton"));
+        speech.StopRecording();
+        CloseSticker();
+        Assert.Equal(new[] { 100f, 100f }, Step(3004).result.Values.Select(r => r.point));
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME && Player.RequestsInFlight == 0));
+    }
+
+    [Fact]
+    public void ASpeakingGameDisabledAndStartedAgainStillCelebratesEachRound()
+    {
+        PlayPart(2013, "WRAP_UP");
+        Assert.True(Player.RunUntil(() => GameObject.Find("recordButton") != null && Find<IntroPanelController>() == null));
+        var speech = Find<GameSpeechController>();
+        speech.gameObject.SetActive(false);
+        Find<GameISpeakManager>().StartGameplayPanel();
+        Find<GameISpeakManager>().StartFirstStep();
+        // Its round callbacks went with the disable, so no sticker comes between the rounds.
+        for (int round = 1; round <= 2; round++)
+        {
+            Assert.True(Player.RunUntil(() => GameObject.Find("mCalculationButton") != null));
+            Assert.Equal($"{round}/2", speech.Round.text);
+            speech.StopRecording();
+            Assert.True(Player.RunUntil(() => GameObject.Find("stars(Clone)")?.transform.parent.name == "pointStar"));
+            Assert.True(Player.RunUntil(() => GameObject.Find("stars(Clone)") == null));
+        }
+        Assert.Equal(new[] { 100f, 100f }, Step(3004).result.Values.Select(r => r.point));
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == DEFINESchool.SCENE_HOME && Player.RequestsInFlight == 0));
     }
 
     [Fact]
@@ -223,5 +323,47 @@ public class GamesTests : AppTest
         Assert.Equal(STATE_GAME.QUIT, DataManager.Instance.jalnenixState.stateGame);
         Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
         Assert.Empty(Account.PartScores);
+    }
+
+    [Fact]
+    public void TheChildsRecordingPlaysOnTheFirstTapAndOneThatFailsToDownloadShowsTheErrorAlert()
+    {
+        LoadFirstScene();
+        ButtonPhatAmCuaBe Button(string file)
+        {
+            var button = Player.Spawn<ButtonPhatAmCuaBe>();
+            button.transform.Find("speakAlert").gameObject.SetActive(false);
+            button.SetURLAudio("https://api.lessons-app.example/files/" + file);
+            button.OnClickUSerSpeak();
+            return button;
+        }
+        var source = Button("blank.wav").transform.Find("source").GetComponent<AudioSource>();
+        Assert.True(Player.RunUntil(() => source.isPlaying));
+        Assert.Equal(0.1f, source.clip.length, 3);
+        var failed = Button("missing.wav");
+        Assert.True(Player.RunUntil(() => failed.transform.Find("speakAlert").gameObject.activeSelf));
+        Assert.Equal("spError", failed.transform.Find("imgSpeakAlert").GetComponent<Image>().sprite.name);
+    }
+
+    [Fact]
+    public void AMiniGameWithoutATimeLimitTakesAnswersAndAWrongOneChooseAnswerEndsOnlyItsOwnTurn()
+    {
+        var game = Player.Spawn<MiniGameFrameWork.EduMiniGame>();
+        game.mGameRuleType = MiniGameFrameWork.eGameRuleType.GAME_RULE_CHOOSE_CORRECT_OBJ;
+        game.mScoreType = MiniGameFrameWork.eGameScoreType.GAME_RULE_CHOOSE_CORRECT_OBJ;
+        (game.mTotalTurn, game.mOneChoose, game.IncorrectAnswersAllowed) = (3, true, true);
+        game.mListTurnContents.AddRange(new[] { "cat", "dog", "bird" });
+        var points = new List<(int turn, int score)>();
+        game.RegisterUpPointHandler((id, turn, content, score, time, type, rate) => points.Add((turn, score)));
+        game.StartIntro();
+        Player.Run(0.2f);
+        game.StartPlay();
+        foreach (bool right in new[] { false, true, true })
+        {
+            Player.Run(0.5f);
+            game.OnRecievePlayerAnswer(right, Vector3.zero);
+        }
+        Assert.Equal(new[] { (0, 0), (1, 100), (2, 100) }, points);
+        Assert.Equal(MiniGameFrameWork.GameState.State_Result, game.GetGameState());
     }
 }

@@ -334,8 +334,11 @@ namespace Game_1_Demo
                 // still in play.
                 form.image[result].GetComponent<Animator>().enabled = false;
 
-                // Disables the gameobject being interactable.
-                form.btn[result].enabled = false;
+                // Disables every option while the feedback plays, so no pick comes in meanwhile.
+                for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
+                {
+                    form.btn[i].enabled = false;
+                }
 
                 SoundManager.instance.PlayFxSound("wrong");
 
@@ -343,14 +346,14 @@ namespace Game_1_Demo
 
                 SetAllFalseAnim(idQuesAns);
 
-                // The other buttons are enabled again only after the feedback clip has played, so
-                // no pick can be made while it is running.
+                // The options still in play are enabled again only after the feedback clip has
+                // played, so no pick can be made while it is running.
                 yield return StartCoroutine(PlayAnswerClip(idQuesAns, result, () =>
                 {
                     for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
                     {
-                        // Avoid clicking the wrong buttons.
-                        if (i != result)
+                        // Avoid clicking the wrong buttons: each wrong pick has its Animator stopped.
+                        if (form.image[i].GetComponent<Animator>().enabled)
                         {
                             form.btn[i].enabled = true;
                         }

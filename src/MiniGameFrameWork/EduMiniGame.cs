@@ -452,8 +452,8 @@ namespace MiniGameFrameWork
 
             // For the first 0.35 s of a turn, answers are ignored, except in iSpeak games.
             // mTimePlayCounter is reset to 0 at each new turn, so a tap left over from the
-            // previous turn cannot count. The counter only grows when mLimitTime > 0, so without a
-            // time limit non-iSpeak answers stay below this gate.
+            // previous turn cannot count. The counter grows during play with or without a time
+            // limit.
             if (mGameRuleType != eGameRuleType.GAME_RULE_EXTRA_ISPEAK && mTimePlayCounter <= 0.35f)
                 return;
             
@@ -498,7 +498,9 @@ namespace MiniGameFrameWork
                     ++mCurrentBaseScore;
                 
                 Debug.Log("Turn Log: NotifyGameTurn when recieve answer: " + mCurrentBaseScore);
-                NextRound();
+                // A wrong answer in one-choose mode has already moved on inside HandleScore.
+                if (isCorrect || !mOneChoose)
+                    NextRound();
             });
             
             // The turn is scored before mCurrentTurn is increased. Both HandleScore and the round
@@ -856,8 +858,10 @@ namespace MiniGameFrameWork
                 }
 
                 
-                // A limit of 0 or less turns off the turn timer, the timeout and the countdown
-                // sliders altogether.
+                // A limit of 0 or less turns off the timeout and the countdown sliders altogether;
+                // the turn timer still counts, for the answer gate of OnRecievePlayerAnswer.
+                if (mLimitTime <= 0 && mGameState == GameState.State_GamePlay)
+                    mTimePlayCounter += Time.deltaTime;
                 if (mLimitTime > 0)
                 {
                     if (mTimePlayCounter < mLimitTime && mGameState == GameState.State_GamePlay)
