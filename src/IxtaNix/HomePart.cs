@@ -154,15 +154,15 @@ namespace IxtaNix
         {
             _data._isPartJalnenixCall = _isJalnenixCall;           
             // When the lesson is not complete this changes only the flag, so the look depends on a
-            // later SetScorePart call.
+            // later SetScorePart call. A zero score shows as current only on a call part.
             if (DataManager.Instance.jalnenixKeyBool.isLessonComplete)
             {
-                if (_data._scorePart == 0)
+                if (_data._scorePart == 0 && _isJalnenixCall)
                 {
                     OnShowCurrentLearn();
                     SetCurrentActive(true);
                 }
-                else
+                else if (_data._scorePart != 0)
                 {
                     OnShowPassed();
                     SetCurrentActive(true);
