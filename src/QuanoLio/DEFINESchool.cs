@@ -397,6 +397,7 @@ namespace QuanoLio
             } else {
                 Debug.Log("Error: " + _www.error + " --url: " + _url);
             }
+            _www.Dispose();
         }
         #endregion
 
