@@ -603,9 +603,9 @@ namespace IxtaNix
                 // above, so on a given value at most one of the two can appear.
                 if (Tet2024EventManager.GetValuePerDay() < 2)
                 {
-                    var flag = Tet2024EventManager.GetAvailableOpen() > 0;
+                    var hasAvailableOpen = Tet2024EventManager.GetAvailableOpen() > 0;
                     var isAll = Tet2024EventManager.IsUnlockedAll();
-                    if (flag && !isAll)
+                    if (hasAvailableOpen && !isAll)
                     {
                         var popup = Instantiate(_holidayEventPopup, _canvasPopup.transform);
                         popup.GetComponent<TetEventPopupMenu>().IsNewDay = true;
@@ -627,9 +627,9 @@ namespace IxtaNix
             {
                 if (Tet2024EventManager.GetValuePerDay() >= 2)
                 {
-                    var flag = Tet2024EventManager.GetAvailableOpen() > 0;
+                    var hasAvailableOpen = Tet2024EventManager.GetAvailableOpen() > 0;
                     var isAll = Tet2024EventManager.IsUnlockedAll();
-                    if (flag && !isAll)
+                    if (hasAvailableOpen && !isAll)
                     {
                         var popup = Instantiate(_holidayEventPopup, _canvasPopup.transform);
                         popup.GetComponent<TetEventPopupMenu>().IsNewDay = false;
