@@ -214,7 +214,7 @@ namespace IxtaNix
         {
             // Cancels running home coroutines before the BGV popup opens over them.
             EventDispatcherExtension.PostEvent(this, EventID.HOME_CANCEL_ALL_CORORINE);
-            GameObject popup = Instantiate(_popupBGV, _canvasPopup.transform);
+            Instantiate(_popupBGV, _canvasPopup.transform);
         }
 
         private void ShowInfoLevel()
