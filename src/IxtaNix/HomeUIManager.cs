@@ -165,10 +165,10 @@ namespace IxtaNix
             if (Define.isPC())
             {
                 _bottomFakePC.SetActive(true);
-                _rectAlertShop.anchoredPosition = new Vector2(_rectAlertShop.anchoredPosition.x, _rectAlertShop.anchoredPosition.y + 50); ;
-                _rectAlertCategory.anchoredPosition = new Vector2(_rectAlertCategory.anchoredPosition.x, _rectAlertCategory.anchoredPosition.y + 50); ;
-                _verticalPanelHome.padding.bottom = 250; ;
-                _verticalPanelPart.padding.bottom = 120; ;
+                _rectAlertShop.anchoredPosition = new Vector2(_rectAlertShop.anchoredPosition.x, _rectAlertShop.anchoredPosition.y + 50);
+                _rectAlertCategory.anchoredPosition = new Vector2(_rectAlertCategory.anchoredPosition.x, _rectAlertCategory.anchoredPosition.y + 50);
+                _verticalPanelHome.padding.bottom = 250;
+                _verticalPanelPart.padding.bottom = 120;
             }
         }
 
