@@ -224,7 +224,7 @@ namespace IxtaNix
             // selected.
             string strUnit = string.IsNullOrEmpty(DataManager.Instance.ixtaNixConfig.currentUnitNameSelected) ? DataManager.Instance.ixtaNixConfig.currentUnitName : DataManager.Instance.ixtaNixConfig.currentUnitNameSelected;
             // Level selection 0 means the current week; any other selection shows weekSelected.
-            int weekCunt = int.Parse(DataManager.Instance.ixtaNixConfig.currentLevelSelected == 0 ? DataManager.Instance.ixtaNixConfig.week.ToString() : DataManager.Instance.ixtaNixConfig.weekSelected.ToString());
+            int weekCunt = DataManager.Instance.ixtaNixConfig.currentLevelSelected == 0 ? DataManager.Instance.ixtaNixConfig.week : DataManager.Instance.ixtaNixConfig.weekSelected;
             string strWeek = "WEEK " + weekCunt.ToString();
             _txtLevel.text = "Level " + Define.getLevelByLevelId(idLevel).ToString();
             _txtTitle.text = strWeek + " - " + strUnit;
