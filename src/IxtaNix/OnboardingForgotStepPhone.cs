@@ -103,7 +103,7 @@ namespace IxtaNix
             GetOTP(phoneNumbers, ReceivedOTP);
         }
         
-        private void ReceivedOTP(bool res, string res2)
+        private void ReceivedOTP(bool res, string message)
         {
             if (res)
             {
@@ -115,11 +115,11 @@ namespace IxtaNix
                 // A failure message is routed to whichever step is currently visible.
                 if (IsCurrentStepOTP())
                 {
-                    ShowErrorOTPInput(res2);
+                    ShowErrorOTPInput(message);
                 }
                 else
                 {
-                    ShowErrorPhoneInput(res2);
+                    ShowErrorPhoneInput(message);
                 }
             }
             WaitingCycle.HideCycle();
@@ -154,7 +154,7 @@ namespace IxtaNix
         /// The spinner started in CheckLoginByPhoneNumbers stays up through the login request on
         /// success.
         /// </summary>
-        private void OnValidPhoneNumbers(bool res, string res2)
+        private void OnValidPhoneNumbers(bool res, string message)
         {
             if (res == true)
             {
@@ -162,7 +162,7 @@ namespace IxtaNix
             }
             else
             {
-                ShowErrorOTPInput(res2);
+                ShowErrorOTPInput(message);
                 WaitingCycle.HideCycle();
             }
         }
@@ -170,7 +170,7 @@ namespace IxtaNix
         /// <summary>
         /// The home scene is loaded whatever the login result is.
         /// </summary>
-        private void AuthenticateDone(bool res, string res1)
+        private void AuthenticateDone(bool res, string message)
         {
             DEFINE.LoadScene(DEFINE.SCENE_HOME);
         }
