@@ -151,13 +151,13 @@ namespace IxtaNix
         /// <summary>
         /// Any non-zero result loads the home scene; only 0 shows the error and hides the spinner.
         /// </summary>
-        private void LoginCallBack(int result, string res2, string name, int errorCode)
+        private void LoginCallBack(int result, string message, string name, int errorCode)
         {
             switch (result)
             {
                 case 0:
                     WaitingCycle.HideCycle();
-                    ShowError(res2);
+                    ShowError(message);
                     break;
                 case 1:
                     DEFINESchool.LoadScene(DEFINESchool.SCENE_HOME);
