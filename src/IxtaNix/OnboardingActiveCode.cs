@@ -77,9 +77,9 @@ namespace IxtaNix
         /// Result codes: 0 means failed, 1 means success, 2 means the code was already used; any
         /// other value only re-enables the button.
         /// </summary>
-        public void CallbackActiveCode(int callback, string message, string phone)
+        public void CallbackActiveCode(int result, string message, string phone)
         {
-            switch (callback)
+            switch (result)
             {
                 case 0:
                     ShowPanelActiveFailed();
