@@ -187,9 +187,9 @@ namespace IxtaNix
         /// <summary>
         /// On failure, closing the dialog loads the home scene anyway.
         /// </summary>
-        public void CallBackUserInfo(bool callback)
+        public void CallBackUserInfo(bool isDone)
         {
-            if (callback)
+            if (isDone)
             {
                 WaitingCycle.HideCycle();
                 _panelActiveSuccess.SetActive(false);
