@@ -25,8 +25,7 @@ namespace IxtaNix
         
         private void Start()
         {
-            var isReviewTemp = DataManager.Instance.ixtaNixConfig.isReview;
-            DeactiveByReview(isReviewTemp);
+            DeactiveByReview(DataManager.Instance.ixtaNixConfig.isReview);
         }
 
         /// <summary>
