@@ -32,13 +32,13 @@ namespace IxtaNix
         /// In review mode the activation-code button and the main title are hidden and the trial
         /// label changes; the null-conditionals let these fields be left unassigned.
         /// </summary>
-        private void DeactiveByReview(bool isReviewTemp)
+        private void DeactiveByReview(bool isReview)
         {
-            activeCodeBtn?.SetActive(!isReviewTemp);
-            titleMainLogin?.SetActive( !isReviewTemp);
+            activeCodeBtn?.SetActive(!isReview);
+            titleMainLogin?.SetActive( !isReview);
             if (_txtLearnTrial)
             {
-                _txtLearnTrial.text = isReviewTemp ? "Đăng ký học ngay" : "Đăng ký học thử";
+                _txtLearnTrial.text = isReview ? "Đăng ký học ngay" : "Đăng ký học thử";
             }
         }
 
