@@ -67,7 +67,7 @@ namespace IxtaNix
         public List<Text> NUM = new List<Text>();
         public GameObject Input;
         public Button btnBack;
-        private List<int> listDA = new List<int>();
+        private List<int> listCode = new List<int>();
         private List<int> listANS = new List<int>();
         public int indexChild;
         [SerializeField] private ColorCamera _colorCamera;
@@ -95,19 +95,19 @@ namespace IxtaNix
             {
                 _txt.text = "  ";
             }
-            listDA = new List<int>();
+            listCode = new List<int>();
             listANS = new List<int>();
             UpdatePoint(0);
             // The int overload of Random.Range excludes the upper bound, so each digit is 0 to 9.
             int _n1 = Random.Range(0, 10);
-            listDA.Add(_n1);
+            listCode.Add(_n1);
             TextNum_1.text = ChangeNumToText(_n1);
             int _n2 = Random.Range(0, 10);
-            listDA.Add(_n2);
+            listCode.Add(_n2);
             TextNum_2.text = ChangeNumToText(_n2);
 
             int _n3 = Random.Range(0, 10);
-            listDA.Add(_n3);
+            listCode.Add(_n3);
             TextNum_3.text = ChangeNumToText(_n3);
             // Keypad buttons are matched by child object name. Children with other names get no
             // handler. The handlers of an earlier enable are removed first, so a key counts once.
@@ -142,7 +142,7 @@ namespace IxtaNix
         private void UserInput(int _num)
         {
 
-            if (listANS.Count == listDA.Count) return;
+            if (listANS.Count == listCode.Count) return;
             listANS.Add(_num);
             foreach (Text NumTXT in NUM)
             {
@@ -229,9 +229,9 @@ namespace IxtaNix
         /// </summary>
         private void Oke()
         {
-            if (listANS.Count == listDA.Count)
+            if (listANS.Count == listCode.Count)
             {
-                if (listANS[0] == listDA[0] && listANS[1] == listDA[1] && listANS[2] == listDA[2])
+                if (listANS[0] == listCode[0] && listANS[1] == listCode[1] && listANS[2] == listCode[2])
                 {
                     _resultCallBack?.Invoke(true);
                 }
