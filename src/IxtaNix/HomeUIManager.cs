@@ -165,10 +165,10 @@ namespace IxtaNix
             if (Define.isPC())
             {
                 _bottomFakePC.SetActive(true);
-                _rectAlertShop.anchoredPosition = new Vector2(_rectAlertShop.anchoredPosition.x, _rectAlertShop.anchoredPosition.y + 50); ;
-                _rectAlertCategory.anchoredPosition = new Vector2(_rectAlertCategory.anchoredPosition.x, _rectAlertCategory.anchoredPosition.y + 50); ;
-                _verticalPanelHome.padding.bottom = 250; ;
-                _verticalPanelPart.padding.bottom = 120; ;
+                _rectAlertShop.anchoredPosition = new Vector2(_rectAlertShop.anchoredPosition.x, _rectAlertShop.anchoredPosition.y + 50);
+                _rectAlertCategory.anchoredPosition = new Vector2(_rectAlertCategory.anchoredPosition.x, _rectAlertCategory.anchoredPosition.y + 50);
+                _verticalPanelHome.padding.bottom = 250;
+                _verticalPanelPart.padding.bottom = 120;
             }
         }
 
@@ -214,7 +214,7 @@ namespace IxtaNix
         {
             // Cancels running home coroutines before the BGV popup opens over them.
             EventDispatcherExtension.PostEvent(this, EventID.HOME_CANCEL_ALL_CORORINE);
-            GameObject popup = Instantiate(_popupBGV, _canvasPopup.transform);
+            Instantiate(_popupBGV, _canvasPopup.transform);
         }
 
         private void ShowInfoLevel()
@@ -224,7 +224,7 @@ namespace IxtaNix
             // selected.
             string strUnit = string.IsNullOrEmpty(DataManager.Instance.ixtaNixConfig.currentUnitNameSelected) ? DataManager.Instance.ixtaNixConfig.currentUnitName : DataManager.Instance.ixtaNixConfig.currentUnitNameSelected;
             // Level selection 0 means the current week; any other selection shows weekSelected.
-            int weekCunt = int.Parse(DataManager.Instance.ixtaNixConfig.currentLevelSelected == 0 ? DataManager.Instance.ixtaNixConfig.week.ToString() : DataManager.Instance.ixtaNixConfig.weekSelected.ToString());
+            int weekCunt = DataManager.Instance.ixtaNixConfig.currentLevelSelected == 0 ? DataManager.Instance.ixtaNixConfig.week : DataManager.Instance.ixtaNixConfig.weekSelected;
             string strWeek = "WEEK " + weekCunt.ToString();
             _txtLevel.text = "Level " + Define.getLevelByLevelId(idLevel).ToString();
             _txtTitle.text = strWeek + " - " + strUnit;
@@ -603,9 +603,9 @@ namespace IxtaNix
                 // above, so on a given value at most one of the two can appear.
                 if (Tet2024EventManager.GetValuePerDay() < 2)
                 {
-                    var flag = Tet2024EventManager.GetAvailableOpen() > 0;
+                    var hasAvailableOpen = Tet2024EventManager.GetAvailableOpen() > 0;
                     var isAll = Tet2024EventManager.IsUnlockedAll();
-                    if (flag && !isAll)
+                    if (hasAvailableOpen && !isAll)
                     {
                         var popup = Instantiate(_holidayEventPopup, _canvasPopup.transform);
                         popup.GetComponent<TetEventPopupMenu>().IsNewDay = true;
@@ -627,9 +627,9 @@ namespace IxtaNix
             {
                 if (Tet2024EventManager.GetValuePerDay() >= 2)
                 {
-                    var flag = Tet2024EventManager.GetAvailableOpen() > 0;
+                    var hasAvailableOpen = Tet2024EventManager.GetAvailableOpen() > 0;
                     var isAll = Tet2024EventManager.IsUnlockedAll();
-                    if (flag && !isAll)
+                    if (hasAvailableOpen && !isAll)
                     {
                         var popup = Instantiate(_holidayEventPopup, _canvasPopup.transform);
                         popup.GetComponent<TetEventPopupMenu>().IsNewDay = false;
