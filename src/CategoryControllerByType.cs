@@ -165,7 +165,7 @@ public class CategoryControllerByType : MonoBehaviour
         if (skipValue < totalItem)
         {
             SetStatusNextPrevButton(listType, inputList);
-            return System.Linq.Enumerable.Take(System.Linq.Enumerable.Skip(inputList, skipValue), pageSize).ToList();
+            return inputList.Skip(skipValue).Take(pageSize).ToList();
         }
         else
         {
