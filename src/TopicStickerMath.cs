@@ -97,8 +97,7 @@ public class TopicStickerMath : MonoBehaviour
             Define.LoadImage(currentTopicInfomation.icon2, this.gameObject);
         }
         
-        var topicName = nameTopic;
-        topicNameText.text = topicName;
+        topicNameText.text = nameTopic;
 
         int _countUnlocked = 0;
         // With no sticker list the count text and totals keep their previous values.
