@@ -136,8 +136,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         userNotification.typeRepeat = typeRepeat;
         for (int i = 0; i < notifications.Count; i++)
         {
-            NotificationDetails x = notifications[i];
-            userNotification.notificationDetails.Add(x);
+            userNotification.notificationDetails.Add(notifications[i]);
         }
     }
 
@@ -412,8 +411,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         // Without remote config data, the base time is now and no configured date is used.
         if (APIRequest.instance.dataConfig.data == null)
         {
-            var now = DateTime.Now.ToLocalTime();
-            prevDayTime = now;
+            prevDayTime = DateTime.Now.ToLocalTime();
         }
         else
         {
