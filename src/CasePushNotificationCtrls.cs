@@ -439,11 +439,11 @@ public class CasePushNotificationCtrls : MonoBehaviour
         else
         {
             DateTime now = DateTime.Now;
-            DateTime now2025 = now.ToLocalTime();
+            DateTime localNow = now.ToLocalTime();
 
             // The sixth reminder ignores the configured date. It is set for 18:30 three days from
             // today.
-            now = new DateTime(now2025.Year, now2025.Month, now2025.Day, 18, 30, 0, DateTimeKind.Local);
+            now = new DateTime(localNow.Year, localNow.Month, localNow.Day, 18, 30, 0, DateTimeKind.Local);
 
             dateTimePush = now.AddDays(3);
         }
