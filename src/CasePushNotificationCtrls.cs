@@ -422,8 +422,8 @@ public class CasePushNotificationCtrls : MonoBehaviour
                 startTime = nodeConfigTime.value + " " + notificationDetails.timePush + ":00";
             }
             // If the config key is absent, startTime stays empty and is passed on as it is.
-            DateTime nowTime = Define.ConvertStringtoDateTime(startTime);
-            prevDayTime = new DateTime(nowTime.Year, nowTime.Month, nowTime.Day, nowTime.Hour, nowTime.Minute, nowTime.Second, DateTimeKind.Local);
+            DateTime configuredStart = Define.ConvertStringtoDateTime(startTime);
+            prevDayTime = new DateTime(configuredStart.Year, configuredStart.Month, configuredStart.Day, configuredStart.Hour, configuredStart.Minute, configuredStart.Second, DateTimeKind.Local);
         }
 
         int total_day = 0;
