@@ -407,11 +407,11 @@ public class CasePushNotificationCtrls : MonoBehaviour
         int countNotifi = GetCountNotifiByTypeTet2024(type);
         var startTime = string.Empty;
 
-        DateTime prevDayTime;
+        DateTime baseTime;
         // Without remote config data, the base time is now and no configured date is used.
         if (APIRequest.instance.dataConfig.data == null)
         {
-            prevDayTime = DateTime.Now.ToLocalTime();
+            baseTime = DateTime.Now.ToLocalTime();
         }
         else
         {
@@ -423,7 +423,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
             }
             // If the config key is absent, startTime stays empty and is passed on as it is.
             DateTime configuredStart = Define.ConvertStringtoDateTime(startTime);
-            prevDayTime = new DateTime(configuredStart.Year, configuredStart.Month, configuredStart.Day, configuredStart.Hour, configuredStart.Minute, configuredStart.Second, DateTimeKind.Local);
+            baseTime = new DateTime(configuredStart.Year, configuredStart.Month, configuredStart.Day, configuredStart.Hour, configuredStart.Minute, configuredStart.Second, DateTimeKind.Local);
         }
 
         int total_day = 0;
@@ -434,7 +434,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         {
             // The first five event reminders are offset 0, 3, 7, 10 and 11 days from the
             // configured start date, at each item's own push time.
-            dateTimePush = prevDayTime.AddDays(total_day);
+            dateTimePush = baseTime.AddDays(total_day);
         }
         else
         {
