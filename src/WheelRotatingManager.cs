@@ -12,11 +12,11 @@ using Unity.Burst;
 [BurstCompile]
 public struct WheelRotateJob : IJobParallelForTransform
 {
-    public float delta;
+    public float angle;
 
     public void Execute(int index, TransformAccess transform)
     {
-        transform.localRotation = Quaternion.Euler(0f, 0f, delta);
+        transform.localRotation = Quaternion.Euler(0f, 0f, angle);
     }
 }
 
@@ -57,7 +57,7 @@ public class WheelRotatingManager : MonoBehaviour
             // The previous job finishes before the next one on the same transforms is scheduled.
             rotateHandle.Complete();
             // Angle in degrees tracks scroll position: 0.5 gives 7500, about 20.8 turns.
-            rotateJob.delta = scroll.horizontalNormalizedPosition * 15000; 
+            rotateJob.angle = scroll.horizontalNormalizedPosition * 15000; 
             rotateHandle = rotateJob.Schedule(wheelsArray);
         }
     }
