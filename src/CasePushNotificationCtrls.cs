@@ -136,8 +136,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         userNotification.typeRepeat = typeRepeat;
         for (int i = 0; i < notifications.Count; i++)
         {
-            NotificationDetails x = notifications[i];
-            userNotification.notificationDetails.Add(x);
+            userNotification.notificationDetails.Add(notifications[i]);
         }
     }
 
@@ -408,12 +407,11 @@ public class CasePushNotificationCtrls : MonoBehaviour
         int countNotifi = GetCountNotifiByTypeTet2024(type);
         var startTime = string.Empty;
 
-        DateTime prevDayTime;
+        DateTime baseTime;
         // Without remote config data, the base time is now and no configured date is used.
         if (APIRequest.instance.dataConfig.data == null)
         {
-            var now = DateTime.Now.ToLocalTime();
-            prevDayTime = now;
+            baseTime = DateTime.Now.ToLocalTime();
         }
         else
         {
@@ -424,8 +422,8 @@ public class CasePushNotificationCtrls : MonoBehaviour
                 startTime = nodeConfigTime.value + " " + notificationDetails.timePush + ":00";
             }
             // If the config key is absent, startTime stays empty and is passed on as it is.
-            DateTime nowTime = Define.ConvertStringtoDateTime(startTime);
-            prevDayTime = new DateTime(nowTime.Year, nowTime.Month, nowTime.Day, nowTime.Hour, nowTime.Minute, nowTime.Second, DateTimeKind.Local);
+            DateTime configuredStart = Define.ConvertStringtoDateTime(startTime);
+            baseTime = new DateTime(configuredStart.Year, configuredStart.Month, configuredStart.Day, configuredStart.Hour, configuredStart.Minute, configuredStart.Second, DateTimeKind.Local);
         }
 
         int total_day = 0;
@@ -436,16 +434,16 @@ public class CasePushNotificationCtrls : MonoBehaviour
         {
             // The first five event reminders are offset 0, 3, 7, 10 and 11 days from the
             // configured start date, at each item's own push time.
-            dateTimePush = prevDayTime.AddDays(total_day);
+            dateTimePush = baseTime.AddDays(total_day);
         }
         else
         {
             DateTime now = DateTime.Now;
-            DateTime now2025 = now.ToLocalTime();
+            DateTime localNow = now.ToLocalTime();
 
             // The sixth reminder ignores the configured date. It is set for 18:30 three days from
             // today.
-            now = new DateTime(now2025.Year, now2025.Month, now2025.Day, 18, 30, 0, DateTimeKind.Local);
+            now = new DateTime(localNow.Year, localNow.Month, localNow.Day, 18, 30, 0, DateTimeKind.Local);
 
             dateTimePush = now.AddDays(3);
         }
