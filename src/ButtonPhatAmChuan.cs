@@ -11,17 +11,17 @@ public class ButtonPhatAmChuan : MonoBehaviour
 
     System.Collections.IEnumerator LoadAudioClip(string urlClip)
     {
-        UnityWebRequest www1 = UnityWebRequestMultimedia.GetAudioClip(urlClip, AudioType.MPEG);
+        UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(urlClip, AudioType.MPEG);
 
-        yield return www1.SendWebRequest();
+        yield return www.SendWebRequest();
         // Only a downloaded clip is read and played.
-        if (!www1.isNetworkError && !www1.isHttpError)
+        if (!www.isNetworkError && !www.isHttpError)
         {
-            AudioClip ac = DownloadHandlerAudioClip.GetContent(www1);
+            AudioClip ac = DownloadHandlerAudioClip.GetContent(www);
             audioSource.clip = ac;
             audioSource.Play();
         }
-        www1.Dispose();
+        www.Dispose();
     }
 
     public void OnClickOpenAudio()
