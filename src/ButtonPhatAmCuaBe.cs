@@ -86,19 +86,19 @@ public class ButtonPhatAmCuaBe : MonoBehaviour
         if (urlClip.EndsWith(".wav"))
             audioType = AudioType.WAV;
 
-        UnityWebRequest www1 = UnityWebRequestMultimedia.GetAudioClip(urlClip, audioType);
+        UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(urlClip, audioType);
 
-        yield return www1.SendWebRequest();
+        yield return www.SendWebRequest();
         // Only a downloaded clip is read and kept for later taps; a failed one shows the error alert.
-        bool isDone = !www1.isNetworkError && !www1.isHttpError;
+        bool isDone = !www.isNetworkError && !www.isHttpError;
         if (isDone)
         {
-            audioClipUser = DownloadHandlerAudioClip.GetContent(www1);
+            audioClipUser = DownloadHandlerAudioClip.GetContent(www);
 
             // The clip goes to the report listener too.
             PanelLessonReportL1.actionSpeakOnClick?.Invoke(audioClipUser);       
         }
-        www1.Dispose();
+        www.Dispose();
         callback(isDone);
 
     }
