@@ -78,8 +78,6 @@ public class ButtonPhatAmCuaBe : MonoBehaviour
     System.Collections.IEnumerator LoadAudioClip(string urlClip,System.Action<bool> callback)
     {
         // Type is decided by extension, defaulting to WAV; only .mp3 selects MPEG.
-        bool isMp3 = urlClip.EndsWith(".mp3");
-        bool isWav = urlClip.EndsWith(".wav");
         AudioType audioType = AudioType.WAV;
         if (urlClip.EndsWith(".mp3"))
             audioType = AudioType.MPEG;
