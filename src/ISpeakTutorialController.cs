@@ -112,9 +112,9 @@ public class ISpeakTutorialController : MonoBehaviour
 		isShowPermission = true;
 
 		// Danh dau cho phep truy cap mic
-		int hihiPermission = PlayerPrefs.GetInt("CheckQuyen", 0);
-		hihiPermission += 1;
-		PlayerPrefs.SetInt("CheckQuyen", hihiPermission);
+		int permissionCount = PlayerPrefs.GetInt("CheckQuyen", 0);
+		permissionCount += 1;
+		PlayerPrefs.SetInt("CheckQuyen", permissionCount);
 
 		yield return new WaitForSeconds(0.5f);
 
