@@ -107,12 +107,12 @@ public class IntroPanelController : MonoBehaviour
     /// </summary>
     private void MoveToGuideVNPosition()
     {
-        var pos = gameManager?.GuideVNBtnTransform().position;
-        Vector3 vector31 = pos.Value;
-        var vector1 = this.GetComponentInParent<Canvas>()?.transform.InverseTransformPoint(vector31);
-        Vector3 vector32 = vector1.Value;
+        var buttonPosition = gameManager?.GuideVNBtnTransform().position;
+        Vector3 worldPosition = buttonPosition.Value;
+        var canvasPosition = this.GetComponentInParent<Canvas>()?.transform.InverseTransformPoint(worldPosition);
+        Vector3 targetPosition = canvasPosition.Value;
         owl.GetComponent<RectTransform>()
-            .DOLocalMove(vector32, 1.1f).SetEase(Ease.InQuart).SetUpdate(true)
+            .DOLocalMove(targetPosition, 1.1f).SetEase(Ease.InQuart).SetUpdate(true)
             .OnComplete(DeliverIntroEnd);
     }
 
