@@ -42,7 +42,7 @@ namespace Game_1_Demo
         private float roundPoint;
         private bool checkCoolDown;
         private bool checkTimeToHelp;
-        private int temp;
+        private int nextRoundIndex;
         private int idQuesAns;
         private int countAns;
 
@@ -104,33 +104,33 @@ namespace Game_1_Demo
         }
 
         /// <summary>
-        /// Drives one round per call. temp is the index of the next round to set up and is
+        /// Drives one round per call. nextRoundIndex is the index of the next round to set up and is
         /// incremented once the round is ready, so while a round is being played the current answer
-        /// is data.answers[temp - 1].
+        /// is data.answers[nextRoundIndex - 1].
         /// </summary>
         public IEnumerator Binding1()
         {
             List<Answer> answers = data.answers;
 
-            // When temp > 0 the call comes after a round was finished, so that round's content and
+            // When nextRoundIndex > 0 the call comes after a round was finished, so that round's content and
             // score are stored under its answer id before the next one is prepared. The entry is
             // overwritten if the id is already present, so replaying a round does not add a
             // duplicate key.
-            if (temp > 0)
+            if (nextRoundIndex > 0)
             {
                 if (APIRequest.instance.upPoint.steps.ContainsKey(gameID.ToString()))
                 {
-                    if (APIRequest.instance.upPoint.steps[gameID.ToString()].result.ContainsKey(data.answers[temp - 1].id.ToString()))
+                    if (APIRequest.instance.upPoint.steps[gameID.ToString()].result.ContainsKey(data.answers[nextRoundIndex - 1].id.ToString()))
                     {
-                        APIRequest.instance.upPoint.steps[gameID.ToString()].result[data.answers[temp - 1].id.ToString()] = CreateInfoPerRound(content, roundPoint);
+                        APIRequest.instance.upPoint.steps[gameID.ToString()].result[data.answers[nextRoundIndex - 1].id.ToString()] = CreateInfoPerRound(content, roundPoint);
                     }
                     else
                     {
-                        APIRequest.instance.upPoint.steps[gameID.ToString()].result.Add(data.answers[temp - 1].id.ToString(), CreateInfoPerRound(content, roundPoint));
+                        APIRequest.instance.upPoint.steps[gameID.ToString()].result.Add(data.answers[nextRoundIndex - 1].id.ToString(), CreateInfoPerRound(content, roundPoint));
                     }
                 }
 
-                // temp now equals the number of rounds completed, and that count is what the
+                // nextRoundIndex now equals the number of rounds completed, and that count is what the
                 // callback receives.
                 DeliverNextRoundState();
             }
@@ -139,17 +139,17 @@ namespace Game_1_Demo
             // first frame because the previous round's correct pick set it.
             checkCoolDown = false;
             // If there are more round to play.
-            if (temp < answers.Count)
+            if (nextRoundIndex < answers.Count)
             {
                 DeliverGetRoundState();
                 // The answer id, not the position in the list, keys the sprites ("step" + id), the
                 // audio, the characters and the selections of this round.
-                idQuesAns = answers[temp].id.Value;
-                countAns = answers[temp].resource.Count;
-                content = GetContentPerRound(answers[temp].resource);
+                idQuesAns = answers[nextRoundIndex].id.Value;
+                countAns = answers[nextRoundIndex].resource.Count;
+                content = GetContentPerRound(answers[nextRoundIndex].resource);
                 SetCharactersInRound(idQuesAns);
 
-                switch (answers[temp].resource.Count)
+                switch (answers[nextRoundIndex].resource.Count)
                 {
                     case 2:
                         form.Initialize(OnClicked_0, OnClicked_1, null, null);
@@ -164,13 +164,13 @@ namespace Game_1_Demo
 
                 // Option i takes the sprite whose resourceName is i. Its check mark (child 0) is
                 // hidden until the option is picked correctly.
-                for (int i = 0; i < answers[temp].resource.Count; i++)
+                for (int i = 0; i < answers[nextRoundIndex].resource.Count; i++)
                 {
                     Image img = form.image[i];
                     img.sprite = SetSpriteQuestionDirect(idQuesAns, i);
                     img.type = Image.Type.Simple;
                     img.SetNativeSize();
-                    img.rectTransform.localPosition = answers[temp].resource[i].localPos[0];
+                    img.rectTransform.localPosition = answers[nextRoundIndex].resource[i].localPos[0];
                     img.transform.GetChild(0).gameObject.SetActive(false);
                     img.GetComponent<Animator>().enabled = true;
                 }
@@ -179,13 +179,13 @@ namespace Game_1_Demo
 
                 // The layer order is set only once, from the first round's indices, and is kept
                 // for every later round.
-                if (temp == 0)
+                if (nextRoundIndex == 0)
                 {
                     SortBySiblingIndex(idQuesAns);
                 }
 
 
-                // Runs before temp++, so temp + 1 is the 1-based round number; for example the
+                // Runs before nextRoundIndex++, so nextRoundIndex + 1 is the 1-based round number; for example the
                 // second of five rounds shows "2/5".
                 ShowQuestNum();
 
@@ -193,23 +193,23 @@ namespace Game_1_Demo
                 // come in during the prompt.
                 yield return StartCoroutine(PlayQuestionClip(idQuesAns));
 
-                ResultQA.res = GetTrueAnswer(answers[temp].resource);
+                ResultQA.res = GetTrueAnswer(answers[nextRoundIndex].resource);
 
                 form.fillbar.progress.SetActive(false);
 
                 // btnClick counts every pick in this round, right or wrong, and scoring depends on
                 // it, so it must be reset before any button is enabled.
                 btnClick = 0;
-                for (int i = 0; i < answers[temp].resource.Count; i++)
+                for (int i = 0; i < answers[nextRoundIndex].resource.Count; i++)
                 {
                     form.btn[i].enabled = true;
                 }
 
-                temp++;
+                nextRoundIndex++;
 
                 roundPoint = 0;
-                // The timer is started only after temp++, so the handlers read the current round
-                // as temp - 1.
+                // The timer is started only after nextRoundIndex++, so the handlers read the current round
+                // as nextRoundIndex - 1.
                 StartCoroutine(TimerCoroutine(ShowProgress));
             }
             // If there is no more round left to play.
@@ -279,7 +279,7 @@ namespace Game_1_Demo
             if (ResultQA.res == result)
             {
                 // Disable all buttons interactable.
-                for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
+                for (int i = 0; i < data.answers[nextRoundIndex - 1].resource.Count; i++)
                 {
                     form.btn[i].enabled = false;
                 }
@@ -335,7 +335,7 @@ namespace Game_1_Demo
                 form.image[result].GetComponent<Animator>().enabled = false;
 
                 // Disables every option while the feedback plays, so no pick comes in meanwhile.
-                for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
+                for (int i = 0; i < data.answers[nextRoundIndex - 1].resource.Count; i++)
                 {
                     form.btn[i].enabled = false;
                 }
@@ -350,7 +350,7 @@ namespace Game_1_Demo
                 // played, so no pick can be made while it is running.
                 yield return StartCoroutine(PlayAnswerClip(idQuesAns, result, () =>
                 {
-                    for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
+                    for (int i = 0; i < data.answers[nextRoundIndex - 1].resource.Count; i++)
                     {
                         // Avoid clicking the wrong buttons: each wrong pick has its Animator stopped.
                         if (form.image[i].GetComponent<Animator>().enabled)
@@ -415,7 +415,7 @@ namespace Game_1_Demo
 
         private void ShowQuestNum()
         {
-            string quesNum = (temp + 1).ToString() + "/" + data.answers.Count.ToString();
+            string quesNum = (nextRoundIndex + 1).ToString() + "/" + data.answers.Count.ToString();
             form.questsCount.text = quesNum;
         }
 
@@ -1135,7 +1135,7 @@ namespace Game_1_Demo
 
         public void DeliverNextRoundState()
         {
-            mNextRoundCallback?.Invoke(gameID, temp);
+            mNextRoundCallback?.Invoke(gameID, nextRoundIndex);
         }
 
         public delegate void GetRoundCallback(int mStepId, int mRoundIndex);
@@ -1148,7 +1148,7 @@ namespace Game_1_Demo
 
         private void DeliverGetRoundState()
         {
-            mGetRoundCallback?.Invoke(gameID, temp);
+            mGetRoundCallback?.Invoke(gameID, nextRoundIndex);
         }
 
         #endregion
