@@ -473,12 +473,12 @@ namespace Game_1_Demo
         /// </summary>
         IEnumerator PlayQuestionClip(int pos)
         {
-            AudioClip SetAudio = SetQuestionAudioClip(pos);
-            if (SetAudio)
+            AudioClip clip = SetQuestionAudioClip(pos);
+            if (clip)
             {
                 yield return new WaitForSeconds(0.2f);
-                PlayAudioClip(SetAudio);
-                yield return new WaitForSeconds(SetAudio.length);
+                PlayAudioClip(clip);
+                yield return new WaitForSeconds(clip.length);
             }
         }
 
@@ -504,11 +504,11 @@ namespace Game_1_Demo
         /// </summary>
         IEnumerator PlayAnswerClip(int step, int name, Action action)
         {
-            AudioClip SetAudio = SetAnswerAudioClip(step, name);
-            if (SetAudio)
+            AudioClip clip = SetAnswerAudioClip(step, name);
+            if (clip)
             {
-                PlayAudioClip(SetAudio);
-                yield return new WaitForSeconds(SetAudio.length);
+                PlayAudioClip(clip);
+                yield return new WaitForSeconds(clip.length);
             }
             else
             {
