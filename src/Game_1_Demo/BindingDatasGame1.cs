@@ -450,9 +450,7 @@ namespace Game_1_Demo
 
         private AudioClip SetQuestionAudioClip(int pos)
         {
-            var audList = new List<Audio_Details>();
-
-            if (GameDataPool.resources[gameID.ToString()].allAudio.TryGetValue("audio", out audList))
+            if (GameDataPool.resources[gameID.ToString()].allAudio.TryGetValue("audio", out var audList))
             {
                 for (int i = 0; i < audList.Count; i++)
                 {
@@ -612,13 +610,11 @@ namespace Game_1_Demo
 
         private InfoPerRound CreateInfoPerRound(string contentString, float point)
         {
-            InfoPerRound info = new InfoPerRound()
+            return new InfoPerRound()
             {
                 content = contentString,
                 point = point,
             };
-
-            return info;
         }
 
         /// <summary>
@@ -648,9 +644,7 @@ namespace Game_1_Demo
         /// </summary>
         private int ReturnIndexOfACharacter(string codeName)
         {
-            int index = (int)Enum.Parse(typeof(CharacterID.TypeChar), codeName);
-
-            return index;
+            return (int)Enum.Parse(typeof(CharacterID.TypeChar), codeName);
         }
 
         /// <summary>
