@@ -548,9 +548,9 @@ public class GameSpeechController : MonoBehaviour
             {
                 // The character code must name a value of CharacterID.TypeChar; Enum.Parse throws
                 // otherwise.
-                var obj = Instantiate(gameManager.listCharacter[ReturnIndexOfACharacter(item.code)], this.transform);
-                obj.transform.localPosition = new Vector3(item.localPos[0].x, item.localPos[0].y, -1);
-                listCharacter.Add(obj);
+                var character = Instantiate(gameManager.listCharacter[ReturnIndexOfACharacter(item.code)], this.transform);
+                character.transform.localPosition = new Vector3(item.localPos[0].x, item.localPos[0].y, -1);
+                listCharacter.Add(character);
 
                 for (int i = 0; i < item.resource.Count; i++)
                 {
@@ -558,10 +558,10 @@ public class GameSpeechController : MonoBehaviour
 
                     if (list[i].status == "idle")
                     {
-                        obj.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, list[i].action, true);
-                        obj.transform.localScale = Vector3.one * list[i].scale;
+                        character.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, list[i].action, true);
+                        character.transform.localScale = Vector3.one * list[i].scale;
                         if (list[i].targetPos != null && list[i].targetPos.Count > 0)
-                            obj.transform.DOLocalMove(list[i].targetPos[0], 2);
+                            character.transform.DOLocalMove(list[i].targetPos[0], 2);
                     }
                 }
             }
