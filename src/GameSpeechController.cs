@@ -153,7 +153,7 @@ public class GameSpeechController : MonoBehaviour
         {
             int id = data.answers[indexCauHoi].id.Value;
 
-            item.sprite = GameDataPool.resources[gameId.ToString()].allSprite[string.Format("{0}{1}", "step", id)].First(a => a.resourceName.Equals("0")).sprite;
+            item.sprite = GameDataPool.resources[gameId.ToString()].allSprite[$"step{id}"].First(a => a.resourceName.Equals("0")).sprite;
             item.transform.localPosition = data.answers[indexCauHoi].resource[0].localPos[0];
             item.SetNativeSize();
 
@@ -206,7 +206,7 @@ public class GameSpeechController : MonoBehaviour
         Round.text = 1 + "/" + tongCauHoi;
 
         // Create Item
-        item.sprite = GameDataPool.resources[gameId.ToString()].allSprite[string.Format("{0}{1}", "step", id)].First(a => a.resourceName.Equals("0")).sprite;
+        item.sprite = GameDataPool.resources[gameId.ToString()].allSprite[$"step{id}"].First(a => a.resourceName.Equals("0")).sprite;
         item.transform.localPosition = data.answers[indexCauHoi].resource[0].localPos[0];
         item.SetNativeSize();
 
