@@ -617,13 +617,11 @@ public class GameSpeechController : MonoBehaviour
     /// <returns></returns>
     public InfoPerRound CreateInfoPerRound(string contentString, int point)
     {
-        InfoPerRound infoPerRound = new InfoPerRound()
+        return new InfoPerRound()
         {
             content = contentString,
             point = point > 100 ? 100 : point
         };
-
-        return infoPerRound;
     }
 
     /// <summary>
