@@ -433,7 +433,7 @@ public class GameKeoThaController : MonoBehaviour
                 }
                 else
                 {
-                    var tran = listCharacter[index].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, desList[i].action, false);
+                    var trackEntry = listCharacter[index].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, desList[i].action, false);
                     // Unlike the show/hide branch, this uses a positive scale, so any flip is
                     // dropped.
                     listCharacter[index].transform.localScale = Vector3.one * desList[i].scale;
@@ -442,7 +442,7 @@ public class GameKeoThaController : MonoBehaviour
                         listCharacter[index].transform.DOLocalMove(desList[i].targetPos[0], 2);
                     }
 
-                    yield return new WaitForSpineAnimationComplete(tran);
+                    yield return new WaitForSpineAnimationComplete(trackEntry);
                     // After a one-shot reaction, every idle action is applied in turn; the last
                     // one in the list is the one left looping.
                     for (int j = 0; j < desList.Count; j++)
@@ -572,14 +572,14 @@ public class GameKeoThaController : MonoBehaviour
                 }
                 else
                 {
-                    var tran = listCharacter[index].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, desList[i].action, false);
+                    var trackEntry = listCharacter[index].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, desList[i].action, false);
                     listCharacter[index].transform.localScale = Vector3.one * desList[i].scale;
                     if (desList[i].targetPos != null && desList[i].targetPos.Count > 0)
                     {
                         listCharacter[index].transform.DOLocalMove(desList[i].targetPos[0], 2);
                     }
 
-                    yield return new WaitForSpineAnimationComplete(tran);
+                    yield return new WaitForSpineAnimationComplete(trackEntry);
                     for (int j = 0; j < desList.Count; j++)
                     {
                         if (desList[j].status == "idle")
