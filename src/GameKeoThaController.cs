@@ -237,7 +237,7 @@ public class GameKeoThaController : MonoBehaviour
             var item = Instantiate(ItemGameKeoThaPrefab, transformAns);
             // Card sprites come from the group "step" plus the answer id and are named by card
             // position, so the sprite order must match the resource order.
-            item.GetComponent<Image>().sprite = GameDataPool.resources[gameId.ToString()].allSprite[$"{"step"}{data.answers[cauHoiHienTai].id}"].First(a => a.resourceName.Equals(i.ToString())).sprite;
+            item.GetComponent<Image>().sprite = GameDataPool.resources[gameId.ToString()].allSprite[$"step{data.answers[cauHoiHienTai].id}"].First(a => a.resourceName.Equals(i.ToString())).sprite;
             item.transform.localPosition = nodeAns[i].localPos[0];
             item.transform.GetChild(0).GetComponent<Text>().text = nodeAns[i].value.ToString();
             // startPos is where a card snaps back to when it is dropped outside the target.
@@ -521,7 +521,7 @@ public class GameKeoThaController : MonoBehaviour
         SoundManager.instance.PlayFxSound("right");
         yield return new WaitForSeconds(0.5f);
         // Find returns null when no clip matches that name; the round then goes on without it.
-        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(index.ToString()))?.audio;
+        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"step{step}"].Find(a => a.resourceName.Equals(index.ToString()))?.audio;
         if (audioStep != null)
         {
             SoundManager.instance.PlayClip(audioStep);
@@ -619,7 +619,7 @@ public class GameKeoThaController : MonoBehaviour
         playAniTrue();
         SoundManager.instance.PlayFxSound("right");
         yield return new WaitForSeconds(0.5f);
-        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(stt.ToString()))?.audio;
+        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"step{step}"].Find(a => a.resourceName.Equals(stt.ToString()))?.audio;
         if (audioStep != null)
         {
             SoundManager.instance.PlayClip(audioStep);
@@ -633,7 +633,7 @@ public class GameKeoThaController : MonoBehaviour
         playAniFalse();
         SoundManager.instance.PlayFxSound("wrong");
         yield return new WaitForSeconds(0.5f);
-        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"{"step"}{step}"].Find(a => a.resourceName.Equals(stt.ToString()))?.audio;
+        var audioStep = GameDataPool.resources[gameId.ToString()].allAudio[$"step{step}"].Find(a => a.resourceName.Equals(stt.ToString()))?.audio;
         if (audioStep != null)
         {
             SoundManager.instance.PlayClip(audioStep);
