@@ -356,8 +356,7 @@ namespace MiniGameFrameWork
         {
             // A timeout after the last turn is ignored, so mTurnTimeOut never counts more timeouts
             // than there are turns.
-            var totalTurn = mTotalTurn;
-            if (mCurrentTurn >= totalTurn)
+            if (mCurrentTurn >= mTotalTurn)
             {
                 return;
             }
