@@ -375,8 +375,8 @@ namespace MiniGameFrameWork
                 case eGameScoreType.GAME_SCORE_EXTRA_ISPEAK:
                     // mListTurnContents must have an entry for every turn index from 0 up to
                     // mTotalTurn - 1. Otherwise this indexer throws.
-                    var str = mListTurnContents[mCurrentTurn];
-                    DeliverPoint(mCurrentTurn,str, mTurnScore, Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
+                    var turnContent = mListTurnContents[mCurrentTurn];
+                    DeliverPoint(mCurrentTurn,turnContent, mTurnScore, Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
                     mTotalRealScore += mTurnScore;
                     break;
                 default: //GAME_SCORE_FIND_OBJECT
@@ -398,9 +398,9 @@ namespace MiniGameFrameWork
                     case eGameScoreType.GAME_RULE_CHOOSE_CORRECT_OBJ:
                     case eGameScoreType.GAME_SCORE_DRAG:
                     case eGameScoreType.GAME_SCORE_EXTRA_ISPEAK:
-                        var str = mListTurnContents[mCurrentTurn];
-                        DeliverPoint(mCurrentTurn,str, mTurnScore, Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
-                        Debug.Log("handle score: "+ mCurrentTurn + " " + str + " " + mTurnScore);
+                        var turnContent = mListTurnContents[mCurrentTurn];
+                        DeliverPoint(mCurrentTurn,turnContent, mTurnScore, Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
+                        Debug.Log("handle score: "+ mCurrentTurn + " " + turnContent + " " + mTurnScore);
                         mTotalRealScore += mTurnScore;
                         break;
                     default: //GAME_SCORE_FIND_OBJECT
@@ -432,8 +432,8 @@ namespace MiniGameFrameWork
             if (mOneChoose)
             {
                 mTurnScore = 0;
-                var str = mListTurnContents[mCurrentTurn];
-                DeliverPoint(mCurrentTurn,str, mTurnScore,  Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
+                var turnContent = mListTurnContents[mCurrentTurn];
+                DeliverPoint(mCurrentTurn,turnContent, mTurnScore,  Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
                 mTotalRealScore += mTurnScore;
                 NextRound();
                 mTurnScore = 100;
