@@ -606,9 +606,9 @@ namespace MiniGameFrameWork
             {
                 GameObject childObj = this.gameObject.transform.GetChild(i).gameObject;
                 ActionSequence[] comp = childObj.GetComponents<ActionSequence>();
-                foreach (ActionSequence point in comp)
+                foreach (ActionSequence sequence in comp)
                 {
-                    point.OnRecieveGameTurn(currentTurn);
+                    sequence.OnRecieveGameTurn(currentTurn);
                 }
             }
             
@@ -721,9 +721,9 @@ namespace MiniGameFrameWork
             foreach (var childObj in arr)
             {
                 var comp = childObj.GetComponents<ActionSequence>();
-                foreach (var point in comp)
+                foreach (var sequence in comp)
                 {
-                    point.OnRecieveGameState(state);
+                    sequence.OnRecieveGameState(state);
                 }
             }
 
