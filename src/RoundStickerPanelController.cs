@@ -31,12 +31,12 @@ public class RoundStickerPanelController : MonoBehaviour
     {
         mNextButton.onClick.AddListener(OnClickNext);
     }
-    public void RegisterIntroEndCallback(ResumeGameCallback callback)
+    public void RegisterResumeGameCallback(ResumeGameCallback callback)
     {
         this.mResumeGameCallback = callback;
     }
 
-    private void DeliverIntroEnd()
+    private void DeliverResumeGame()
     {
         this.mResumeGameCallback?.Invoke(mCurrentStep);
     }
@@ -108,7 +108,7 @@ public class RoundStickerPanelController : MonoBehaviour
         AudioListener.pause = false;
         Time.timeScale = 1f;
         mNextButton.gameObject.SetActive(false);
-        DeliverIntroEnd();
+        DeliverResumeGame();
     }
 
     private void PlayAudioClip(AudioClip mClip)

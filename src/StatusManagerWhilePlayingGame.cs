@@ -173,7 +173,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         if (mRoundSticker)
         {
             mRoundSticker.LoadBg(mCurrentPartId);
-            mRoundSticker.RegisterIntroEndCallback(DoActionAfterShowRoundSticker);
+            mRoundSticker.RegisterResumeGameCallback(DoActionAfterShowRoundSticker);
         }
         // Adjust System End
 

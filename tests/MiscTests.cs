@@ -104,7 +104,7 @@ public class MiscTests : AppTest
         panel.gameObject.SetActive(false);
         int resumed = -1;
         panel.LoadBg(2011);
-        panel.RegisterIntroEndCallback(step => resumed = step);
+        panel.RegisterResumeGameCallback(step => resumed = step);
         Time.timeScale = 0;
         AudioListener.pause = true;
         panel.Init(3005, 1);
