@@ -579,7 +579,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 // Platform 6 uses a template loaded from Resources instead of the GameType list.
                 // Every other code indexes GameType directly, so the code must be within the
                 // list's range.
-                if (platformId == 6)
+                if (platformId == (int)eGamePlatform.G_PLATFORM_6)
                 {
                     mMiniGame = Instantiate(Resources.Load<GameObject>("GameVietChuNew_Resource"), gameRoot);
                 }
