@@ -460,10 +460,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     GameObject loadedGame = myLoadedAssetBundle.LoadAsset<GameObject>("StoryGameCtrl");
                     if (loadedGame != null)
                     {
-                        GameObject gg = Instantiate(loadedGame, parent);
-                        gg.SetActive(false);
+                        GameObject storyGame = Instantiate(loadedGame, parent);
+                        storyGame.SetActive(false);
 
-                        StoryGame.StoryCtrl gameScript = gg.GetComponent<StoryGame.StoryCtrl>();
+                        StoryGame.StoryCtrl gameScript = storyGame.GetComponent<StoryGame.StoryCtrl>();
                         gameScript.AssignBundle(myLoadedAssetBundle);
                         gameScript.SetGameID(gameID);
                         gameScript.RegisterEndgame(NextStep);
@@ -471,9 +471,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                         gameScript.RegisterUpFinalPointHandler(SetFinalGameScore);
                         gameScript.customSpeechRecognizer = customSpeechRecognizer;
                         listAssetBundle.Add(myLoadedAssetBundle);
-                        gg.name = "StoryGameCtrl";
+                        storyGame.name = "StoryGameCtrl";
 
-                        return gg;
+                        return storyGame;
                     }
                     return null;
                 }
