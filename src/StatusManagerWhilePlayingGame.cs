@@ -346,10 +346,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         switch (platformID)
         {
             case eGamePlatform.G_PLATFORM_EXTRA_TRACING:
-                AssetBundleCreateRequest assetBundleRequest1 = AssetBundle.LoadFromFileAsync(bundleData);
-                yield return assetBundleRequest1;
-                AssetBundle myLoadedAssetBundle1 = assetBundleRequest1.assetBundle;
-                if (myLoadedAssetBundle1 == null)
+                AssetBundleCreateRequest tracingBundleRequest = AssetBundle.LoadFromFileAsync(bundleData);
+                yield return tracingBundleRequest;
+                AssetBundle tracingAssetBundle = tracingBundleRequest.assetBundle;
+                if (tracingAssetBundle == null)
                 {
                     DeletedFile(bundleData).Forget();
                     int partId = mCurrentPartId;
@@ -359,26 +359,26 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     dataGameMapper.StartNewData(partId, true).Forget();
                     partResourcesStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
                     yield return new WaitUntil(() => (partResourcesStatus.statusDoneResources));
-                    assetBundleRequest1 = AssetBundle.LoadFromFileAsync(bundleData);
-                    yield return assetBundleRequest1;
-                    myLoadedAssetBundle1 = assetBundleRequest1.assetBundle;
+                    tracingBundleRequest = AssetBundle.LoadFromFileAsync(bundleData);
+                    yield return tracingBundleRequest;
+                    tracingAssetBundle = tracingBundleRequest.assetBundle;
                 }
 
-                if (myLoadedAssetBundle1 != null)
+                if (tracingAssetBundle != null)
                 {
-                    AssetBundleRequest gameLoadingRequest = myLoadedAssetBundle1.LoadAssetAsync<GameObject>("TracingGame");
+                    AssetBundleRequest gameLoadingRequest = tracingAssetBundle.LoadAssetAsync<GameObject>("TracingGame");
                     yield return gameLoadingRequest;
                     GameObject loadedGame = gameLoadingRequest.asset as GameObject;
                     if (loadedGame != null)
                     {
                         mGamePlaceholder = Instantiate(loadedGame, parent.transform);
                         TracingGame.GameManager gamManager = mGamePlaceholder.GetComponent<TracingGame.GameManager>();
-                        gamManager.SetBundleData(myLoadedAssetBundle1);
+                        gamManager.SetBundleData(tracingAssetBundle);
                         gamManager.GetComponent<TracingGame.GameManager>().SetGameID(gameID);
                         gamManager.GetComponent<TracingGame.GameManager>().RegisterEndgame(NextStep);
                         gamManager.GetComponent<TracingGame.GameManager>().RegisterUpPointHandler(SetGamePointObject);
                         gamManager.GetComponent<TracingGame.GameManager>().RegisterUpFinalPointHandler(SetFinalGameScore);
-                        listAssetBundle.Add(myLoadedAssetBundle1);
+                        listAssetBundle.Add(tracingAssetBundle);
                         mGamePlaceholder.gameObject.name = "GameExtraTracing";
                     }
                 }
