@@ -1211,12 +1211,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         ShowLoading(true);
         if (listAssetBundle.Count > 0)
         {
-            foreach (GameObject aa in listGame)
+            foreach (GameObject game in listGame)
             {
                 // Games are scaled to zero before their bundles are unloaded with Unload(true).
                 // That unload also destroys loaded assets, which would otherwise show as missing
                 // materials for a frame.
-                aa.transform.localScale = Vector3.zero;
+                game.transform.localScale = Vector3.zero;
             }
             for (int i = 0; i < listAssetBundle.Count; i++)
             {
