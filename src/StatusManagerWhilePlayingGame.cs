@@ -795,7 +795,6 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         APIRequest.instance.upPoint = new UpPoint();
         APIRequest.instance.upPoint.steps = new Dictionary<string, StepInfo>();
-        PartResourcesStatus mCurrentPartResources = this.mCurrentPartResources;
         for (int i = 0; i < mCurrentPartResources.listStepsId.Count; i++)
         {
             StepInfo stepInfo = new StepInfo();
