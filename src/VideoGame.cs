@@ -19,7 +19,7 @@ public class VideoGame : MonoBehaviour {
 	public int gameId;
 	private StatusManagerWhilePlayingGame gameManager;
 	private float time;
-	private bool check;
+	private bool isControlsShown;
 
 	private GameObject btnPause;
 	private GameObject btnBack;
@@ -132,7 +132,7 @@ public class VideoGame : MonoBehaviour {
         panelPlayer.SetActive(true);
         imgPlay.gameObject.SetActive(true);
         imgPlay.sprite = sprPause;
-        check = false;
+        isControlsShown = false;
         //truyen doi tuong time
         txtTime.text = GetTimeStr(Duration);
         vp.Play();
@@ -264,8 +264,8 @@ public class VideoGame : MonoBehaviour {
 
     void ShowOrHideUIVideo()
     {
-        // check means the controls are visible. They auto-hide 3 seconds after being shown.
-        if (check)
+        // isControlsShown means the controls are visible. They auto-hide 3 seconds after being shown.
+        if (isControlsShown)
         {
             timeHide += Time.deltaTime;
             if (timeHide >= 3)
@@ -286,7 +286,7 @@ public class VideoGame : MonoBehaviour {
                     imgPlay.sprite = sprPlay;
                 }
                 timeHide = 0;
-                check = false;
+                isControlsShown = false;
             }
 
         }
@@ -456,7 +456,7 @@ public class VideoGame : MonoBehaviour {
     public void ShowHidePlayer()
     {
         // Hiding the controls resumes playback, and showing them pauses it.
-        if (check)
+        if (isControlsShown)
         {
             if (!IsPlaying)
             {
@@ -472,7 +472,7 @@ public class VideoGame : MonoBehaviour {
             }
 
             timeHide = 0;
-            check = false;
+            isControlsShown = false;
         }
         else
         {
@@ -489,7 +489,7 @@ public class VideoGame : MonoBehaviour {
                 gameManager.buttonPanelSkip.SetActive(true);
             }
             timeHide = 0;
-            check = true;
+            isControlsShown = true;
 
         }
     }
