@@ -60,8 +60,8 @@ public class VideoGame : MonoBehaviour {
         gameManager = GetComponentInParent<StatusManagerWhilePlayingGame>();
         time = 3;
         // The player comes from a prefab, so a stall reload can swap in a fresh instance.
-        GameObject p = Instantiate(playerPrefab, videoRoot);
-        vp = p.GetComponent<VideoPlayer>();
+        GameObject player = Instantiate(playerPrefab, videoRoot);
+        vp = player.GetComponent<VideoPlayer>();
         btnPause = gameManager.buttonPause;
         btnBack = gameManager.btnBack;
     }
@@ -220,8 +220,8 @@ public class VideoGame : MonoBehaviour {
         isVideoReady = false;
         // Resets the baseline so the new player's times are not compared with the stalled one's.
         mPreviousVidTime = 0;
-        GameObject p = Instantiate(playerPrefab, videoRoot);
-        vp = p.GetComponent<VideoPlayer>();
+        GameObject player = Instantiate(playerPrefab, videoRoot);
+        vp = player.GetComponent<VideoPlayer>();
         vp.url = GameDataPool.resources[gameId + ""].allVideo["video"][0].url_Video;
         vp.Prepare();
         vp.loopPointReached += OnMovieFinished;
