@@ -242,13 +242,13 @@ public class VideoGame : MonoBehaviour {
         var timeInternal = (DateTime.Now - mTimeVideoStuck).TotalSeconds;
         // Resumes where live playback would be by now, plus one second: a stall at 40s with 6s of
         // reload resumes at 47s.
-        var ctime = (mCurrentVideoTime + timeInternal) + 1;
+        var resumeTime = (mCurrentVideoTime + timeInternal) + 1;
 
-        vp.time = ctime;
+        vp.time = resumeTime;
         vp.Play();
         mIsVideoStuck = false;
         mIsTryingReloadVid = false;
-        checkPlaybackCoroutine = StartCoroutine(DetectVideoPlayback(ctime));
+        checkPlaybackCoroutine = StartCoroutine(DetectVideoPlayback(resumeTime));
     }
 
     IEnumerator DetectVideoPlayback(double continueTime = 0)
