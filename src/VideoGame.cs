@@ -294,7 +294,7 @@ public class VideoGame : MonoBehaviour {
         // Guards NTime, which divides by video_duration.
         if (video_duration != 0)
         {
-            slider.value = (float)NTime;
+            slider.value = NTime;
         }
 
         txtTimeMove.text = GetTimeMoveStr(VideoTime);  

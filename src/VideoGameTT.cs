@@ -153,7 +153,7 @@ public class VideoGameTT : MonoBehaviour
 		}
 		if (!IsPrepared)return;
 		if(video_duration != 0)
-			slider.value = (float)NTime;
+			slider.value = NTime;
 		txtTimeMove.text = GetTimeMoveStr (VideoTime);
 
 		// Fixes the icon when playback starts without a button press, as it does from Start.
