@@ -938,12 +938,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     private int GetCurrentStepId()
     {
         int gameId = 0;
-        PartResourcesStatus partRe = mCurrentPartResources;
+        PartResourcesStatus partResources = mCurrentPartResources;
         // Returns 0 when serialStep is out of range, which includes after the last step has been
         // passed.
-        if (partRe.listStepsId.Count > 0 && serialStep >= 0 && serialStep <= (partRe.listStepsId.Count - 1))
+        if (partResources.listStepsId.Count > 0 && serialStep >= 0 && serialStep <= (partResources.listStepsId.Count - 1))
         {
-            gameId = partRe.listStepsId[serialStep];
+            gameId = partResources.listStepsId[serialStep];
         }
         return gameId;
     }
