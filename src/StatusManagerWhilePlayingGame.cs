@@ -743,12 +743,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             try
             {
-                foreach (var ctr in mMeshRenders)
+                foreach (var meshRenderer in mMeshRenders)
                 {
-                    if (ctr.sharedMaterial != null && ctr.sharedMaterial.shader != null
-                        && ("Spine/Skeleton").Equals(ctr.sharedMaterial.shader.name))
+                    if (meshRenderer.sharedMaterial != null && meshRenderer.sharedMaterial.shader != null
+                        && ("Spine/Skeleton").Equals(meshRenderer.sharedMaterial.shader.name))
                     {
-                        ctr.sharedMaterial.shader = mSpriteShader;
+                        meshRenderer.sharedMaterial.shader = mSpriteShader;
                     }
                 }
             }
