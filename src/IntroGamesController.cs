@@ -210,7 +210,7 @@ public class IntroGamesController
         string codePart = DataManager.Instance.getPartCode();
         // The average is stored per part code, overwriting any earlier score for that code.
         float score_total_part = CalAvgPoint();
-        string SCORE = score_total_part.ToString();
+        string score = score_total_part.ToString();
         if (!DataManager.Instance.jalnenixDictionary.dicTotalPart.ContainsKey(codePart))
         {
             DataManager.Instance.jalnenixDictionary.dicTotalPart.Add(codePart, score_total_part);
@@ -220,7 +220,7 @@ public class IntroGamesController
             DataManager.Instance.jalnenixDictionary.dicTotalPart[codePart] = score_total_part;
         }
         string arrSteps = Newtonsoft.Json.JsonConvert.SerializeObject(APIRequest.instance.upPoint.steps);
-        APIRequest.instance.TaskUpPointWhenSkip(idStudent, tokenSign, _speakingType, idUnit, idLesson, idPart, SCORE, arrSteps, _accountId).Forget();
+        APIRequest.instance.TaskUpPointWhenSkip(idStudent, tokenSign, _speakingType, idUnit, idLesson, idPart, score, arrSteps, _accountId).Forget();
     }
 
     /// <summary>
