@@ -153,7 +153,7 @@ public class GameSpeechController : MonoBehaviour
         {
             int id = data.answers[indexCauHoi].id.Value;
 
-            item.sprite = GameDataPool.resources[gameId.ToString()].allSprite[string.Format("{0}{1}", "step", id)].First(a => a.resourceName.Equals("0")).sprite;
+            item.sprite = GameDataPool.resources[gameId.ToString()].allSprite[$"step{id}"].First(a => a.resourceName.Equals("0")).sprite;
             item.transform.localPosition = data.answers[indexCauHoi].resource[0].localPos[0];
             item.SetNativeSize();
 
@@ -206,7 +206,7 @@ public class GameSpeechController : MonoBehaviour
         Round.text = 1 + "/" + tongCauHoi;
 
         // Create Item
-        item.sprite = GameDataPool.resources[gameId.ToString()].allSprite[string.Format("{0}{1}", "step", id)].First(a => a.resourceName.Equals("0")).sprite;
+        item.sprite = GameDataPool.resources[gameId.ToString()].allSprite[$"step{id}"].First(a => a.resourceName.Equals("0")).sprite;
         item.transform.localPosition = data.answers[indexCauHoi].resource[0].localPos[0];
         item.SetNativeSize();
 
@@ -548,9 +548,9 @@ public class GameSpeechController : MonoBehaviour
             {
                 // The character code must name a value of CharacterID.TypeChar; Enum.Parse throws
                 // otherwise.
-                var obj = Instantiate(gameManager.listCharacter[ReturnIndexOfACharacter(item.code)], this.transform);
-                obj.transform.localPosition = new Vector3(item.localPos[0].x, item.localPos[0].y, -1);
-                listCharacter.Add(obj);
+                var character = Instantiate(gameManager.listCharacter[ReturnIndexOfACharacter(item.code)], this.transform);
+                character.transform.localPosition = new Vector3(item.localPos[0].x, item.localPos[0].y, -1);
+                listCharacter.Add(character);
 
                 for (int i = 0; i < item.resource.Count; i++)
                 {
@@ -558,10 +558,10 @@ public class GameSpeechController : MonoBehaviour
 
                     if (list[i].status == "idle")
                     {
-                        obj.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, list[i].action, true);
-                        obj.transform.localScale = Vector3.one * list[i].scale;
+                        character.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, list[i].action, true);
+                        character.transform.localScale = Vector3.one * list[i].scale;
                         if (list[i].targetPos != null && list[i].targetPos.Count > 0)
-                            obj.transform.DOLocalMove(list[i].targetPos[0], 2);
+                            character.transform.DOLocalMove(list[i].targetPos[0], 2);
                     }
                 }
             }
@@ -617,13 +617,11 @@ public class GameSpeechController : MonoBehaviour
     /// <returns></returns>
     public InfoPerRound CreateInfoPerRound(string contentString, int point)
     {
-        InfoPerRound infoPerRound = new InfoPerRound()
+        return new InfoPerRound()
         {
             content = contentString,
             point = point > 100 ? 100 : point
         };
-
-        return infoPerRound;
     }
 
     /// <summary>

@@ -173,7 +173,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         if (mRoundSticker)
         {
             mRoundSticker.LoadBg(mCurrentPartId);
-            mRoundSticker.RegisterIntroEndCallback(DoActionAfterShowRoundSticker);
+            mRoundSticker.RegisterResumeGameCallback(DoActionAfterShowRoundSticker);
         }
         // Adjust System End
 
@@ -346,10 +346,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         switch (platformID)
         {
             case eGamePlatform.G_PLATFORM_EXTRA_TRACING:
-                AssetBundleCreateRequest assetBundleRequest1 = AssetBundle.LoadFromFileAsync(bundleData);
-                yield return assetBundleRequest1;
-                AssetBundle myLoadedAssetBundle1 = assetBundleRequest1.assetBundle;
-                if (myLoadedAssetBundle1 == null)
+                AssetBundleCreateRequest tracingBundleRequest = AssetBundle.LoadFromFileAsync(bundleData);
+                yield return tracingBundleRequest;
+                AssetBundle tracingAssetBundle = tracingBundleRequest.assetBundle;
+                if (tracingAssetBundle == null)
                 {
                     DeletedFile(bundleData).Forget();
                     int partId = mCurrentPartId;
@@ -359,26 +359,26 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     dataGameMapper.StartNewData(partId, true).Forget();
                     partResourcesStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
                     yield return new WaitUntil(() => (partResourcesStatus.statusDoneResources));
-                    assetBundleRequest1 = AssetBundle.LoadFromFileAsync(bundleData);
-                    yield return assetBundleRequest1;
-                    myLoadedAssetBundle1 = assetBundleRequest1.assetBundle;
+                    tracingBundleRequest = AssetBundle.LoadFromFileAsync(bundleData);
+                    yield return tracingBundleRequest;
+                    tracingAssetBundle = tracingBundleRequest.assetBundle;
                 }
 
-                if (myLoadedAssetBundle1 != null)
+                if (tracingAssetBundle != null)
                 {
-                    AssetBundleRequest gameLoadingRequest = myLoadedAssetBundle1.LoadAssetAsync<GameObject>("TracingGame");
+                    AssetBundleRequest gameLoadingRequest = tracingAssetBundle.LoadAssetAsync<GameObject>("TracingGame");
                     yield return gameLoadingRequest;
                     GameObject loadedGame = gameLoadingRequest.asset as GameObject;
                     if (loadedGame != null)
                     {
                         mGamePlaceholder = Instantiate(loadedGame, parent.transform);
                         TracingGame.GameManager gamManager = mGamePlaceholder.GetComponent<TracingGame.GameManager>();
-                        gamManager.SetBundleData(myLoadedAssetBundle1);
+                        gamManager.SetBundleData(tracingAssetBundle);
                         gamManager.GetComponent<TracingGame.GameManager>().SetGameID(gameID);
                         gamManager.GetComponent<TracingGame.GameManager>().RegisterEndgame(NextStep);
                         gamManager.GetComponent<TracingGame.GameManager>().RegisterUpPointHandler(SetGamePointObject);
                         gamManager.GetComponent<TracingGame.GameManager>().RegisterUpFinalPointHandler(SetFinalGameScore);
-                        listAssetBundle.Add(myLoadedAssetBundle1);
+                        listAssetBundle.Add(tracingAssetBundle);
                         mGamePlaceholder.gameObject.name = "GameExtraTracing";
                     }
                 }
@@ -460,10 +460,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     GameObject loadedGame = myLoadedAssetBundle.LoadAsset<GameObject>("StoryGameCtrl");
                     if (loadedGame != null)
                     {
-                        GameObject gg = Instantiate(loadedGame, parent);
-                        gg.SetActive(false);
+                        GameObject storyGame = Instantiate(loadedGame, parent);
+                        storyGame.SetActive(false);
 
-                        StoryGame.StoryCtrl gameScript = gg.GetComponent<StoryGame.StoryCtrl>();
+                        StoryGame.StoryCtrl gameScript = storyGame.GetComponent<StoryGame.StoryCtrl>();
                         gameScript.AssignBundle(myLoadedAssetBundle);
                         gameScript.SetGameID(gameID);
                         gameScript.RegisterEndgame(NextStep);
@@ -471,9 +471,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                         gameScript.RegisterUpFinalPointHandler(SetFinalGameScore);
                         gameScript.customSpeechRecognizer = customSpeechRecognizer;
                         listAssetBundle.Add(myLoadedAssetBundle);
-                        gg.name = "StoryGameCtrl";
+                        storyGame.name = "StoryGameCtrl";
 
-                        return gg;
+                        return storyGame;
                     }
                     return null;
                 }
@@ -579,7 +579,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 // Platform 6 uses a template loaded from Resources instead of the GameType list.
                 // Every other code indexes GameType directly, so the code must be within the
                 // list's range.
-                if (platformId == 6)
+                if (platformId == (int)eGamePlatform.G_PLATFORM_6)
                 {
                     mMiniGame = Instantiate(Resources.Load<GameObject>("GameVietChuNew_Resource"), gameRoot);
                 }
@@ -743,12 +743,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             try
             {
-                foreach (var ctr in mMeshRenders)
+                foreach (var meshRenderer in mMeshRenders)
                 {
-                    if (ctr.sharedMaterial != null && ctr.sharedMaterial.shader != null
-                        && ("Spine/Skeleton").Equals(ctr.sharedMaterial.shader.name))
+                    if (meshRenderer.sharedMaterial != null && meshRenderer.sharedMaterial.shader != null
+                        && ("Spine/Skeleton").Equals(meshRenderer.sharedMaterial.shader.name))
                     {
-                        ctr.sharedMaterial.shader = mSpriteShader;
+                        meshRenderer.sharedMaterial.shader = mSpriteShader;
                     }
                 }
             }
@@ -795,7 +795,6 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         APIRequest.instance.upPoint = new UpPoint();
         APIRequest.instance.upPoint.steps = new Dictionary<string, StepInfo>();
-        PartResourcesStatus mCurrentPartResources = this.mCurrentPartResources;
         for (int i = 0; i < mCurrentPartResources.listStepsId.Count; i++)
         {
             StepInfo stepInfo = new StepInfo();
@@ -939,12 +938,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     private int GetCurrentStepId()
     {
         int gameId = 0;
-        PartResourcesStatus partRe = mCurrentPartResources;
+        PartResourcesStatus partResources = mCurrentPartResources;
         // Returns 0 when serialStep is out of range, which includes after the last step has been
         // passed.
-        if (partRe.listStepsId.Count > 0 && serialStep >= 0 && serialStep <= (partRe.listStepsId.Count - 1))
+        if (partResources.listStepsId.Count > 0 && serialStep >= 0 && serialStep <= (partResources.listStepsId.Count - 1))
         {
-            gameId = partRe.listStepsId[serialStep];
+            gameId = partResources.listStepsId[serialStep];
         }
         return gameId;
     }
@@ -1211,12 +1210,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         ShowLoading(true);
         if (listAssetBundle.Count > 0)
         {
-            foreach (GameObject aa in listGame)
+            foreach (GameObject game in listGame)
             {
                 // Games are scaled to zero before their bundles are unloaded with Unload(true).
                 // That unload also destroys loaded assets, which would otherwise show as missing
                 // materials for a frame.
-                aa.transform.localScale = Vector3.zero;
+                game.transform.localScale = Vector3.zero;
             }
             for (int i = 0; i < listAssetBundle.Count; i++)
             {

@@ -19,7 +19,7 @@ public class VideoGame : MonoBehaviour {
 	public int gameId;
 	private StatusManagerWhilePlayingGame gameManager;
 	private float time;
-	private bool check;
+	private bool isControlsShown;
 
 	private GameObject btnPause;
 	private GameObject btnBack;
@@ -60,8 +60,8 @@ public class VideoGame : MonoBehaviour {
         gameManager = GetComponentInParent<StatusManagerWhilePlayingGame>();
         time = 3;
         // The player comes from a prefab, so a stall reload can swap in a fresh instance.
-        GameObject p = Instantiate(playerPrefab, videoRoot);
-        vp = p.GetComponent<VideoPlayer>();
+        GameObject player = Instantiate(playerPrefab, videoRoot);
+        vp = player.GetComponent<VideoPlayer>();
         btnPause = gameManager.buttonPause;
         btnBack = gameManager.btnBack;
     }
@@ -132,7 +132,7 @@ public class VideoGame : MonoBehaviour {
         panelPlayer.SetActive(true);
         imgPlay.gameObject.SetActive(true);
         imgPlay.sprite = sprPause;
-        check = false;
+        isControlsShown = false;
         //truyen doi tuong time
         txtTime.text = GetTimeStr(Duration);
         vp.Play();
@@ -220,8 +220,8 @@ public class VideoGame : MonoBehaviour {
         isVideoReady = false;
         // Resets the baseline so the new player's times are not compared with the stalled one's.
         mPreviousVidTime = 0;
-        GameObject p = Instantiate(playerPrefab, videoRoot);
-        vp = p.GetComponent<VideoPlayer>();
+        GameObject player = Instantiate(playerPrefab, videoRoot);
+        vp = player.GetComponent<VideoPlayer>();
         vp.url = GameDataPool.resources[gameId + ""].allVideo["video"][0].url_Video;
         vp.Prepare();
         vp.loopPointReached += OnMovieFinished;
@@ -242,13 +242,13 @@ public class VideoGame : MonoBehaviour {
         var timeInternal = (DateTime.Now - mTimeVideoStuck).TotalSeconds;
         // Resumes where live playback would be by now, plus one second: a stall at 40s with 6s of
         // reload resumes at 47s.
-        var ctime = (mCurrentVideoTime + timeInternal) + 1;
+        var resumeTime = (mCurrentVideoTime + timeInternal) + 1;
 
-        vp.time = ctime;
+        vp.time = resumeTime;
         vp.Play();
         mIsVideoStuck = false;
         mIsTryingReloadVid = false;
-        checkPlaybackCoroutine = StartCoroutine(DetectVideoPlayback(ctime));
+        checkPlaybackCoroutine = StartCoroutine(DetectVideoPlayback(resumeTime));
     }
 
     IEnumerator DetectVideoPlayback(double continueTime = 0)
@@ -264,8 +264,8 @@ public class VideoGame : MonoBehaviour {
 
     void ShowOrHideUIVideo()
     {
-        // check means the controls are visible. They auto-hide 3 seconds after being shown.
-        if (check)
+        // isControlsShown means the controls are visible. They auto-hide 3 seconds after being shown.
+        if (isControlsShown)
         {
             timeHide += Time.deltaTime;
             if (timeHide >= 3)
@@ -286,7 +286,7 @@ public class VideoGame : MonoBehaviour {
                     imgPlay.sprite = sprPlay;
                 }
                 timeHide = 0;
-                check = false;
+                isControlsShown = false;
             }
 
         }
@@ -294,7 +294,7 @@ public class VideoGame : MonoBehaviour {
         // Guards NTime, which divides by video_duration.
         if (video_duration != 0)
         {
-            slider.value = (float)NTime;
+            slider.value = NTime;
         }
 
         txtTimeMove.text = GetTimeMoveStr(VideoTime);  
@@ -456,7 +456,7 @@ public class VideoGame : MonoBehaviour {
     public void ShowHidePlayer()
     {
         // Hiding the controls resumes playback, and showing them pauses it.
-        if (check)
+        if (isControlsShown)
         {
             if (!IsPlaying)
             {
@@ -472,7 +472,7 @@ public class VideoGame : MonoBehaviour {
             }
 
             timeHide = 0;
-            check = false;
+            isControlsShown = false;
         }
         else
         {
@@ -489,7 +489,7 @@ public class VideoGame : MonoBehaviour {
                 gameManager.buttonPanelSkip.SetActive(true);
             }
             timeHide = 0;
-            check = true;
+            isControlsShown = true;
 
         }
     }

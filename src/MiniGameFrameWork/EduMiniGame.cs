@@ -356,8 +356,7 @@ namespace MiniGameFrameWork
         {
             // A timeout after the last turn is ignored, so mTurnTimeOut never counts more timeouts
             // than there are turns.
-            var totalTurn = mTotalTurn;
-            if (mCurrentTurn >= totalTurn)
+            if (mCurrentTurn >= mTotalTurn)
             {
                 return;
             }
@@ -376,8 +375,8 @@ namespace MiniGameFrameWork
                 case eGameScoreType.GAME_SCORE_EXTRA_ISPEAK:
                     // mListTurnContents must have an entry for every turn index from 0 up to
                     // mTotalTurn - 1. Otherwise this indexer throws.
-                    var str = mListTurnContents[mCurrentTurn];
-                    DeliverPoint(mCurrentTurn,str, mTurnScore, Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
+                    var turnContent = mListTurnContents[mCurrentTurn];
+                    DeliverPoint(mCurrentTurn,turnContent, mTurnScore, Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
                     mTotalRealScore += mTurnScore;
                     break;
                 default: //GAME_SCORE_FIND_OBJECT
@@ -399,9 +398,9 @@ namespace MiniGameFrameWork
                     case eGameScoreType.GAME_RULE_CHOOSE_CORRECT_OBJ:
                     case eGameScoreType.GAME_SCORE_DRAG:
                     case eGameScoreType.GAME_SCORE_EXTRA_ISPEAK:
-                        var str = mListTurnContents[mCurrentTurn];
-                        DeliverPoint(mCurrentTurn,str, mTurnScore, Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
-                        Debug.Log("handle score: "+ mCurrentTurn + " " + str + " " + mTurnScore);
+                        var turnContent = mListTurnContents[mCurrentTurn];
+                        DeliverPoint(mCurrentTurn,turnContent, mTurnScore, Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
+                        Debug.Log("handle score: "+ mCurrentTurn + " " + turnContent + " " + mTurnScore);
                         mTotalRealScore += mTurnScore;
                         break;
                     default: //GAME_SCORE_FIND_OBJECT
@@ -433,8 +432,8 @@ namespace MiniGameFrameWork
             if (mOneChoose)
             {
                 mTurnScore = 0;
-                var str = mListTurnContents[mCurrentTurn];
-                DeliverPoint(mCurrentTurn,str, mTurnScore,  Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
+                var turnContent = mListTurnContents[mCurrentTurn];
+                DeliverPoint(mCurrentTurn,turnContent, mTurnScore,  Mathf.RoundToInt(timePlay), mGameRuleType.ToString());
                 mTotalRealScore += mTurnScore;
                 NextRound();
                 mTurnScore = 100;
@@ -607,9 +606,9 @@ namespace MiniGameFrameWork
             {
                 GameObject childObj = this.gameObject.transform.GetChild(i).gameObject;
                 ActionSequence[] comp = childObj.GetComponents<ActionSequence>();
-                foreach (ActionSequence point in comp)
+                foreach (ActionSequence sequence in comp)
                 {
-                    point.OnRecieveGameTurn(currentTurn);
+                    sequence.OnRecieveGameTurn(currentTurn);
                 }
             }
             
@@ -722,9 +721,9 @@ namespace MiniGameFrameWork
             foreach (var childObj in arr)
             {
                 var comp = childObj.GetComponents<ActionSequence>();
-                foreach (var point in comp)
+                foreach (var sequence in comp)
                 {
-                    point.OnRecieveGameState(state);
+                    sequence.OnRecieveGameState(state);
                 }
             }
 
