@@ -43,13 +43,13 @@ namespace QuanoLio
 
         private void DropdownValueChangedGrade(TMP_Dropdown change)
         {
-            string sudentgidssss;
-            sudentgidssss = change.options[change.value].text;
+            string nameGrade;
+            nameGrade = change.options[change.value].text;
             // Re-picking the shown grade does nothing, so the class list and the chosen class are
             // kept; another grade takes its first class, the one its list then shows.
-            if (!sudentgidssss.Equals(_currentGrade))
+            if (!nameGrade.Equals(_currentGrade))
             {
-                _currentGrade = sudentgidssss;
+                _currentGrade = nameGrade;
                 ShowDatabByType(_currentGrade);
                 _currentClass = _optionClass.FirstOrDefault();
             }
