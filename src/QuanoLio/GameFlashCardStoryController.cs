@@ -127,10 +127,10 @@ namespace QuanoLio
             for (int i = 0; i < _lenght; i++)
             {
                 // The question id is the resource name used to find that page's sprite and audio.
-                int temp = data.questions[i].id;
-                Sprite _sp = SetSpriteQuestionDirect(temp);
+                int questionId = data.questions[i].id;
+                Sprite _sp = SetSpriteQuestionDirect(questionId);
                 mListPageSprite.Add(_sp);
-                AudioClip _ad = SetQuestionAudioClip(temp);
+                AudioClip _ad = SetQuestionAudioClip(questionId);
                 mListPageAudio.Add(_ad);
                 mListPageTxt.Add(data.questions[i].text);
             }
