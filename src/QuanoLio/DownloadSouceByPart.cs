@@ -27,13 +27,13 @@ namespace QuanoLio
             }
             else
             {
-                var instAva = new DataGameMapper();
+                var instNew = new DataGameMapper();
                 // Registers the new mapper before starting it, so a later InitData for the same
                 // part finds it.
-                instAva.AddInstance(instAva);
-                instAva.RegisterDownloadError(OnDownloadError);
-                instAva.RegisterDownloadSuccess(OnDownloadSuccess);
-                instAva.StartNewData(mCurrentPartID).Forget();
+                instNew.AddInstance(instNew);
+                instNew.RegisterDownloadError(OnDownloadError);
+                instNew.RegisterDownloadSuccess(OnDownloadSuccess);
+                instNew.StartNewData(mCurrentPartID).Forget();
             }
         }
 
