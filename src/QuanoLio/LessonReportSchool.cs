@@ -269,27 +269,27 @@ namespace QuanoLio
             {
                 float totalPoint = 0;
 
-                Dictionary<string, List<float>> dictionaryDoor = new Dictionary<string, List<float>>();
+                Dictionary<string, List<float>> pointsByWord = new Dictionary<string, List<float>>();
                 List<float> tempListPoint = new List<float>();
                 for (int i = 0; i < APIRequest.instance.lessonReport.data.reads.Count; i++)
                 {
                     tempListPoint = new List<float>();
-                    if (dictionaryDoor.ContainsKey(APIRequest.instance.lessonReport.data.reads[i].content))
+                    if (pointsByWord.ContainsKey(APIRequest.instance.lessonReport.data.reads[i].content))
                     {
-                        tempListPoint = dictionaryDoor[APIRequest.instance.lessonReport.data.reads[i].content];
+                        tempListPoint = pointsByWord[APIRequest.instance.lessonReport.data.reads[i].content];
                         tempListPoint.Add(APIRequest.instance.lessonReport.data.reads[i].point);
-                        dictionaryDoor[APIRequest.instance.lessonReport.data.reads[i].content] = tempListPoint;
+                        pointsByWord[APIRequest.instance.lessonReport.data.reads[i].content] = tempListPoint;
                     }
                     else
                     {
                         tempListPoint = new List<float>();
                         tempListPoint.Add(APIRequest.instance.lessonReport.data.reads[i].point);
-                        dictionaryDoor.Add(APIRequest.instance.lessonReport.data.reads[i].content, tempListPoint);
+                        pointsByWord.Add(APIRequest.instance.lessonReport.data.reads[i].content, tempListPoint);
                     }
                 }
 
-                Dictionary<string, float> dictionaryDoorMean = new Dictionary<string, float>();
-                foreach (KeyValuePair<string, List<float>> item in dictionaryDoor)
+                Dictionary<string, float> meanByWord = new Dictionary<string, float>();
+                foreach (KeyValuePair<string, List<float>> item in pointsByWord)
                 {
                     float sumPoint = 0;
                     int meanPoint = 0;
@@ -300,12 +300,12 @@ namespace QuanoLio
                     // The cast truncates toward zero. For example, scores 70 and 85 give a mean of
                     // 77, not 77.5.
                     meanPoint = (int)(sumPoint / item.Value.Count);
-                    dictionaryDoorMean.Add(item.Key, meanPoint);
+                    meanByWord.Add(item.Key, meanPoint);
                 }
 
                 // Draw to UI
                 int length = 0;
-                foreach (KeyValuePair<string, float> item in dictionaryDoorMean)
+                foreach (KeyValuePair<string, float> item in meanByWord)
                 {
                     length++;
                     GameObject temp = Instantiate(_readingPrefabs, _readingParent);
@@ -314,7 +314,7 @@ namespace QuanoLio
                     LineReadingSchool script = temp.GetComponent<LineReadingSchool>();
                     script.SetContent(item.Key);
                     // The last line drawn gets ShowBorder(true), which hides its separator.
-                    if (length == dictionaryDoorMean.Count)
+                    if (length == meanByWord.Count)
                     {
                         script.ShowBorder(true);
                     }
@@ -339,27 +339,27 @@ namespace QuanoLio
             {
                 float totalPoint = 0;
 
-                Dictionary<string, List<float>> dictionaryDoor = new Dictionary<string, List<float>>();
+                Dictionary<string, List<float>> pointsByWord = new Dictionary<string, List<float>>();
                 List<float> tempListPoint = new List<float>();
                 for (int i = 0; i < APIRequest.instance.lessonReport.data.listens.Count; i++)
                 {
                     tempListPoint = new List<float>();
-                    if (dictionaryDoor.ContainsKey(APIRequest.instance.lessonReport.data.listens[i].content))
+                    if (pointsByWord.ContainsKey(APIRequest.instance.lessonReport.data.listens[i].content))
                     {
-                        tempListPoint = dictionaryDoor[APIRequest.instance.lessonReport.data.listens[i].content];
+                        tempListPoint = pointsByWord[APIRequest.instance.lessonReport.data.listens[i].content];
                         tempListPoint.Add(APIRequest.instance.lessonReport.data.listens[i].point);
-                        dictionaryDoor[APIRequest.instance.lessonReport.data.listens[i].content] = tempListPoint;
+                        pointsByWord[APIRequest.instance.lessonReport.data.listens[i].content] = tempListPoint;
                     }
                     else
                     {
                         tempListPoint = new List<float>();
                         tempListPoint.Add(APIRequest.instance.lessonReport.data.listens[i].point);
-                        dictionaryDoor.Add(APIRequest.instance.lessonReport.data.listens[i].content, tempListPoint);
+                        pointsByWord.Add(APIRequest.instance.lessonReport.data.listens[i].content, tempListPoint);
                     }
                 }
 
-                Dictionary<string, float> dictionaryDoorMean = new Dictionary<string, float>();
-                foreach (KeyValuePair<string, List<float>> item in dictionaryDoor)
+                Dictionary<string, float> meanByWord = new Dictionary<string, float>();
+                foreach (KeyValuePair<string, List<float>> item in pointsByWord)
                 {
                     float sumPoint = 0;
                     int meanPoint = 0;
@@ -368,12 +368,12 @@ namespace QuanoLio
                         sumPoint += item.Value[i];
                     }
                     meanPoint = (int)(sumPoint / item.Value.Count);
-                    dictionaryDoorMean.Add(item.Key, meanPoint);
+                    meanByWord.Add(item.Key, meanPoint);
                 }
 
                 // Draw to UI
                 int length = 0;
-                foreach (KeyValuePair<string, float> item in dictionaryDoorMean)
+                foreach (KeyValuePair<string, float> item in meanByWord)
                 {
                     length++;
                     GameObject temp = Instantiate(_listeningPrefabs, _listenParent);
@@ -381,7 +381,7 @@ namespace QuanoLio
                     totalPoint += item.Value;
                     LineListeningSchool script = temp.GetComponent<LineListeningSchool>();
                     script.SetContent(item.Key);
-                    if (length == dictionaryDoorMean.Count)
+                    if (length == meanByWord.Count)
                     {
                         script.ShowBorder(true);
                     }
@@ -405,27 +405,27 @@ namespace QuanoLio
             {
                 float totalPoint = 0;
 
-                Dictionary<string, List<float>> dictionaryDoor = new Dictionary<string, List<float>>();
+                Dictionary<string, List<float>> pointsByWord = new Dictionary<string, List<float>>();
                 List<float> tempListPoint = new List<float>();
                 for (int i = 0; i < APIRequest.instance.lessonReport.data.writes.Count; i++)
                 {
                     tempListPoint = new List<float>();
-                    if (dictionaryDoor.ContainsKey(APIRequest.instance.lessonReport.data.writes[i].content))
+                    if (pointsByWord.ContainsKey(APIRequest.instance.lessonReport.data.writes[i].content))
                     {
-                        tempListPoint = dictionaryDoor[APIRequest.instance.lessonReport.data.writes[i].content];
+                        tempListPoint = pointsByWord[APIRequest.instance.lessonReport.data.writes[i].content];
                         tempListPoint.Add(APIRequest.instance.lessonReport.data.writes[i].point);
-                        dictionaryDoor[APIRequest.instance.lessonReport.data.writes[i].content] = tempListPoint;
+                        pointsByWord[APIRequest.instance.lessonReport.data.writes[i].content] = tempListPoint;
                     }
                     else
                     {
                         tempListPoint = new List<float>();
                         tempListPoint.Add(APIRequest.instance.lessonReport.data.writes[i].point);
-                        dictionaryDoor.Add(APIRequest.instance.lessonReport.data.writes[i].content, tempListPoint);
+                        pointsByWord.Add(APIRequest.instance.lessonReport.data.writes[i].content, tempListPoint);
                     }
                 }
 
-                Dictionary<string, float> dictionaryDoorMean = new Dictionary<string, float>();
-                foreach (KeyValuePair<string, List<float>> item in dictionaryDoor)
+                Dictionary<string, float> meanByWord = new Dictionary<string, float>();
+                foreach (KeyValuePair<string, List<float>> item in pointsByWord)
                 {
                     float sumPoint = 0;
                     int meanPoint = 0;
@@ -434,12 +434,12 @@ namespace QuanoLio
                         sumPoint += item.Value[i];
                     }
                     meanPoint = (int)(sumPoint / item.Value.Count);
-                    dictionaryDoorMean.Add(item.Key, meanPoint);
+                    meanByWord.Add(item.Key, meanPoint);
                 }
 
                 // Draw to UI
                 int length = 0;
-                foreach (KeyValuePair<string, float> item in dictionaryDoorMean)
+                foreach (KeyValuePair<string, float> item in meanByWord)
                 {
                     length++;
                     GameObject temp = Instantiate(_writinggPrefabs, _writingParent);
@@ -447,7 +447,7 @@ namespace QuanoLio
                     totalPoint += item.Value;
                     LineWritingSchool script = temp.GetComponent<LineWritingSchool>();
                     script.SetContent(item.Key);
-                    if (length == dictionaryDoorMean.Count)
+                    if (length == meanByWord.Count)
                     {
                         script.ShowBorder(true);
                     }
@@ -471,32 +471,32 @@ namespace QuanoLio
             {
                 float totalPoint = 0;
 
-                Dictionary<string, List<float>> dictionaryDoor = new Dictionary<string, List<float>>();
+                Dictionary<string, List<float>> pointsByWord = new Dictionary<string, List<float>>();
                 List<string> urlAudios = new List<string>();
                 List<float> tempListPoint = new List<float>();
                 for (int i = 0; i < APIRequest.instance.lessonReport.data.speaks.Count; i++)
                 {
                     tempListPoint = new List<float>();
-                    if (dictionaryDoor.ContainsKey(APIRequest.instance.lessonReport.data.speaks[i].content))
+                    if (pointsByWord.ContainsKey(APIRequest.instance.lessonReport.data.speaks[i].content))
                     {
-                        tempListPoint = dictionaryDoor[APIRequest.instance.lessonReport.data.speaks[i].content];
+                        tempListPoint = pointsByWord[APIRequest.instance.lessonReport.data.speaks[i].content];
                         tempListPoint.Add(APIRequest.instance.lessonReport.data.speaks[i].point);
-                        dictionaryDoor[APIRequest.instance.lessonReport.data.speaks[i].content] = tempListPoint;
+                        pointsByWord[APIRequest.instance.lessonReport.data.speaks[i].content] = tempListPoint;
                     }
                     else
                     {
                         tempListPoint = new List<float>();
                         tempListPoint.Add(APIRequest.instance.lessonReport.data.speaks[i].point);
-                        dictionaryDoor.Add(APIRequest.instance.lessonReport.data.speaks[i].content, tempListPoint);
+                        pointsByWord.Add(APIRequest.instance.lessonReport.data.speaks[i].content, tempListPoint);
                         // A URL is added only when a word is first seen, so urlAudios stays
-                        // index-aligned with the insertion order of dictionaryDoor. Later
+                        // index-aligned with the insertion order of pointsByWord. Later
                         // duplicates keep the first entry's audio.
                         urlAudios.Add(LocalPathUtils.domain + (APIRequest.instance.lessonReport.data.speaks[i].mp3OfSystem));
                     }
                 }
 
-                Dictionary<string, float> dictionaryDoorMean = new Dictionary<string, float>();
-                foreach (KeyValuePair<string, List<float>> item in dictionaryDoor)
+                Dictionary<string, float> meanByWord = new Dictionary<string, float>();
+                foreach (KeyValuePair<string, List<float>> item in pointsByWord)
                 {
                     float sumPoint = 0;
                     int meanPoint = 0;
@@ -505,12 +505,12 @@ namespace QuanoLio
                         sumPoint += item.Value[i];
                     }
                     meanPoint = (int)(sumPoint / item.Value.Count);
-                    dictionaryDoorMean.Add(item.Key, meanPoint);
+                    meanByWord.Add(item.Key, meanPoint);
                 }
 
                 // Draw to UI
                 int length = 0;
-                foreach (KeyValuePair<string, float> item in dictionaryDoorMean)
+                foreach (KeyValuePair<string, float> item in meanByWord)
                 {
                     length++;
                     GameObject temp = Instantiate(_speakPrefabs, _speakParent);
@@ -523,7 +523,7 @@ namespace QuanoLio
                     script.SetURLAudio(urlAudios[length - 1]);
                     script.RegisterAction(DoActionClickSpeak);
 
-                    if (length == dictionaryDoorMean.Count)
+                    if (length == meanByWord.Count)
                     {
                         script.ShowBorder(true);
                     }
