@@ -24,7 +24,7 @@ namespace QuanoLio
 
         public IEnumerator DoShow()
         {
-            GameObject confetti = (GameObject) Instantiate(UnityEngine.Resources.Load<GameObject>("ConfettiBlastRainbow"), transform);
+            GameObject confetti = Instantiate(UnityEngine.Resources.Load<GameObject>("ConfettiBlastRainbow"), transform);
             // Confetti takes mVfx's sorting layer before mVfx is destroyed.
             confetti.GetComponent<ParticleSystemRenderer>().sortingLayerID = mVfx.GetComponent<ParticleSystemRenderer>().sortingLayerID;
             confetti.GetComponent<ParticleSystemRenderer>().sortingOrder =10;
