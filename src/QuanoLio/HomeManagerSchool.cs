@@ -874,7 +874,7 @@ public class HomeManagerSchool : MonoBehaviour
                             this.PostEvent(EventID.HOME_SHOW_PART, false);
                             this.PostEvent(EventID.HOME_SHOW_REPORT, true);
                             this.PostEvent(EventID.SHOW_LOADING_CIRCLE, false);
-                        }, 0.15f);
+                        }, DEFINESchool.TIME_LOADING);
                     }
                     else
                     {
