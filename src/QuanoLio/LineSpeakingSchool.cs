@@ -89,8 +89,6 @@ namespace QuanoLio
 
         IEnumerator LoadAudioClip(string urlClip, Action<bool> callback)
         {
-            var isMp3 = urlClip.EndsWith(".mp3");
-            var isWav = urlClip.EndsWith(".wav");
             // WAV is the default type, so URLs ending in neither .mp3 nor .wav are decoded as WAV.
             var audioType = AudioType.WAV;
             if (urlClip.EndsWith(".mp3"))
