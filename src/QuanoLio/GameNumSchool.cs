@@ -29,7 +29,7 @@ namespace QuanoLio
                 // The last circle has no connector line after it.
                 _objConnect.SetActive(false);
             }
-            _txtNum.text = (_num + 1).ToString();;
+            _txtNum.text = (_num + 1).ToString();
         }
 
         public void ShowCurrent(int _currentGame)
