@@ -4,8 +4,8 @@ using UnityEngine;
 namespace QuanoLio
 {
     /// <summary>
-    /// The lesson currently selected on the home screen. Reset zeroes the ids and positions and
-    /// nulls the references. It leaves _nameUnit untouched only if the field is never assigned.
+    /// The lesson currently selected on the home screen. Reset zeroes the ids, positions and
+    /// score and nulls the image, URL, names and path.
     /// </summary>
     [Serializable]
     public class LessonInfoSchool
