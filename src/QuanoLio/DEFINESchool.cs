@@ -391,7 +391,7 @@ namespace QuanoLio
                     byte[] imageBytes = LoadImageByte(_savePath) ?? _www.bytes;
                     Texture2D imageTexture = new Texture2D(2, 2);
                     imageTexture.LoadImage(imageBytes);
-                    Sprite minSprite = Sprite.Create((Texture2D)imageTexture, new Rect(0, 0, imageTexture.width, imageTexture.height), Vector2.one / 2);
+                    Sprite minSprite = Sprite.Create(imageTexture, new Rect(0, 0, imageTexture.width, imageTexture.height), Vector2.one / 2);
                     _img.sprite = minSprite;     
                 }
             } else {
