@@ -627,7 +627,7 @@ namespace QuanoLio
 
         public static string LESSON_HAS_DOWNLOADED = "LESSON_HAS_DOWNLOADED";
         /// <summary>
-        /// Set by any part's download error and never cleared in these files.
+        /// Set by any part's download error; cleared when the download panel starts or retries.
         /// </summary>
         public static bool isDownloadError = false;
         #endregion
