@@ -43,8 +43,7 @@ namespace QuanoLio
 
         private void DropdownValueChangedGrade(TMP_Dropdown change)
         {
-            string nameGrade;
-            nameGrade = change.options[change.value].text;
+            string nameGrade = change.options[change.value].text;
             // Re-picking the shown grade does nothing, so the class list and the chosen class are
             // kept; another grade takes its first class, the one its list then shows.
             if (!nameGrade.Equals(_currentGrade))
