@@ -128,14 +128,11 @@ namespace QuanoLio
             {
                 // The question id is the resource name used to find that page's sprite and audio.
                 int questionId = data.questions[i].id;
-                Sprite _sp = SetSpriteQuestionDirect(questionId);
-                mListPageSprite.Add(_sp);
-                AudioClip _ad = SetQuestionAudioClip(questionId);
-                mListPageAudio.Add(_ad);
+                mListPageSprite.Add(SetSpriteQuestionDirect(questionId));
+                mListPageAudio.Add(SetQuestionAudioClip(questionId));
                 mListPageTxt.Add(data.questions[i].text);
             }
-            AudioClip _ad1 = null;
-            mListPageAudio.Add(_ad1);
+            mListPageAudio.Add(null);
             mListPageSprite.Add(null);
         }
         #region Unity
