@@ -120,7 +120,7 @@ namespace QuanoLio
             if (APIRequest.instance.profileUser.data == null
                 || APIRequest.instance.profileUser.data.schoolLastLog == null){
                 // ChÆ°a há»c cáº¥p nÃ o, id cáº¥p há»c Ä‘áº§u lÃ  224
-                _levelIdLast = 224;
+                _levelIdLast = ID_LEVEL_DEFAULT;
             } else {
                 _levelIdLast = APIRequest.instance.profileUser.data.schoolLastLog.levelid;
             }
