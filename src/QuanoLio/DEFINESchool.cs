@@ -357,11 +357,11 @@ namespace QuanoLio
                     byte[] imageBytes = File.ReadAllBytes(_path);
                     // The initial size does not matter; LoadImage resizes the texture to the
                     // decoded image.
-                    Texture2D imgSprite = new Texture2D(8, 8);
-                    imgSprite.LoadImage(imageBytes);
+                    Texture2D imgTexture = new Texture2D(8, 8);
+                    imgTexture.LoadImage(imageBytes);
                     // Pivot at the bottom-left and 1 pixel per unit, unlike the centred pivot used
                     // after a download.
-                    Sprite minSprite = Sprite.Create(imgSprite, new Rect(0, 0, imgSprite.width, imgSprite.height), Vector2.zero, 1);
+                    Sprite minSprite = Sprite.Create(imgTexture, new Rect(0, 0, imgTexture.width, imgTexture.height), Vector2.zero, 1);
                     _img.sprite = minSprite;
                 }
             }
