@@ -479,7 +479,7 @@ namespace QuanoLio
         public static bool _hasDownloadLesson(int _idLesson){
             // Only the single most recently downloaded lesson id is stored, so downloading another
             // lesson invalidates this one.
-            bool _tempIdLesson = PlayerPrefs.GetInt(LESSON_HAS_DOWNLOADED) == _idLesson;
+            bool _isLessonSaved = PlayerPrefs.GetInt(LESSON_HAS_DOWNLOADED) == _idLesson;
             string pathFolderAudioClip = string.Format("{0}/{1}/{2}", Application.persistentDataPath, "AudioClip", _idLesson);
             string pathFolderGameData = string.Format("{0}/{1}/{2}", Application.persistentDataPath, "GameData", _idLesson);
             string pathFolderVideoGame = string.Format("{0}/{1}/{2}", Application.persistentDataPath, "VideoGame", _idLesson);
@@ -488,7 +488,7 @@ namespace QuanoLio
             bool _exitVideoGame = Directory.Exists(pathFolderVideoGame);
             // Any one of the three resource folders counts as present; a partly downloaded lesson
             // still returns true.
-            if (_tempIdLesson && (_exitAudioClip || _exitGameData || _exitVideoGame)){
+            if (_isLessonSaved && (_exitAudioClip || _exitGameData || _exitVideoGame)){
                 return true;
             }
             
