@@ -572,9 +572,9 @@ namespace QuanoLio
                         FileInfo[] allFile = directoryInfo.GetFiles();
                         if (allFile.Length > 0)
                         {
-                            foreach (var directory in allFile)
+                            foreach (var file in allFile)
                             {
-                                directory.Delete();
+                                file.Delete();
                             }
                         }
                     }
