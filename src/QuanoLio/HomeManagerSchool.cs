@@ -551,8 +551,6 @@ public class HomeManagerSchool : MonoBehaviour
             }
             else
             {
-                var namePartTemp = APIRequest.instance.dataPart.parts[i].name.Replace(" ", string.Empty).ToLower();
-                
                 _partItem.InitPart(homePartConfigs.Find(x => x._partType.ToString().ToLower().Contains("none")));
             }
 
