@@ -428,9 +428,9 @@ public class HomeManagerSchool : MonoBehaviour
         }
 
         this.PostEvent(EventID.HOME_SHOW_TODAY_LEARN);
-        GameObject _prefab = Instantiate(_lessonPrefab, _parentHome);
-        _prefab.transform.localScale = Vector3.one;
-        _prefab.GetComponent<LessonSchool>().ShowData(_lessonCurrent[0]);
+        GameObject _lessonCard = Instantiate(_lessonPrefab, _parentHome);
+        _lessonCard.transform.localScale = Vector3.one;
+        _lessonCard.GetComponent<LessonSchool>().ShowData(_lessonCurrent[0]);
         this.PostEvent(EventID.SHOW_LOADING_ALL, false);
         this.PostEvent(EventID.SHOW_BOTTOM_MENU, true);
     }
