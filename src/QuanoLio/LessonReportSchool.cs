@@ -308,10 +308,10 @@ namespace QuanoLio
                 foreach (KeyValuePair<string, float> item in meanByWord)
                 {
                     length++;
-                    GameObject temp = Instantiate(_readingPrefabs, _readingParent);
+                    GameObject lineObj = Instantiate(_readingPrefabs, _readingParent);
 
                     totalPoint += item.Value;
-                    LineReadingSchool script = temp.GetComponent<LineReadingSchool>();
+                    LineReadingSchool script = lineObj.GetComponent<LineReadingSchool>();
                     script.SetContent(item.Key);
                     // The last line drawn gets ShowBorder(true), which hides its separator.
                     if (length == meanByWord.Count)
@@ -376,10 +376,10 @@ namespace QuanoLio
                 foreach (KeyValuePair<string, float> item in meanByWord)
                 {
                     length++;
-                    GameObject temp = Instantiate(_listeningPrefabs, _listenParent);
+                    GameObject lineObj = Instantiate(_listeningPrefabs, _listenParent);
 
                     totalPoint += item.Value;
-                    LineListeningSchool script = temp.GetComponent<LineListeningSchool>();
+                    LineListeningSchool script = lineObj.GetComponent<LineListeningSchool>();
                     script.SetContent(item.Key);
                     if (length == meanByWord.Count)
                     {
@@ -442,10 +442,10 @@ namespace QuanoLio
                 foreach (KeyValuePair<string, float> item in meanByWord)
                 {
                     length++;
-                    GameObject temp = Instantiate(_writinggPrefabs, _writingParent);
+                    GameObject lineObj = Instantiate(_writinggPrefabs, _writingParent);
 
                     totalPoint += item.Value;
-                    LineWritingSchool script = temp.GetComponent<LineWritingSchool>();
+                    LineWritingSchool script = lineObj.GetComponent<LineWritingSchool>();
                     script.SetContent(item.Key);
                     if (length == meanByWord.Count)
                     {
@@ -513,10 +513,10 @@ namespace QuanoLio
                 foreach (KeyValuePair<string, float> item in meanByWord)
                 {
                     length++;
-                    GameObject temp = Instantiate(_speakPrefabs, _speakParent);
+                    GameObject lineObj = Instantiate(_speakPrefabs, _speakParent);
 
                     totalPoint += item.Value;
-                    LineSpeakingSchool script = temp.GetComponent<LineSpeakingSchool>();
+                    LineSpeakingSchool script = lineObj.GetComponent<LineSpeakingSchool>();
                     script.SetContent(item.Key);
                     // Relies on the Dictionary enumerating in insertion order for a map that only
                     // ever had adds, so line n gets URL n-1.
