@@ -27,7 +27,7 @@ namespace QuanoLio
         public void InitData(UnitInfoSchool _info)
         {
             _unitInfoSchool = _info;
-            _txtName.text = $"{"Unit "}{_info._position} - {_info._unitVi}";
+            _txtName.text = $"Unit {_info._position} - {_info._unitVi}";
 
             // With no rows, _height stays 0 and no rows are styled.
             if(_items.Count == 0)

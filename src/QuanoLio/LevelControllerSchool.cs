@@ -112,10 +112,10 @@ namespace QuanoLio
             {
                 // Xóa file
                 DEFINESchool.DeleteAllSourceFolder(DEFINESchool.PATH_LOCAL);
-                var pathAudioClip = $"{Application.persistentDataPath}/{"AudioClip"}";
-                var pathGameData = $"{Application.persistentDataPath}/{"GameData"}";
-                var pathVideGame = $"{Application.persistentDataPath}/{"VideoGame"}";
-                var pathGamesByPart = $"{Application.persistentDataPath}/{"GamesByPart"}";
+                var pathAudioClip = $"{Application.persistentDataPath}/AudioClip";
+                var pathGameData = $"{Application.persistentDataPath}/GameData";
+                var pathVideGame = $"{Application.persistentDataPath}/VideoGame";
+                var pathGamesByPart = $"{Application.persistentDataPath}/GamesByPart";
                 DEFINESchool.DeleteAllSourceFolder(pathAudioClip);
                 DEFINESchool.DeleteAllSourceFolder(pathGameData);
                 DEFINESchool.DeleteAllSourceFolder(pathVideGame);

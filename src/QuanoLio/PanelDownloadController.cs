@@ -93,7 +93,7 @@ namespace QuanoLio
             // still 0.
             float _currentFill = DEFINESchool.TOTAL_FILE_NEED_DOWNLOAD == 0 ? 0 : (DEFINESchool.TOTAL_FILE_DOWNLOADED / (float)DEFINESchool.TOTAL_FILE_NEED_DOWNLOAD);
             _imgProgress.fillAmount = _currentFill;
-            _txtProgress.text = $"{"LOADING"} {Mathf.RoundToInt(_currentFill * 100)}{"%"}";
+            _txtProgress.text = $"LOADING {Mathf.RoundToInt(_currentFill * 100)}%";
         }
 
         private void GetDataDone()
