@@ -78,12 +78,12 @@ namespace QuanoLio
             _txtName.text = $"Level {DataManager.Instance.jalnenixKeyInt.level}";
             for (int i = 0; i < DataManager.Instance.quanoLioConfig._unitInfoList._allLesson.Count; i++)
             {
-                GameObject imgUnitPrefab = Instantiate(_unitPrefab, _transParent);
-                AllLessonUnit allLessonUnit = imgUnitPrefab.GetComponent<AllLessonUnit>();
+                GameObject unitObj = Instantiate(_unitPrefab, _transParent);
+                AllLessonUnit allLessonUnit = unitObj.GetComponent<AllLessonUnit>();
                 for (int j = 0; j < DataManager.Instance.quanoLioConfig._unitInfoList._allLesson[i]._items.Count; j++)
                 {
-                    GameObject lessonPrefab = Instantiate(_lessonPrefab, allLessonUnit.getTransParent());
-                    AllLessonItem allLessonItem = lessonPrefab.GetComponent<AllLessonItem>();
+                    GameObject lessonObj = Instantiate(_lessonPrefab, allLessonUnit.getTransParent());
+                    AllLessonItem allLessonItem = lessonObj.GetComponent<AllLessonItem>();
 
                     LessonItemInfoSchool lessonItemInfoSchool = DataManager.Instance.quanoLioConfig._unitInfoList._allLesson[i]._items[j];
                     allLessonItem.InitData(lessonItemInfoSchool);
