@@ -12,7 +12,7 @@ namespace QuanoLio
         private int _indexTotalGetPartSuccess;
         void Start()
         {
-            EventDispatcherExtension.RegisterListener(this, EventID.DOWNLOAD_START, (param) =>
+            this.RegisterListener(EventID.DOWNLOAD_START, (param) =>
             {
                 StartDownloadAllSource().Forget();
             });
@@ -38,7 +38,7 @@ namespace QuanoLio
             // never ends and CAN_DOWNLOAD is not posted.
             await UniTask.WaitUntil(() => _indexTotalGetPartSuccess == LessonAndPartIdentity.partIdentity.Count);
             
-            EventDispatcherExtension.PostEvent(this, EventID.CAN_DOWNLOAD);
+            this.PostEvent(EventID.CAN_DOWNLOAD);
         }
         
         void GetDataPartOfLesson(int _idPart)
@@ -62,7 +62,7 @@ namespace QuanoLio
             else
             {
                 Debug.LogError("call back list Game FLASE");
-                EventDispatcherExtension.PostEvent(this, EventID.DOWNLOAD_FAILED);
+                this.PostEvent(EventID.DOWNLOAD_FAILED);
             }
         }
         
@@ -87,7 +87,7 @@ namespace QuanoLio
             // Marks the whole lesson as downloaded for _hasDownloadLesson only after every part
             // succeeded.
             PlayerPrefs.SetInt(DEFINESchool.LESSON_HAS_DOWNLOADED,DataManager.Instance._homeLessonCurrentSchool._id);
-            EventDispatcherExtension.PostEvent(this, EventID.DOWNLOAD_SUCCESS);
+            this.PostEvent(EventID.DOWNLOAD_SUCCESS);
         }
         
         void OnApplicationQuit()
