@@ -13,8 +13,6 @@ namespace QuanoLio
         // Event delegate method
         private Dictionary<EventID, Action<object>> _listeners = new Dictionary<EventID, Action<object>>();
 
-        // Singleton instance
-        private static EventDispatcher s_instance = null;
         /// <summary>
         /// Only the first instance sets Instance; later ones stay in the scene but are not
         /// reachable through it.
