@@ -52,10 +52,10 @@ namespace QuanoLio
             callback(_callbackApiListGame);
         }
 
-        public void CallbackListGame(bool callback)
+        public void CallbackListGame(bool isDone)
         {
             // A success with a null game list is a failure too.
-            if (callback && APIRequest.instance.dataListGame.games != null)
+            if (isDone && APIRequest.instance.dataListGame.games != null)
             {
                 _indexTotalGetPartSuccess++;
             }

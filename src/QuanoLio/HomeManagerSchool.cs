@@ -763,10 +763,10 @@ public class HomeManagerSchool : MonoBehaviour
         callback(_isDon);
     }
 
-    public void CallbackListGame(bool callback)
+    public void CallbackListGame(bool isDone)
     {
         // A failed call or one with no games list unblocks input and shows the network error.
-        if (callback && APIRequest.instance.dataListGame.games != null)
+        if (isDone && APIRequest.instance.dataListGame.games != null)
         {
             DataManager.Instance.jalnenixKeyBool.isPauseAutoNextPart = false;
             // Call-type parts take their video from the first game entry and open the video-call
