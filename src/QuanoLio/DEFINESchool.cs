@@ -120,7 +120,7 @@ namespace QuanoLio
             if (APIRequest.instance.profileUser.data == null
                 || APIRequest.instance.profileUser.data.schoolLastLog == null){
                 // ChÆ°a há»c cáº¥p nÃ o, id cáº¥p há»c Ä‘áº§u lÃ  224
-                _levelIdLast = 224;
+                _levelIdLast = ID_LEVEL_DEFAULT;
             } else {
                 _levelIdLast = APIRequest.instance.profileUser.data.schoolLastLog.levelid;
             }
@@ -357,11 +357,11 @@ namespace QuanoLio
                     byte[] imageBytes = File.ReadAllBytes(_path);
                     // The initial size does not matter; LoadImage resizes the texture to the
                     // decoded image.
-                    Texture2D imgSprite = new Texture2D(8, 8);
-                    imgSprite.LoadImage(imageBytes);
+                    Texture2D imgTexture = new Texture2D(8, 8);
+                    imgTexture.LoadImage(imageBytes);
                     // Pivot at the bottom-left and 1 pixel per unit, unlike the centred pivot used
                     // after a download.
-                    Sprite minSprite = Sprite.Create(imgSprite, new Rect(0, 0, imgSprite.width, imgSprite.height), Vector2.zero, 1);
+                    Sprite minSprite = Sprite.Create(imgTexture, new Rect(0, 0, imgTexture.width, imgTexture.height), Vector2.zero, 1);
                     _img.sprite = minSprite;
                 }
             }
@@ -391,7 +391,7 @@ namespace QuanoLio
                     byte[] imageBytes = LoadImageByte(_savePath) ?? _www.bytes;
                     Texture2D imageTexture = new Texture2D(2, 2);
                     imageTexture.LoadImage(imageBytes);
-                    Sprite minSprite = Sprite.Create((Texture2D)imageTexture, new Rect(0, 0, imageTexture.width, imageTexture.height), Vector2.one / 2);
+                    Sprite minSprite = Sprite.Create(imageTexture, new Rect(0, 0, imageTexture.width, imageTexture.height), Vector2.one / 2);
                     _img.sprite = minSprite;     
                 }
             } else {
@@ -479,7 +479,7 @@ namespace QuanoLio
         public static bool _hasDownloadLesson(int _idLesson){
             // Only the single most recently downloaded lesson id is stored, so downloading another
             // lesson invalidates this one.
-            bool _tempIdLesson = PlayerPrefs.GetInt(LESSON_HAS_DOWNLOADED) == _idLesson;
+            bool _isLessonSaved = PlayerPrefs.GetInt(LESSON_HAS_DOWNLOADED) == _idLesson;
             string pathFolderAudioClip = string.Format("{0}/{1}/{2}", Application.persistentDataPath, "AudioClip", _idLesson);
             string pathFolderGameData = string.Format("{0}/{1}/{2}", Application.persistentDataPath, "GameData", _idLesson);
             string pathFolderVideoGame = string.Format("{0}/{1}/{2}", Application.persistentDataPath, "VideoGame", _idLesson);
@@ -488,7 +488,7 @@ namespace QuanoLio
             bool _exitVideoGame = Directory.Exists(pathFolderVideoGame);
             // Any one of the three resource folders counts as present; a partly downloaded lesson
             // still returns true.
-            if (_tempIdLesson && (_exitAudioClip || _exitGameData || _exitVideoGame)){
+            if (_isLessonSaved && (_exitAudioClip || _exitGameData || _exitVideoGame)){
                 return true;
             }
             
@@ -572,9 +572,9 @@ namespace QuanoLio
                         FileInfo[] allFile = directoryInfo.GetFiles();
                         if (allFile.Length > 0)
                         {
-                            foreach (var directory in allFile)
+                            foreach (var file in allFile)
                             {
-                                directory.Delete();
+                                file.Delete();
                             }
                         }
                     }
@@ -627,7 +627,7 @@ namespace QuanoLio
 
         public static string LESSON_HAS_DOWNLOADED = "LESSON_HAS_DOWNLOADED";
         /// <summary>
-        /// Set by any part's download error and never cleared in these files.
+        /// Set by any part's download error; cleared when the download panel starts or retries.
         /// </summary>
         public static bool isDownloadError = false;
         #endregion

@@ -127,15 +127,12 @@ namespace QuanoLio
             for (int i = 0; i < _lenght; i++)
             {
                 // The question id is the resource name used to find that page's sprite and audio.
-                int temp = data.questions[i].id;
-                Sprite _sp = SetSpriteQuestionDirect(temp);
-                mListPageSprite.Add(_sp);
-                AudioClip _ad = SetQuestionAudioClip(temp);
-                mListPageAudio.Add(_ad);
+                int questionId = data.questions[i].id;
+                mListPageSprite.Add(SetSpriteQuestionDirect(questionId));
+                mListPageAudio.Add(SetQuestionAudioClip(questionId));
                 mListPageTxt.Add(data.questions[i].text);
             }
-            AudioClip _ad1 = null;
-            mListPageAudio.Add(_ad1);
+            mListPageAudio.Add(null);
             mListPageSprite.Add(null);
         }
         #region Unity

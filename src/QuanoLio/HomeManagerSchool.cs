@@ -428,9 +428,9 @@ public class HomeManagerSchool : MonoBehaviour
         }
 
         this.PostEvent(EventID.HOME_SHOW_TODAY_LEARN);
-        GameObject _prefab = Instantiate(_lessonPrefab, _parentHome);
-        _prefab.transform.localScale = Vector3.one;
-        _prefab.GetComponent<LessonSchool>().ShowData(_lessonCurrent[0]);
+        GameObject _lessonCard = Instantiate(_lessonPrefab, _parentHome);
+        _lessonCard.transform.localScale = Vector3.one;
+        _lessonCard.GetComponent<LessonSchool>().ShowData(_lessonCurrent[0]);
         this.PostEvent(EventID.SHOW_LOADING_ALL, false);
         this.PostEvent(EventID.SHOW_BOTTOM_MENU, true);
     }
@@ -551,8 +551,6 @@ public class HomeManagerSchool : MonoBehaviour
             }
             else
             {
-                var namePartTemp = APIRequest.instance.dataPart.parts[i].name.Replace(" ", string.Empty).ToLower();
-                
                 _partItem.InitPart(homePartConfigs.Find(x => x._partType.ToString().ToLower().Contains("none")));
             }
 
@@ -765,10 +763,10 @@ public class HomeManagerSchool : MonoBehaviour
         callback(_isDon);
     }
 
-    public void CallbackListGame(bool callback)
+    public void CallbackListGame(bool isDone)
     {
         // A failed call or one with no games list unblocks input and shows the network error.
-        if (callback && APIRequest.instance.dataListGame.games != null)
+        if (isDone && APIRequest.instance.dataListGame.games != null)
         {
             DataManager.Instance.jalnenixKeyBool.isPauseAutoNextPart = false;
             // Call-type parts take their video from the first game entry and open the video-call
@@ -874,7 +872,7 @@ public class HomeManagerSchool : MonoBehaviour
                             this.PostEvent(EventID.HOME_SHOW_PART, false);
                             this.PostEvent(EventID.HOME_SHOW_REPORT, true);
                             this.PostEvent(EventID.SHOW_LOADING_CIRCLE, false);
-                        }, 0.15f);
+                        }, DEFINESchool.TIME_LOADING);
                     }
                     else
                     {
