@@ -16,7 +16,6 @@ namespace IxtaNix
         /// </summary>
         private Dictionary<EventID, Action<object>> _listeners = new Dictionary<EventID, Action<object>>();
 
-        private static EventDispatcher s_instance;
         public static EventDispatcher Instance;
         /// <summary>
         /// Checks Instance, the field that Awake sets.

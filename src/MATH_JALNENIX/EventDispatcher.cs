@@ -12,7 +12,6 @@ namespace MATH_JALNENIX
     {
         private Dictionary<EventID, Action<object>> _listeners = new Dictionary<EventID, Action<object>>();
 
-        private static EventDispatcher s_instance;
         public static EventDispatcher Instance;
 
         public static bool HasInstance()
