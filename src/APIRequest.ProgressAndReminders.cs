@@ -959,8 +959,8 @@ public partial class APIRequest : MonoBehaviour
             && school_PartInfo.data.lstGame.Count > 0
             )
         {
-            var vGame = school_PartInfo.data.lstGame.Any(x => x.gameId == mStepId);
-            if (vGame)
+            var hasStep = school_PartInfo.data.lstGame.Any(x => x.gameId == mStepId);
+            if (hasStep)
             {
                 return true;
             }
@@ -995,11 +995,11 @@ public partial class APIRequest : MonoBehaviour
 
         if (IsExistsStepIdInPart(mStepId))
         {
-            var sTemp = school_PartInfo.data.lstGame.FirstOrDefault(x => x.gameId == mStepId);
-            if (sTemp != null && sTemp.roundList != null && sTemp.roundList.Count > 0)
+            var step = school_PartInfo.data.lstGame.FirstOrDefault(x => x.gameId == mStepId);
+            if (step != null && step.roundList != null && step.roundList.Count > 0)
             {
-                var vTemp = sTemp.roundList.Any(y => y.roundPosition == mRoundIndex);
-                if (vTemp)
+                var hasRound = step.roundList.Any(y => y.roundPosition == mRoundIndex);
+                if (hasRound)
                 {
                     return true;
                 }
