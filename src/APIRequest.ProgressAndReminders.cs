@@ -715,34 +715,34 @@ public partial class APIRequest : MonoBehaviour
         //Case B - user has finished lessons which are different from current course
         if (IsAllUnitBelongToCurrentLevel())
         {
-            var currentUnitIndex = allUnit.data.FirstOrDefault(x => weekIndexByLevel.data.weekIndex == x.info.weekIndex);
-            if (currentUnitIndex != null)
+            var currentUnit = allUnit.data.FirstOrDefault(x => weekIndexByLevel.data.weekIndex == x.info.weekIndex);
+            if (currentUnit != null)
             {
-                string levelIdString = currentUnitIndex.info.levelId.ToString();
-                if (currentUnitIndex?.lessons != null &&
-                    currentUnitIndex?.lessons.Count > 0)
+                string levelIdString = currentUnit.info.levelId.ToString();
+                if (currentUnit?.lessons != null &&
+                    currentUnit?.lessons.Count > 0)
                 {
                     if (!IsLevelExistInProfile(levelIdString))
                     {
-                        return currentUnitIndex.lessons[0];
+                        return currentUnit.lessons[0];
                     }
 
                     var lessonFinished = profileUser.data.levelInfosClass[levelIdString].lessonFinished;
 
-                    if (currentUnitIndex.lessons.Any(n => !lessonFinished.Contains(n.id.ToString())))
+                    if (currentUnit.lessons.Any(n => !lessonFinished.Contains(n.id.ToString())))
                     {
                         {
                             // For non-VIP learners in week 0 of level id 124, the lessons in the
                             // config's listPartLock are skipped. When every unfinished lesson is
                             // locked, this returns null and no unlocked fallback is tried.
-                            if (!IsVIPClass() && currentUnitIndex.info.levelId == 124 && currentUnitIndex.info.weekIndex == 0)
+                            if (!IsVIPClass() && currentUnit.info.levelId == 124 && currentUnit.info.weekIndex == 0)
                             {
                                 var listPartLock = DataManager.Instance.ixtaNixConfig.listPartLock;
-                                return currentUnitIndex.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()) && !listPartLock.Contains(m.id.ToString()));
+                                return currentUnit.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()) && !listPartLock.Contains(m.id.ToString()));
                             }
                         }
 
-                        return currentUnitIndex.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()));
+                        return currentUnit.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()));
 
                     }
                 }
