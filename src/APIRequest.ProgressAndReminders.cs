@@ -485,7 +485,6 @@ public partial class APIRequest : MonoBehaviour
             && !string.IsNullOrEmpty(VideoCallData.lessonId)
             )
         {
-            string keyLesson = VideoCallData.keyLesson; //unused
             string levelId = VideoCallData.levelId;
             string lessonId = VideoCallData.lessonId;
             float temprScore = VideoCallData.tempScore;
@@ -766,8 +765,7 @@ public partial class APIRequest : MonoBehaviour
             {
                 // Assumes the first unit has at least one lesson. An empty list throws here,
                 // because the lessons check is made only inside the loop below.
-                var firstLesson = allUnit.data[0].lessons[0];
-                return firstLesson;
+                return allUnit.data[0].lessons[0];
             }
 
             var lessonFinished = profileUser.data.levelInfosClass[levelIdString].lessonFinished;
