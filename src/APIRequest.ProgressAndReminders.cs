@@ -57,9 +57,9 @@ public partial class APIRequest : MonoBehaviour
                 //con nhung gia tri trong levelInfos
                 foreach (var levelIdString in levelIdKeyString)
                 {
-                    if (int.TryParse(levelIdString, out var valueInt))
+                    if (int.TryParse(levelIdString, out var parsedLevelId))
                     {
-                        levelListIds.Add(valueInt);
+                        levelListIds.Add(parsedLevelId);
                     }
                 }
 
