@@ -218,8 +218,6 @@ public partial class APIRequest : MonoBehaviour
                 dataPart = new DataPart();
                 string s = www.downloadHandler.text;
                 dataPart = JsonConvert.DeserializeObject<DataPart>(s);
-                // This list is never filled or read.
-                System.Collections.Generic.List<PartResourcesStatus> resourcesStatuses = new System.Collections.Generic.List<PartResourcesStatus>();
                 int partIdentity = 0;
                 if (dataPart != null)
                 {
