@@ -441,7 +441,6 @@ public partial class APIRequest : MonoBehaviour
             Debug.Log(e);
             isSuccess = false;
         }
-        finally { }
         Debug.Log("TaskGetListGame " + isSuccess.ToString());
         return isSuccess;
 
@@ -492,7 +491,6 @@ public partial class APIRequest : MonoBehaviour
             Debug.Log(e);
             isSuccess = false;
         }
-        finally { }
         Debug.Log("TaskGetListGame " + isSuccess.ToString());
         return isSuccess;
 
@@ -541,7 +539,6 @@ public partial class APIRequest : MonoBehaviour
             Debug.Log(e);
             isSuccess = false;
         }
-        finally { }
         Debug.Log("TaskGetListGame " + isSuccess.ToString());
         return isSuccess;
 
