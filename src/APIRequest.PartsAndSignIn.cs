@@ -126,7 +126,7 @@ public partial class APIRequest : MonoBehaviour
         // earlier lessons are re-checked too.
         for (int i = 0; i < LessonAndPartIdentity.partIdentity.Count; i++)
         {
-            if (this.isDownloadNgamAlready(LessonAndPartIdentity.partIdentity[i].partIdentity))
+            if (isDownloadNgamAlready(LessonAndPartIdentity.partIdentity[i].partIdentity))
             {
                 LessonAndPartIdentity.partIdentity[i].statusDoneResources = true;
             }
@@ -264,7 +264,7 @@ public partial class APIRequest : MonoBehaviour
                 }
                 for (int i = 0; i < LessonAndPartIdentity.partIdentity.Count; i++)
                 {
-                    if (this.isDownloadNgamAlready(LessonAndPartIdentity.partIdentity[i].partIdentity))
+                    if (isDownloadNgamAlready(LessonAndPartIdentity.partIdentity[i].partIdentity))
                     {
                         LessonAndPartIdentity.partIdentity[i].statusDoneResources = true;
                     }
@@ -346,7 +346,7 @@ public partial class APIRequest : MonoBehaviour
                     resourcesStatus.partIdentity = dataPartBackgroundLessonNext.parts[i].id;
                     resourcesStatus.statusDoneDataPart = false;
                     resourcesStatus.statusDoneResources = false;
-                    resourcesStatus.listStepsId = new System.Collections.Generic.List<int>();
+                    resourcesStatus.listStepsId = new List<int>();
                     resourcesStatuses.Add(resourcesStatus);
                 }
                 LessonAndPartIdentity.partIdentityNgam = resourcesStatuses;
