@@ -925,7 +925,6 @@ public partial class APIRequest : MonoBehaviour
             }
             else
             {
-                string resultText = www.downloadHandler.text;
                 callback(true);
             }
         }
