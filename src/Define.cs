@@ -908,8 +908,7 @@ public class Define
 
 	public static DateTime ConvertTimeStampToDateTime(long _time){
 		var dateTimeOffset = DateTimeOffset.FromUnixTimeMilliseconds (_time);
-		var dateTime = dateTimeOffset.DateTime;
-		return dateTime;
+		return dateTimeOffset.DateTime;
 
 	}
 
