@@ -297,9 +297,9 @@ public class Define
 				Texture2D tex = new Texture2D (2, 2);
 				tex.LoadImage (imageBytes);
 				var sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100.0f);
-				Image imageL1 = obj.GetComponent<Image>();
-				imageL1.sprite = sprite;
-				imageL1.enabled = true;
+				Image image = obj.GetComponent<Image>();
+				image.sprite = sprite;
+				image.enabled = true;
 			}
 
 		} else {
