@@ -357,9 +357,8 @@ public class Define
 			try {
 				var listUrl = urlImg.Split ('?');
 				if (listUrl.Length > 0) {
-					string devName = LocalPathUtils.domain;
 					string url = listUrl [0];
-					url = url.Replace (devName, "");
+					url = url.Replace (LocalPathUtils.domain, "");
 					pathSave = Application.persistentDataPath + url;
 
 				}
