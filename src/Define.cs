@@ -524,15 +524,15 @@ public class Define
 	}
 
 	public static void KetNoiGiaoVien(){
-		string phoneNumber;
+		string chatUrl;
 		if (isVietNamVersion()) {
-			phoneNumber = "https://zalo.me/0000000000000000000";
+			chatUrl = "https://zalo.me/0000000000000000000";
 		} else {
-			phoneNumber = "";
+			chatUrl = "";
 		}
 
-		if (!string.IsNullOrEmpty (phoneNumber)) {
-			Application.OpenURL(phoneNumber);
+		if (!string.IsNullOrEmpty (chatUrl)) {
+			Application.OpenURL(chatUrl);
 		}
 
 
