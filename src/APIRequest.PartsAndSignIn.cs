@@ -40,8 +40,8 @@ public partial class APIRequest : MonoBehaviour
                 if (PlayerPrefs.HasKey(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE))
                 {
                     dataPart = new DataPart();
-                    string s = PlayerPrefs.GetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE);
-                    dataPart = JsonConvert.DeserializeObject<DataPart>(s);
+                    string resultText = PlayerPrefs.GetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE);
+                    dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
                     ProcessDataListPart();
                     callback(true);
                 }
@@ -53,11 +53,11 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 dataPart = new DataPart();
-                string s = www.downloadHandler.text;
-                dataPart = JsonConvert.DeserializeObject<DataPart>(s);
+                string resultText = www.downloadHandler.text;
+                dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
                 // The raw body is cached before the data source is checked, so the offline copy is
                 // refreshed even when the parts are not processed below.
-                PlayerPrefs.SetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE, s);
+                PlayerPrefs.SetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE, resultText);
                 // Parts are registered here only when the config's data source is NONE. With any
                 // other source the caller gets true, but LessonAndPartIdentity is left as it was.
                 if (DataManager.Instance.quanoLioConfig.sourceDataFrom == IxtaNix.SOURCE_DATA_FROM.NONE)
@@ -159,8 +159,8 @@ public partial class APIRequest : MonoBehaviour
                 if (PlayerPrefs.HasKey(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE))
                 {
                     dataPart = new DataPart();
-                    string s = PlayerPrefs.GetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE);
-                    dataPart = JsonConvert.DeserializeObject<DataPart>(s);
+                    string resultText = PlayerPrefs.GetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE);
+                    dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
                     ProcessDataListPart();
                     callback(true);
                 }
@@ -172,9 +172,9 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 dataPart = new DataPart();
-                string s = www.downloadHandler.text;
-                dataPart = JsonConvert.DeserializeObject<DataPart>(s);
-                PlayerPrefs.SetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE, s);
+                string resultText = www.downloadHandler.text;
+                dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
+                PlayerPrefs.SetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE, resultText);
                 ProcessDataListPart();
                 callback(true);
             }
@@ -216,8 +216,8 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 dataPart = new DataPart();
-                string s = www.downloadHandler.text;
-                dataPart = JsonConvert.DeserializeObject<DataPart>(s);
+                string resultText = www.downloadHandler.text;
+                dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
                 int partIdentity = 0;
                 if (dataPart != null)
                 {
@@ -335,8 +335,8 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 dataPartBackgroundLessonNext = new DataPart();
-                string s = www.downloadHandler.text;
-                dataPartBackgroundLessonNext = JsonConvert.DeserializeObject<DataPart>(s);
+                string resultText = www.downloadHandler.text;
+                dataPartBackgroundLessonNext = JsonConvert.DeserializeObject<DataPart>(resultText);
                 // Entries here never set currentPartCode or isPartFinal.
                 List<PartResourcesStatus> resourcesStatuses = new List<PartResourcesStatus>();
 
@@ -428,8 +428,8 @@ public partial class APIRequest : MonoBehaviour
                 }
                 else
                 {
-                    string s = www.downloadHandler.text;
-                    LessonData data = JsonConvert.DeserializeObject<LessonData>(s);
+                    string resultText = www.downloadHandler.text;
+                    LessonData data = JsonConvert.DeserializeObject<LessonData>(resultText);
                     DataManager.Instance.lessonData.Update(data.data);
                     dataListGame = data.data;
                     isSuccess = true;
@@ -479,8 +479,8 @@ public partial class APIRequest : MonoBehaviour
                 }
                 else
                 {
-                    string s = www.downloadHandler.text;
-                    DataManager.Instance.reportMath.Init(s);
+                    string resultText = www.downloadHandler.text;
+                    DataManager.Instance.reportMath.Init(resultText);
                     isSuccess = true;
                     callback(true);
                 }
@@ -527,8 +527,8 @@ public partial class APIRequest : MonoBehaviour
                 }
                 else
                 {
-                    string s = www.downloadHandler.text;
-                    LessonData data = JsonConvert.DeserializeObject<LessonData>(s);
+                    string resultText = www.downloadHandler.text;
+                    LessonData data = JsonConvert.DeserializeObject<LessonData>(resultText);
                     DataManager.Instance.lessonDataNgam.Update(data.data);
                     isSuccess = true;
                 }
@@ -573,14 +573,14 @@ public partial class APIRequest : MonoBehaviour
             }
             else
             {
-                string s = www.downloadHandler.text;
-                BaseResponse response = JsonConvert.DeserializeObject<BaseResponse>(s);
+                string resultText = www.downloadHandler.text;
+                BaseResponse response = JsonConvert.DeserializeObject<BaseResponse>(resultText);
                 // The body is parsed twice: once as BaseResponse to read resultCode, then again as
                 // UserInfo. The code assumes users and access_token each have at least one entry.
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     DataManager.Instance.jalnenixKeyProfile.userId = userInfo.info.id.ToString();
@@ -623,12 +623,12 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseMessage response = new ResponseMessage();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseMessage>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseMessage>(resultText);
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -698,8 +698,8 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseLoginByUserNamePassword response = new ResponseLoginByUserNamePassword();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(resultText);
                 if (response.resultCode == 1)
                 {
                     // An empty isOfflineChannel means a regular account: local data is wiped and
@@ -707,7 +707,7 @@ public partial class APIRequest : MonoBehaviour
                     if (String.IsNullOrEmpty(response.isOfflineChannel))
                     {
                         PlayerPrefs.DeleteAll();
-                        userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                        userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                         DataManager.Instance.jalnenixKeyProfile.vipDay = userInfo.info.days_vip;
                         PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                         PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
@@ -759,14 +759,14 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseLoginByUserNamePassword response = new ResponseLoginByUserNamePassword();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(resultText);
                 if (response.resultCode == 1)
                 {
                     if (String.IsNullOrEmpty(response.isOfflineChannel))
                     {
                         PlayerPrefs.DeleteAll();
-                        userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                        userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                         PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                         PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                         PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -818,12 +818,12 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseLoginByUserNamePassword response = new ResponseLoginByUserNamePassword();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(resultText);
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -885,15 +885,15 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseLoginByGoogle response = new ResponseLoginByGoogle();
-                string s = www.downloadHandler.text;
+                string resultText = www.downloadHandler.text;
                 Debug.LogWarning("Response received ==> START");
                 Debug.LogWarning(www.responseCode.ToString() + " " + uriLogin + " ==========> END");
-                response = JsonConvert.DeserializeObject<ResponseLoginByGoogle>(s);
+                response = JsonConvert.DeserializeObject<ResponseLoginByGoogle>(resultText);
 
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     DataManager.Instance.jalnenixKeyProfile.profileid = userInfo.users[0].id.ToString();
@@ -936,12 +936,12 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseMessage response = new ResponseMessage();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseMessage>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseMessage>(resultText);
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -984,8 +984,8 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseMessage response = new ResponseMessage();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseMessage>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseMessage>(resultText);
                 // A resultCode of 0 means a refusal, 1 means a sign-in, and 2 means the code needs
                 // a phone, which is passed as the third argument. Any other code never invokes the
                 // callback.
@@ -1007,7 +1007,7 @@ public partial class APIRequest : MonoBehaviour
                             }
 
                             PlayerPrefs.DeleteAll();
-                            userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                            userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                             PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                             PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                             PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
