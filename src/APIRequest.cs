@@ -803,9 +803,9 @@ public partial class APIRequest : MonoBehaviour
                 dataPart = new DataPart();
                 string data = www.downloadHandler.text;
                 dataPart = JsonConvert.DeserializeObject<DataPart>(data);
-                // maxIdIndex ends up as the id of the last part whose index is not a call part; it
+                // finalPartId ends up as the id of the last part whose index is not a call part; it
                 // stays 0 if every part is one.
-                int maxIdIndex = 0;
+                int finalPartId = 0;
                 if (dataPart != null && dataPart.parts != null && dataPart.parts.Count > 0)
                 {
                     // Scanning backwards finds the last non-call index, and that part is flagged
@@ -814,7 +814,7 @@ public partial class APIRequest : MonoBehaviour
                     {
                         if (!DEFINE.isJalnenixCall(j))
                         {
-                            maxIdIndex = dataPart.parts[j].id;
+                            finalPartId = dataPart.parts[j].id;
                             break;
                         }
                     }
@@ -828,7 +828,7 @@ public partial class APIRequest : MonoBehaviour
                             listStepsId = new List<int>(),
                             currentPartCode = dataPart.parts[i].partCode
                         };
-                        if (partStatus.partIdentity == maxIdIndex)
+                        if (partStatus.partIdentity == finalPartId)
                         {
                             partStatus.isPartFinal = true;
                         }
@@ -850,7 +850,7 @@ public partial class APIRequest : MonoBehaviour
                             LessonAndPartIdentity.partIdentity.Add(partStatus);
                         }
                         // Only non-call parts are pre-cached: index 0 as the trial part, the
-                        // maxIdIndex part as the final one, and the rest as middle parts.
+                        // finalPartId part as the final one, and the rest as middle parts.
                         if (!DEFINE.isJalnenixCall(i))
                         {
                             // Index 0 counts as the trial part even if it is also the last
@@ -861,7 +861,7 @@ public partial class APIRequest : MonoBehaviour
                                 //bắt đầu caching trial part
                                 GetListPartTrial(dataPart.parts[i].id, dataPart.parts[i].partCode, true, false);
                             }
-                            else if (dataPart.parts[i].id == maxIdIndex)
+                            else if (dataPart.parts[i].id == finalPartId)
                             {
                                 //bắt đầu caching final part
                                 GetListPartTrial(dataPart.parts[i].id, dataPart.parts[i].partCode, false, true);
