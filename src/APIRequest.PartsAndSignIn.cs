@@ -76,19 +76,19 @@ public partial class APIRequest : MonoBehaviour
     /// </summary>
     private void ProcessDataListPart()
     {
-        int partIdentity = 0;
+        int finalPartId = 0;
         if (dataPart != null && dataPart.parts != null && dataPart.parts.Count > 0)
         {
             // Walks backwards and stops at the first index where isJalnenixCall is false. The test
             // is on the index, not on the part itself. For example, with 5 parts where
             // isJalnenixCall is true for 4 and false for 3, the part at index 3 becomes the final
-            // one. If every index is excluded, partIdentity stays 0, and only a part whose id is 0
+            // one. If every index is excluded, finalPartId stays 0, and only a part whose id is 0
             // gets marked final.
             for (int i = dataPart.parts.Count - 1; i >= 0; i--)
             {
                 if (!IxtaNix.DEFINE.isJalnenixCall(i))
                 {
-                    partIdentity = dataPart.parts[i].id;
+                    finalPartId = dataPart.parts[i].id;
                     break;
                 }
             }
@@ -100,7 +100,7 @@ public partial class APIRequest : MonoBehaviour
                 resourcesStatus.statusDoneResources = false;
                 resourcesStatus.listStepsId = new List<int>();
                 resourcesStatus.currentPartCode = dataPart.parts[i].partCode;
-                if (resourcesStatus.partIdentity == partIdentity)
+                if (resourcesStatus.partIdentity == finalPartId)
                 {
                     resourcesStatus.isPartFinal = true;
                 }
@@ -218,7 +218,7 @@ public partial class APIRequest : MonoBehaviour
                 dataPart = new DataPart();
                 string resultText = www.downloadHandler.text;
                 dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
-                int partIdentity = 0;
+                int finalPartId = 0;
                 if (dataPart != null)
                 {
                     if (dataPart.parts != null)
@@ -229,7 +229,7 @@ public partial class APIRequest : MonoBehaviour
                             {
                                 if (!IxtaNix.DEFINE.isJalnenixCall(i))
                                 {
-                                    partIdentity = dataPart.parts[i].id;
+                                    finalPartId = dataPart.parts[i].id;
                                     break;
                                 }
                             }
@@ -241,7 +241,7 @@ public partial class APIRequest : MonoBehaviour
                                 resourcesStatus.statusDoneResources = false;
                                 resourcesStatus.listStepsId = new List<int>();
                                 resourcesStatus.currentPartCode = dataPart.parts[i].partCode;
-                                if (resourcesStatus.partIdentity == partIdentity)
+                                if (resourcesStatus.partIdentity == finalPartId)
                                 {
                                     resourcesStatus.isPartFinal = true;
                                 }
