@@ -297,9 +297,9 @@ public class Define
 				Texture2D tex = new Texture2D (2, 2);
 				tex.LoadImage (imageBytes);
 				var sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100.0f);
-				Image imageL1 = obj.GetComponent<Image>();
-				imageL1.sprite = sprite;
-				imageL1.enabled = true;
+				Image image = obj.GetComponent<Image>();
+				image.sprite = sprite;
+				image.enabled = true;
 			}
 
 		} else {
@@ -357,9 +357,8 @@ public class Define
 			try {
 				var listUrl = urlImg.Split ('?');
 				if (listUrl.Length > 0) {
-					string devName = LocalPathUtils.domain;
 					string url = listUrl [0];
-					url = url.Replace (devName, "");
+					url = url.Replace (LocalPathUtils.domain, "");
 					pathSave = Application.persistentDataPath + url;
 
 				}
@@ -525,15 +524,15 @@ public class Define
 	}
 
 	public static void KetNoiGiaoVien(){
-		string phoneNumber;
+		string chatUrl;
 		if (isVietNamVersion()) {
-			phoneNumber = "https://zalo.me/0000000000000000000";
+			chatUrl = "https://zalo.me/0000000000000000000";
 		} else {
-			phoneNumber = "";
+			chatUrl = "";
 		}
 
-		if (!string.IsNullOrEmpty (phoneNumber)) {
-			Application.OpenURL(phoneNumber);
+		if (!string.IsNullOrEmpty (chatUrl)) {
+			Application.OpenURL(chatUrl);
 		}
 
 
@@ -908,8 +907,7 @@ public class Define
 
 	public static DateTime ConvertTimeStampToDateTime(long _time){
 		var dateTimeOffset = DateTimeOffset.FromUnixTimeMilliseconds (_time);
-		var dateTime = dateTimeOffset.DateTime;
-		return dateTime;
+		return dateTimeOffset.DateTime;
 
 	}
 

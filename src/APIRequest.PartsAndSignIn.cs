@@ -40,8 +40,8 @@ public partial class APIRequest : MonoBehaviour
                 if (PlayerPrefs.HasKey(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE))
                 {
                     dataPart = new DataPart();
-                    string s = PlayerPrefs.GetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE);
-                    dataPart = JsonConvert.DeserializeObject<DataPart>(s);
+                    string resultText = PlayerPrefs.GetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE);
+                    dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
                     ProcessDataListPart();
                     callback(true);
                 }
@@ -53,11 +53,11 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 dataPart = new DataPart();
-                string s = www.downloadHandler.text;
-                dataPart = JsonConvert.DeserializeObject<DataPart>(s);
+                string resultText = www.downloadHandler.text;
+                dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
                 // The raw body is cached before the data source is checked, so the offline copy is
                 // refreshed even when the parts are not processed below.
-                PlayerPrefs.SetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE, s);
+                PlayerPrefs.SetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE, resultText);
                 // Parts are registered here only when the config's data source is NONE. With any
                 // other source the caller gets true, but LessonAndPartIdentity is left as it was.
                 if (DataManager.Instance.quanoLioConfig.sourceDataFrom == IxtaNix.SOURCE_DATA_FROM.NONE)
@@ -76,19 +76,19 @@ public partial class APIRequest : MonoBehaviour
     /// </summary>
     private void ProcessDataListPart()
     {
-        int partIdentity = 0;
+        int finalPartId = 0;
         if (dataPart != null && dataPart.parts != null && dataPart.parts.Count > 0)
         {
             // Walks backwards and stops at the first index where isJalnenixCall is false. The test
             // is on the index, not on the part itself. For example, with 5 parts where
             // isJalnenixCall is true for 4 and false for 3, the part at index 3 becomes the final
-            // one. If every index is excluded, partIdentity stays 0, and only a part whose id is 0
+            // one. If every index is excluded, finalPartId stays 0, and only a part whose id is 0
             // gets marked final.
             for (int i = dataPart.parts.Count - 1; i >= 0; i--)
             {
                 if (!IxtaNix.DEFINE.isJalnenixCall(i))
                 {
-                    partIdentity = dataPart.parts[i].id;
+                    finalPartId = dataPart.parts[i].id;
                     break;
                 }
             }
@@ -100,7 +100,7 @@ public partial class APIRequest : MonoBehaviour
                 resourcesStatus.statusDoneResources = false;
                 resourcesStatus.listStepsId = new List<int>();
                 resourcesStatus.currentPartCode = dataPart.parts[i].partCode;
-                if (resourcesStatus.partIdentity == partIdentity)
+                if (resourcesStatus.partIdentity == finalPartId)
                 {
                     resourcesStatus.isPartFinal = true;
                 }
@@ -126,7 +126,7 @@ public partial class APIRequest : MonoBehaviour
         // earlier lessons are re-checked too.
         for (int i = 0; i < LessonAndPartIdentity.partIdentity.Count; i++)
         {
-            if (this.isDownloadNgamAlready(LessonAndPartIdentity.partIdentity[i].partIdentity))
+            if (isDownloadNgamAlready(LessonAndPartIdentity.partIdentity[i].partIdentity))
             {
                 LessonAndPartIdentity.partIdentity[i].statusDoneResources = true;
             }
@@ -159,8 +159,8 @@ public partial class APIRequest : MonoBehaviour
                 if (PlayerPrefs.HasKey(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE))
                 {
                     dataPart = new DataPart();
-                    string s = PlayerPrefs.GetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE);
-                    dataPart = JsonConvert.DeserializeObject<DataPart>(s);
+                    string resultText = PlayerPrefs.GetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE);
+                    dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
                     ProcessDataListPart();
                     callback(true);
                 }
@@ -172,9 +172,9 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 dataPart = new DataPart();
-                string s = www.downloadHandler.text;
-                dataPart = JsonConvert.DeserializeObject<DataPart>(s);
-                PlayerPrefs.SetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE, s);
+                string resultText = www.downloadHandler.text;
+                dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
+                PlayerPrefs.SetString(QuanoLio.DEFINESchool.JSON_LESSON_DEATAILS_OFFLINE, resultText);
                 ProcessDataListPart();
                 callback(true);
             }
@@ -216,11 +216,9 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 dataPart = new DataPart();
-                string s = www.downloadHandler.text;
-                dataPart = JsonConvert.DeserializeObject<DataPart>(s);
-                // This list is never filled or read.
-                System.Collections.Generic.List<PartResourcesStatus> resourcesStatuses = new System.Collections.Generic.List<PartResourcesStatus>();
-                int partIdentity = 0;
+                string resultText = www.downloadHandler.text;
+                dataPart = JsonConvert.DeserializeObject<DataPart>(resultText);
+                int finalPartId = 0;
                 if (dataPart != null)
                 {
                     if (dataPart.parts != null)
@@ -231,7 +229,7 @@ public partial class APIRequest : MonoBehaviour
                             {
                                 if (!IxtaNix.DEFINE.isJalnenixCall(i))
                                 {
-                                    partIdentity = dataPart.parts[i].id;
+                                    finalPartId = dataPart.parts[i].id;
                                     break;
                                 }
                             }
@@ -243,7 +241,7 @@ public partial class APIRequest : MonoBehaviour
                                 resourcesStatus.statusDoneResources = false;
                                 resourcesStatus.listStepsId = new List<int>();
                                 resourcesStatus.currentPartCode = dataPart.parts[i].partCode;
-                                if (resourcesStatus.partIdentity == partIdentity)
+                                if (resourcesStatus.partIdentity == finalPartId)
                                 {
                                     resourcesStatus.isPartFinal = true;
                                 }
@@ -266,7 +264,7 @@ public partial class APIRequest : MonoBehaviour
                 }
                 for (int i = 0; i < LessonAndPartIdentity.partIdentity.Count; i++)
                 {
-                    if (this.isDownloadNgamAlready(LessonAndPartIdentity.partIdentity[i].partIdentity))
+                    if (isDownloadNgamAlready(LessonAndPartIdentity.partIdentity[i].partIdentity))
                     {
                         LessonAndPartIdentity.partIdentity[i].statusDoneResources = true;
                     }
@@ -337,8 +335,8 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 dataPartBackgroundLessonNext = new DataPart();
-                string s = www.downloadHandler.text;
-                dataPartBackgroundLessonNext = JsonConvert.DeserializeObject<DataPart>(s);
+                string resultText = www.downloadHandler.text;
+                dataPartBackgroundLessonNext = JsonConvert.DeserializeObject<DataPart>(resultText);
                 // Entries here never set currentPartCode or isPartFinal.
                 List<PartResourcesStatus> resourcesStatuses = new List<PartResourcesStatus>();
 
@@ -348,7 +346,7 @@ public partial class APIRequest : MonoBehaviour
                     resourcesStatus.partIdentity = dataPartBackgroundLessonNext.parts[i].id;
                     resourcesStatus.statusDoneDataPart = false;
                     resourcesStatus.statusDoneResources = false;
-                    resourcesStatus.listStepsId = new System.Collections.Generic.List<int>();
+                    resourcesStatus.listStepsId = new List<int>();
                     resourcesStatuses.Add(resourcesStatus);
                 }
                 LessonAndPartIdentity.partIdentityNgam = resourcesStatuses;
@@ -430,8 +428,8 @@ public partial class APIRequest : MonoBehaviour
                 }
                 else
                 {
-                    string s = www.downloadHandler.text;
-                    LessonData data = JsonConvert.DeserializeObject<LessonData>(s);
+                    string resultText = www.downloadHandler.text;
+                    LessonData data = JsonConvert.DeserializeObject<LessonData>(resultText);
                     DataManager.Instance.lessonData.Update(data.data);
                     dataListGame = data.data;
                     isSuccess = true;
@@ -443,7 +441,6 @@ public partial class APIRequest : MonoBehaviour
             Debug.Log(e);
             isSuccess = false;
         }
-        finally { }
         Debug.Log("TaskGetListGame " + isSuccess.ToString());
         return isSuccess;
 
@@ -482,8 +479,8 @@ public partial class APIRequest : MonoBehaviour
                 }
                 else
                 {
-                    string s = www.downloadHandler.text;
-                    DataManager.Instance.reportMath.Init(s);
+                    string resultText = www.downloadHandler.text;
+                    DataManager.Instance.reportMath.Init(resultText);
                     isSuccess = true;
                     callback(true);
                 }
@@ -494,7 +491,6 @@ public partial class APIRequest : MonoBehaviour
             Debug.Log(e);
             isSuccess = false;
         }
-        finally { }
         Debug.Log("TaskGetListGame " + isSuccess.ToString());
         return isSuccess;
 
@@ -531,8 +527,8 @@ public partial class APIRequest : MonoBehaviour
                 }
                 else
                 {
-                    string s = www.downloadHandler.text;
-                    LessonData data = JsonConvert.DeserializeObject<LessonData>(s);
+                    string resultText = www.downloadHandler.text;
+                    LessonData data = JsonConvert.DeserializeObject<LessonData>(resultText);
                     DataManager.Instance.lessonDataNgam.Update(data.data);
                     isSuccess = true;
                 }
@@ -543,7 +539,6 @@ public partial class APIRequest : MonoBehaviour
             Debug.Log(e);
             isSuccess = false;
         }
-        finally { }
         Debug.Log("TaskGetListGame " + isSuccess.ToString());
         return isSuccess;
 
@@ -578,14 +573,14 @@ public partial class APIRequest : MonoBehaviour
             }
             else
             {
-                string s = www.downloadHandler.text;
-                BaseResponse response = JsonConvert.DeserializeObject<BaseResponse>(s);
+                string resultText = www.downloadHandler.text;
+                BaseResponse response = JsonConvert.DeserializeObject<BaseResponse>(resultText);
                 // The body is parsed twice: once as BaseResponse to read resultCode, then again as
                 // UserInfo. The code assumes users and access_token each have at least one entry.
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     DataManager.Instance.jalnenixKeyProfile.userId = userInfo.info.id.ToString();
@@ -628,12 +623,12 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseMessage response = new ResponseMessage();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseMessage>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseMessage>(resultText);
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -703,8 +698,8 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseLoginByUserNamePassword response = new ResponseLoginByUserNamePassword();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(resultText);
                 if (response.resultCode == 1)
                 {
                     // An empty isOfflineChannel means a regular account: local data is wiped and
@@ -712,7 +707,7 @@ public partial class APIRequest : MonoBehaviour
                     if (String.IsNullOrEmpty(response.isOfflineChannel))
                     {
                         PlayerPrefs.DeleteAll();
-                        userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                        userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                         DataManager.Instance.jalnenixKeyProfile.vipDay = userInfo.info.days_vip;
                         PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                         PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
@@ -764,14 +759,14 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseLoginByUserNamePassword response = new ResponseLoginByUserNamePassword();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(resultText);
                 if (response.resultCode == 1)
                 {
                     if (String.IsNullOrEmpty(response.isOfflineChannel))
                     {
                         PlayerPrefs.DeleteAll();
-                        userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                        userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                         PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                         PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                         PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -823,12 +818,12 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseLoginByUserNamePassword response = new ResponseLoginByUserNamePassword();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(resultText);
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -890,15 +885,15 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseLoginByGoogle response = new ResponseLoginByGoogle();
-                string s = www.downloadHandler.text;
+                string resultText = www.downloadHandler.text;
                 Debug.LogWarning("Response received ==> START");
                 Debug.LogWarning(www.responseCode.ToString() + " " + uriLogin + " ==========> END");
-                response = JsonConvert.DeserializeObject<ResponseLoginByGoogle>(s);
+                response = JsonConvert.DeserializeObject<ResponseLoginByGoogle>(resultText);
 
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     DataManager.Instance.jalnenixKeyProfile.profileid = userInfo.users[0].id.ToString();
@@ -941,12 +936,12 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseMessage response = new ResponseMessage();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseMessage>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseMessage>(resultText);
                 if (response.resultCode == 1)
                 {
                     PlayerPrefs.DeleteAll();
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -989,8 +984,8 @@ public partial class APIRequest : MonoBehaviour
             else
             {
                 ResponseMessage response = new ResponseMessage();
-                string s = www.downloadHandler.text;
-                response = JsonConvert.DeserializeObject<ResponseMessage>(s);
+                string resultText = www.downloadHandler.text;
+                response = JsonConvert.DeserializeObject<ResponseMessage>(resultText);
                 // A resultCode of 0 means a refusal, 1 means a sign-in, and 2 means the code needs
                 // a phone, which is passed as the third argument. Any other code never invokes the
                 // callback.
@@ -1012,7 +1007,7 @@ public partial class APIRequest : MonoBehaviour
                             }
 
                             PlayerPrefs.DeleteAll();
-                            userInfo = JsonConvert.DeserializeObject<UserInfo>(s);
+                            userInfo = JsonConvert.DeserializeObject<UserInfo>(resultText);
                             PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                             PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                             PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);

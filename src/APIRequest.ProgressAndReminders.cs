@@ -57,9 +57,9 @@ public partial class APIRequest : MonoBehaviour
                 //con nhung gia tri trong levelInfos
                 foreach (var levelIdString in levelIdKeyString)
                 {
-                    if (int.TryParse(levelIdString, out var valueInt))
+                    if (int.TryParse(levelIdString, out var parsedLevelId))
                     {
-                        levelListIds.Add(valueInt);
+                        levelListIds.Add(parsedLevelId);
                     }
                 }
 
@@ -485,7 +485,6 @@ public partial class APIRequest : MonoBehaviour
             && !string.IsNullOrEmpty(VideoCallData.lessonId)
             )
         {
-            string keyLesson = VideoCallData.keyLesson; //unused
             string levelId = VideoCallData.levelId;
             string lessonId = VideoCallData.lessonId;
             float temprScore = VideoCallData.tempScore;
@@ -715,34 +714,34 @@ public partial class APIRequest : MonoBehaviour
         //Case B - user has finished lessons which are different from current course
         if (IsAllUnitBelongToCurrentLevel())
         {
-            var currentUnitIndex = allUnit.data.FirstOrDefault(x => weekIndexByLevel.data.weekIndex == x.info.weekIndex);
-            if (currentUnitIndex != null)
+            var currentUnit = allUnit.data.FirstOrDefault(x => weekIndexByLevel.data.weekIndex == x.info.weekIndex);
+            if (currentUnit != null)
             {
-                string levelIdString = currentUnitIndex.info.levelId.ToString();
-                if (currentUnitIndex?.lessons != null &&
-                    currentUnitIndex?.lessons.Count > 0)
+                string levelIdString = currentUnit.info.levelId.ToString();
+                if (currentUnit?.lessons != null &&
+                    currentUnit?.lessons.Count > 0)
                 {
                     if (!IsLevelExistInProfile(levelIdString))
                     {
-                        return currentUnitIndex.lessons[0];
+                        return currentUnit.lessons[0];
                     }
 
                     var lessonFinished = profileUser.data.levelInfosClass[levelIdString].lessonFinished;
 
-                    if (currentUnitIndex.lessons.Any(n => !lessonFinished.Contains(n.id.ToString())))
+                    if (currentUnit.lessons.Any(n => !lessonFinished.Contains(n.id.ToString())))
                     {
                         {
                             // For non-VIP learners in week 0 of level id 124, the lessons in the
                             // config's listPartLock are skipped. When every unfinished lesson is
                             // locked, this returns null and no unlocked fallback is tried.
-                            if (!IsVIPClass() && currentUnitIndex.info.levelId == 124 && currentUnitIndex.info.weekIndex == 0)
+                            if (!IsVIPClass() && currentUnit.info.levelId == 124 && currentUnit.info.weekIndex == 0)
                             {
                                 var listPartLock = DataManager.Instance.ixtaNixConfig.listPartLock;
-                                return currentUnitIndex.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()) && !listPartLock.Contains(m.id.ToString()));
+                                return currentUnit.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()) && !listPartLock.Contains(m.id.ToString()));
                             }
                         }
 
-                        return currentUnitIndex.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()));
+                        return currentUnit.lessons.FirstOrDefault(m => !lessonFinished.Contains(m.id.ToString()));
 
                     }
                 }
@@ -766,8 +765,7 @@ public partial class APIRequest : MonoBehaviour
             {
                 // Assumes the first unit has at least one lesson. An empty list throws here,
                 // because the lessons check is made only inside the loop below.
-                var firstLesson = allUnit.data[0].lessons[0];
-                return firstLesson;
+                return allUnit.data[0].lessons[0];
             }
 
             var lessonFinished = profileUser.data.levelInfosClass[levelIdString].lessonFinished;
@@ -959,8 +957,8 @@ public partial class APIRequest : MonoBehaviour
             && school_PartInfo.data.lstGame.Count > 0
             )
         {
-            var vGame = school_PartInfo.data.lstGame.Any(x => x.gameId == mStepId);
-            if (vGame)
+            var hasStep = school_PartInfo.data.lstGame.Any(x => x.gameId == mStepId);
+            if (hasStep)
             {
                 return true;
             }
@@ -995,11 +993,11 @@ public partial class APIRequest : MonoBehaviour
 
         if (IsExistsStepIdInPart(mStepId))
         {
-            var sTemp = school_PartInfo.data.lstGame.FirstOrDefault(x => x.gameId == mStepId);
-            if (sTemp != null && sTemp.roundList != null && sTemp.roundList.Count > 0)
+            var step = school_PartInfo.data.lstGame.FirstOrDefault(x => x.gameId == mStepId);
+            if (step != null && step.roundList != null && step.roundList.Count > 0)
             {
-                var vTemp = sTemp.roundList.Any(y => y.roundPosition == mRoundIndex);
-                if (vTemp)
+                var hasRound = step.roundList.Any(y => y.roundPosition == mRoundIndex);
+                if (hasRound)
                 {
                     return true;
                 }
