@@ -24,7 +24,7 @@ public class PhoneNumberFormat
         }
         else
         {
-            outputNumber = string.Format("{0}{1}", "+84", inputNumber);
+            outputNumber = $"+84{inputNumber}";
         }
 
 
