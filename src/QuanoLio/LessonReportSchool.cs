@@ -133,12 +133,12 @@ namespace QuanoLio
 
         void ShowLevel()
         {
-            _txtLevel.text = string.Format("{0}{1}", "Level", DataManager.Instance.jalnenixKeyInt.level);
+            _txtLevel.text = $"Level{DataManager.Instance.jalnenixKeyInt.level}";
         }
 
         void ShowWorkProgress()
         {
-            _txtWorkProgress.text = string.Format("{0}{1}/{2}{3}", "Lớp đã học ", _currentWorld, _totalWord, " từ vựng");
+            _txtWorkProgress.text = $"Lớp đã học {_currentWorld}/{_totalWord} từ vựng";
         }
 
         #region Report
